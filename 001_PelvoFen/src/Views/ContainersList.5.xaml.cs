@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PelvoFen.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContainersList : ContentPage
+    {
+        /// <summary>
+        /// The XAML binds to the page's BindingContext, so callers must assign it.
+        /// </summary>
+        public ContainersList ()
+        {
+            // Must run before the list exists; it builds the XAML tree.
+            InitializeComponent ();
+        }
+    }
+}
