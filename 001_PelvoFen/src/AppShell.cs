@@ -76,7 +76,7 @@ namespace PelvoFen
         }
 
         // Prepares the local location for the APK while the button shows progress
-        private async Task DownloadAPKFromAWS(string key)
+        internal async Task DownloadAPKFromAWS(string key)
         {
             // The flag makes a second tap during an update return at once. Clicks run on the UI
             // thread, so the check and the set cannot interleave.

@@ -25,7 +25,7 @@ namespace PelvoFen.Api
         /// Uses public properties without JsonIgnore. Two properties resolving to the same name
         /// make ToDictionary throw.
         /// </summary>
-        public static Dictionary<string, string> ToDictionary(object request)
+        public static Dictionary<string, string> ToDictionary(this object request)
         {
             var dictionary = request
                 .GetType()

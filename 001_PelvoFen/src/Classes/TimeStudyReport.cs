@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PelvoFen.Models;
 using PelvoFen.Models.Enums;
-using PelvoFen.Models.Sql;
 
 namespace PelvoFen.Classes
 {

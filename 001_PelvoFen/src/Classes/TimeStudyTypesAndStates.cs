@@ -1,6 +1,5 @@
 using PelvoFen.Models;
 using PelvoFen.Models.Enums;
-using PelvoFen.Models.Sql;
 
 namespace PelvoFen.Classes
 {

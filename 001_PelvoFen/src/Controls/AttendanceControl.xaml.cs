@@ -110,7 +110,7 @@ namespace PelvoFen.Controls
             var transactions = new AttendanceReportEmployees();
             // The window is the whole previous day in server time: at 08:15 on any day, the range
             // runs from 00:00 the day before to 00:00 of that day.
-            await transactions.GetNoClockInReport(App.DefaultSupervisorId, App.DPKServerTime.CurrentDateTime.Date.AddDays(-1), App.DPKServerTime.CurrentDateTime.Date);
+            await transactions.GetNoClockInReport(App.DefaultSupervisorId, App.TORRONIXServerTime.CurrentDateTime.Date.AddDays(-1), App.TORRONIXServerTime.CurrentDateTime.Date);
             // The tile shows only when at least one employee is returned; an empty list hides it.
             ShowControl = transactions.NoClockInEmployees.Data.Count > 0 ? true : false;
         }
@@ -118,7 +118,7 @@ namespace PelvoFen.Controls
         {
             var transactions = new AttendanceReportEmployees();
             // Uses the same previous-day window as the no-clock-in query.
-            await transactions.GetNoClockOutReport(App.DefaultSupervisorId, App.DPKServerTime.CurrentDateTime.Date.AddDays(-1), App.DPKServerTime.CurrentDateTime.Date);
+            await transactions.GetNoClockOutReport(App.DefaultSupervisorId, App.TORRONIXServerTime.CurrentDateTime.Date.AddDays(-1), App.TORRONIXServerTime.CurrentDateTime.Date);
             ShowControl = transactions.NoClockOutEmployees.Data.Count > 0 ? true : false;
 
         }
@@ -127,7 +127,7 @@ namespace PelvoFen.Controls
             var transactions = new AttendanceReportEmployees();
 
             // This report takes only the previous day's date and is not filtered by supervisor.
-            await transactions.GetTransactionsPastClockOut(App.DPKServerTime.CurrentDateTime.Date.AddDays(-1));
+            await transactions.GetTransactionsPastClockOut(App.TORRONIXServerTime.CurrentDateTime.Date.AddDays(-1));
             ShowControl = transactions.TransactionsPastClockOut.Count > 0 ? true : false;
         }
 

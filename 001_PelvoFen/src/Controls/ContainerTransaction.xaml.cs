@@ -1,7 +1,7 @@
 using System.Linq;
 using PelvoFen;
 using PelvoFen.Models;
-using PelvoFen.Models.Container;
+using static PelvoFen.Models.Container;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using PelvoFen.Classes;
 using PelvoFen.Helpers;
-using PelvoFen.Models.WorkChartScreen;
+using static PelvoFen.Models.WorkChartScreen;
 using PelvoFen.Models;
 using PelvoFen.ViewModels;
 using PelvoFen.Views;

@@ -10,8 +10,8 @@ namespace PelvoFen.Controls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimeStudyContainerControl : ContentView
     {
-        public static readonly BindableProperty TimeStudyProperty = BindableProperty.Create("TimeStudy", typeof(TimeStudyActive), typeof(TimeStudyContainer), default(TimeStudyContainer), BindingMode.OneWay, propertyChanged: TimeStudyPropertyChanged);
-        public static readonly BindableProperty ContainerChangedProperty = BindableProperty.Create("ContainerChanged", typeof(ICommand), typeof(TimeStudyContainer), default(TimeStudyContainer), BindingMode.OneWay);
+        public static readonly BindableProperty TimeStudyProperty = BindableProperty.Create("TimeStudy", typeof(TimeStudyActive), typeof(TimeStudyContainerControl), default(TimeStudyContainerControl), BindingMode.OneWay, propertyChanged: TimeStudyPropertyChanged);
+        public static readonly BindableProperty ContainerChangedProperty = BindableProperty.Create("ContainerChanged", typeof(ICommand), typeof(TimeStudyContainerControl), default(TimeStudyContainerControl), BindingMode.OneWay);
 
 		#region "Methods"
 

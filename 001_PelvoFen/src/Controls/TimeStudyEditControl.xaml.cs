@@ -23,11 +23,7 @@ using PelvoFen.ViewModels;
 using static PelvoFen.Views.WoodshopUsage;
 using Color = Xamarin.Forms.Color;
 using PelvoFen.Controls.Local;
-using PelvoFen.Managers;
 using static PelvoFen.Views.ContainersList;
-using static Api.Responses.CategoryResponse;
-using static PelvoFen.ViewModels.PreviousTimesViewModel;
-using static PelvoFen.Classes.BreakTimeModel;
 using static PelvoFen.Classes.TimeStudyTypesAndStates;
 
 namespace PelvoFen.Controls
@@ -1141,7 +1137,7 @@ namespace PelvoFen.Controls
         /// </summary>
         private async void ContainerCompleted(object sender, TimeStudyContainersCompleteEventArgs e)
         {
-            if (e.FormState == ContainersList.FormState.containerSelected)
+            if (e.FormState == ContainersList.CompletedFormState.Save)
             {
                 await SaveContainer(e.BuildContainer.id, e.BuildContainerQuantity, e.BuildContainer.partNo, e.BuildContainer.RecipeId);
                 await SaveTimeStudy(TimeStudy, 1, false, false);

@@ -26,7 +26,7 @@ namespace PelvoFen.Controls
             BindableProperty.Create("TimeStudy", typeof(TimeStudyActive), typeof(TimeStudyEditControlII), null, BindingMode.TwoWay, null, TimeStudyPropertyChanged);
 
         public static readonly BindableProperty BreakLunchTimerProperty =
-            BindableProperty.Create("BreakLunchTimer", typeof(BreakLunchTimer), typeof(TimeStudyBreakLunch), null, BindingMode.TwoWay);
+            BindableProperty.Create("BreakLunchTimer", typeof(BreakLunchTimer), typeof(TimeStudyEditControlII), null, BindingMode.TwoWay);
 
         string buttonBackgroundColor;
         TimeStudyEmployeesII TimeStudyEmployees;

@@ -547,7 +547,7 @@ namespace PelvoFen.Controls
         {
             var formState = e.FormState;
 
-            if (formState == OfflineFiles.FormState.EditTimeStudy)
+            if (formState == OfflineFiles.FormState.Selected)
             {
                 await Application.Current.MainPage.Navigation.PushAsync(new EditTimeStudy(e.TimeStudy));
             }

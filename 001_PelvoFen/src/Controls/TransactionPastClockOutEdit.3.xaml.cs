@@ -19,6 +19,15 @@ namespace PelvoFen.Controls
         public delegate void PopupClosed(object sender, PopupClosedEventArgs e);
 
         /// <summary>
+        /// Which button closed the popup.
+        /// </summary>
+        public enum ButtonTapped
+        {
+            Save,
+            Cancel
+        }
+
+        /// <summary>
         /// Static, so every instance of this control shares these helpers.
         /// </summary>
         static Helpers.LocalizationHelper LocalizationHelper = new Helpers.LocalizationHelper();

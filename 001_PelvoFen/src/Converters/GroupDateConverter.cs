@@ -1,5 +1,5 @@
 using System;
-using PelvoFen.Views.AttendanceReport;
+using static PelvoFen.Views.AttendanceReport;
 using Xamarin.Forms;
 
 namespace PelvoFen.Converters

@@ -9,7 +9,7 @@ namespace PelvoFen.Models
     public class AttendanceEmployees
     {
         public List<AttendanceEmployee> Data { get; set; }
-        public class Employee
+        public class Employee : BaseModel
         {
             public int id { get; set; }
             public string username { get; set; }
@@ -18,7 +18,7 @@ namespace PelvoFen.Models
             public string firstName { get; set; }
             public string lastName { get; set; }
             public bool isActive { get; set; }
-            public int? homeWorkcenterId { get; set; }
+            public int homeWorkcenterId { get; set; }
             public int? employeeNumber { get; set; }
             /// <summary>
             /// Fields typed object take whatever the JSON holds, so reading them needs a cast.

@@ -48,7 +48,8 @@ namespace PelvoFen.ViewModels
         }
         public string ElapsedTime { get => _elapsedTime; set { _elapsedTime = value; OnPropertyChanged(nameof(ElapsedTime)); } }
         public List<AcardLine> DataList { get => _dataList; set { _dataList = value; OnPropertyChanged(nameof(DataList)); } }
-        public List<AcardLine> FilteredList { get => _filteredList; set { _filteredList = value; OnPropertyChanged(nameof(FilteredList)); } }
+        public List<AcardLine> FilteredList { get => _filteredList; set { _filteredList = value; AcardLines = value.Select(x => new SelectableData<AcardLine> { Item = x, IsSelected = x.IsSelected, SelectedBy = x.SelectedBy }).ToList(); OnPropertyChanged(nameof(FilteredList)); } }
+        public List<SelectableData<AcardLine>> AcardLines { get; private set; } = new List<SelectableData<AcardLine>>();
         public List<AcardLine> MyActiveCards { get => _myActiveCards; set { _myActiveCards = value; OnPropertyChanged(nameof(MyActiveCards)); } }
         public List<GetAcardTypeResponse> AcardTypes { get => acardTypes; }
         #endregion

@@ -4,6 +4,7 @@ using VelveRiaApiHelper.Models.Dto;
 using VelveRiaApiHelper.Models.Request;
 using VelveRiaApiHelper.Models.Response;
 using PelvoFen.Api.ViewModels;
+using AddUDODetailRequest = PelvoFen.Api.Requests.AddUDODetailRequest;
 using Xamarin.Forms;
 
 namespace PelvoFen.ViewModels

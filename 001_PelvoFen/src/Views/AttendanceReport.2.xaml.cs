@@ -11,15 +11,12 @@ using Xamarin.Forms.Xaml;
 using PelvoFen.Controls.Local;
 using PelvoFen.Converters;
 using PelvoFen.Helpers;
-using PelvoFen.Localization;
 using PelvoFen.Models;
 using PelvoFen.ViewModels;
-using static PelvoFen.Models.IDs;
 
 
 namespace PelvoFen.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AttendanceReport : ContentPage
 	{
 		/// <summary>
@@ -257,6 +254,11 @@ namespace PelvoFen.Views
 			column.SetBinding(GridColumn.HeaderTextProperty, new Binding(headerPath, source: this));
 			return column;
 		}
+
+		private object LoadPopupContentTemplate() => CreatePopupContentTemplate().CreateContent();
+		private object LoadAbsentCellTemplate() => CreateMarkAbsentTemplate().CreateContent();
+		private object LoadClockInCellTemplate() => CreateClockInTemplate().CreateContent();
+		private object LoadClockOutCellTemplate() => LoadDataTemplate().CreateContent();
 
 		private GridTemplateColumn CreateTemplateColumn(string mappingName, string headerPath, Func<object> loadCellTemplate)
 		{

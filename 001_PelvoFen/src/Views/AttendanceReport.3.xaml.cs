@@ -1,32 +1,15 @@
 using Syncfusion.SfDataGrid.XForms;
 using System;
 using PelvoFen.Controls;
-using PelvoFen.Controls.ManualTa;
-using PelvoFen.Controls.ManualTimeA;
 using PelvoFen.Helpers;
-using PelvoFen.Models.AttendanceEmployees;
-using PelvoFen.Models.AttendanceReports;
-using PelvoFen.Models.CommonResponses;
-using PelvoFen.Models.Departments;
-using PelvoFen.Models.Dtos.Employee;
-using PelvoFen.Models.ManualTransaction;
-using PelvoFen.Models.Mapping;
-using PelvoFen.Models.TaTransactions;
-using PelvoFen.Models.TimeClockTransactions;
-using PelvoFen.Properties;
-using PelvoFen.Services.Data;
 using PelvoFen.ViewModels;
-using PelvoFen.Views.ManualTimeAttendanceTransaction;
-using VelveRiaApiHelper.Models.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static PelvoFen.Controls.ManualTATransactionControl;
-using static PelvoFen.Helpers.TimeAHelper;
 using Picker = Xamarin.Forms.Picker;
 
 namespace PelvoFen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AttendanceReport : ContentPage
     {
         /// <summary>

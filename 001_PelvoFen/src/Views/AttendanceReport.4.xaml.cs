@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PelvoFen.Views {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class AttendanceReport : ContentPage {
         private DataTemplate CreateMarkAbsentTemplate () {
             // Runs once per cell, so each row gets its own label and tap recognizer.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PelvoFen.Classes;
-using PelvoFen.Controls.ManualTATransactionControl;
+using static PelvoFen.Controls.ManualTATransactionControl;
 using PelvoFen.Helpers;
 using PelvoFen.Models;
 using PelvoFen.Models.Enums;
@@ -261,6 +261,49 @@ namespace PelvoFen.Views
         /// Supervisors are loaded first, so the picker and SupervisorId are set before any tab
         /// fetches its rows.
         /// </summary>
+        /// <summary>
+        /// Opens the report of a supervisor's employees (0 for all) on the tab the caller names.
+        /// </summary>
+        public AttendanceReport(int supervisorId, AlertControlType initialScreen) : this()
+        {
+            AttendanceHelper = new AttendanceHelper();
+            WorkCenterHelper = new WorkCenterHelper();
+            LocalizationHelper = new LocalizationHelper();
+
+            ClockInCommand = new Command(ClockInTapped);
+            ClockOutCommand = new Command(ClockOutTapped);
+            CloseCommand = new Command(CloseTapped);
+            MarkAbsentCommand = new Command(MarkAbsentTapped);
+            NoClockInCommand = new Command(NoClockInTapped);
+            NoClockOutCommand = new Command(NoClockOutTapped);
+            AbsentReportCommand = new Command(AbsentReportTapped);
+
+            SelectSupervisorLabel = LocalizationHelper.LocalizationText("AttendanceSelectSupervisor");
+            EmployeeLabel = LocalizationHelper.LocalizationText("AttendanceEmployee");
+            ClockInLabel = LocalizationHelper.LocalizationText("AttendanceClockIn");
+            ClockOutLabel = LocalizationHelper.LocalizationText("AttendanceClockOut");
+            AbsentLabel = LocalizationHelper.LocalizationText("AttendanceAbsent");
+            CancelLabel = LocalizationHelper.LocalizationText("TimeStudyDetailCancel");
+            YesLabel = LocalizationHelper.LocalizationText("TimeStudyDetailYes");
+            MarkAbsentSuccessLabel = LocalizationHelper.LocalizationText("AttendanceMarkAbsentSuccess");
+            OKLabel = LocalizationHelper.LocalizationText("TimeStudyDetailOk");
+            ErrorLabel = LocalizationHelper.LocalizationText("TimeStudyDetailError");
+            SuccessLabel = LocalizationHelper.LocalizationText("TimeStudyDetailSuccess");
+            TransactionSuccessLabel = LocalizationHelper.LocalizationText("AttendanceTransactionSuccess");
+            TransactionFailedLabel = LocalizationHelper.LocalizationText("AttendanceTransactionFailed");
+            PopupHeaderClockInLabel = LocalizationHelper.LocalizationText("AttendancePopupHeaderClockIn");
+            PopupHeaderClockOutLabel = LocalizationHelper.LocalizationText("AttendancePopupHeaderClockOut");
+            PopupClockInLabel = LocalizationHelper.LocalizationText("AttendancePopupClockIn");
+            PopupClockOutLabel = LocalizationHelper.LocalizationText("AttendancePopupClockOut");
+            AutoClockOutTimeLabel = LocalizationHelper.LocalizationText("AttendanceAutoClockOutTime");
+
+            SupervisorId = supervisorId;
+            InitialScreen = initialScreen;
+            BindingContext = this;
+            SupervisorPicker.SelectedIndexChanged += SupervisorTapped;
+            BindPage();
+        }
+
         private async void BindPage()
         {
             await GetSupervisors();
@@ -564,15 +607,10 @@ namespace PelvoFen.Views
         }
 
         /// <summary>
-        /// Nothing happens when the requested screen already equals InitialScreen. InitialScreen is
-        /// updated before the tab handler runs.
+        /// InitialScreen is updated before the tab handler runs.
         /// </summary>
         private void SetScreen(AlertControlType screen)
         {
-            if (InitialScreen == screen)
-            {
-                return;
-            }
             InitialScreen = screen;
             switch (screen)
             {

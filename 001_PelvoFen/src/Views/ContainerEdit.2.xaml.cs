@@ -1,4 +1,3 @@
-using VelveRia_Api_Helper.Models.Time_Study;
 using System;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
@@ -6,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelvoFen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContainerEdit : ContentPage
     {
         #region Event Args

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelvoFen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContainersList : ContentPage
     {
         /// <summary>

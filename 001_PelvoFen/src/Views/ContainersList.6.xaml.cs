@@ -1,5 +1,4 @@
 using PelvoFen.Api.Responses;
-using PelvoFen.Enums;
 using PelvoFen.Helpers;
 using PelvoFen.Models;
 using Xamarin.Forms;

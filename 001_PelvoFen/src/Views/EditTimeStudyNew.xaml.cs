@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using PelvoFen.Classes;
 using PelvoFen.Controls;
-using PelvoFen.Controls.IndirectOptions;
+using static PelvoFen.Controls.IndirectOptions;
 using PelvoFen.Helpers;
 using PelvoFen.Interface;
 using PelvoFen.Models;
@@ -157,7 +157,7 @@ namespace PelvoFen.Views
         {
         }
 
-        public async Task AddTimeStudy(int timeStudyId, bool loadPreviousTimes, int categoryId)
+        public async Task AddTimeStudy(int timeStudyId, bool loadPreviousTimes, int categoryId = 0)
         {
             TimeStudyEditControlII newTimeStudy = await TimeStudiesRunning.AddTimeStudy(timeStudyId, loadPreviousTimes, categoryId);
             LoadAndSelectTimeStudy(newTimeStudy);
@@ -220,7 +220,7 @@ namespace PelvoFen.Views
         {
             IsBusy = true;
             // Only an Ok result adds a study. Any other form state just clears the busy flag.
-            if (e.FormState == ACardControl.FormState.Ok)
+            if (e.FormState == ACardControl.FormState.Saved)
             {
                 LoadAndSelectTimeStudy(await TimeStudiesRunning.AddTimeStudy(e.TimeStudy));
             }

@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 using PelvoFen.Helpers;
 using PelvoFen.Api;
 using PelvoFen.Classes;
-using PelvoFen.Classes.TimeStudyTypesAndStates;
+using static PelvoFen.Classes.TimeStudyTypesAndStates;
 using PelvoFen.Controls;
 using PelvoFen.Api.Requests;
 using System.Collections.ObjectModel;
@@ -355,7 +355,7 @@ namespace PelvoFen.Views
 
         private async void OnRepackFormClosed(object sender, RepackAcardView.FormClosedEventArgs e)
         {
-            if (e.FormState == RepackAcardView.FormState.Ok && e.FormState == RepackAcardView.FormState.Ok) {
+            if (e.FormState == RepackAcardView.FormState.Saved && e.FormState == RepackAcardView.FormState.Saved) {
                 // The study is fetched again by id to get its A-card data.
                 var timeStudy = await TimeStudyHelper.GetTimeStudyById(e.TimeStudy.Id); // Need to get it again to get the acard
                 if (timeStudy != null) {
@@ -369,7 +369,7 @@ namespace PelvoFen.Views
         {
             IsBusy = true;
 
-            if (e.FormState == ACardControl.FormState.Ok) {
+            if (e.FormState == ACardControl.FormState.Saved) {
                 var timeStudy = await TimeStudyHelper.GetTimeStudyById(e.TimeStudy.Id);
                 await TimeStudyHelper.AddTabletLog(App.DeviceInfoData.User.username, App.DeviceInfoData.WorkCenter.Workcenter, App.TORRONIXServerTime.CurrentDateTime, $"Add New Timestudy Return", FormatTimeStudy(timeStudy));
                 var timestudyControl = new TimeStudyEditControl(timeStudy, (int)New_Active_Complete.New, true, true);
@@ -391,7 +391,7 @@ namespace PelvoFen.Views
             timeStudyEditControl.StopTimeStudies();
             TimeStudies.Remove(timeStudyEditControl);
 
-            if (args.FormState == TimeStudyEditControl.FormState.Ok || args.FormState == TimeStudyEditControl.FormState.Saved) {
+            if (args.FormState == TimeStudyEditControl.FormState.Completed || args.FormState == TimeStudyEditControl.FormState.Saved) {
                 await ShowScoreboard(timeStudyEditControl.TimeStudy);
             } else if (args.FormState  == TimeStudyEditControl.FormState.Cancel) {
                 await TimeStudyClosedCleanUp();

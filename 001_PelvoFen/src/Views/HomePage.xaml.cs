@@ -424,7 +424,7 @@ namespace PelvoFen.Views
         /// </summary>
         private async void ProcessRepack(object o, RepackAcardView.FormClosedEventArgs e)
         {
-            if (e.FormState == RepackAcardView.FormState.Repackcompleted)
+            if (e.FormState == RepackAcardView.FormState.Saved)
             {
                 Loading = true;
                 if ((await TimeStudyHelper.GetTimeStudyById(e.TimeStudy.Id)) is EditTimestudyRequest timeStudy)

@@ -211,7 +211,7 @@ namespace PelvoFen.Views
             // Convert.ToInt32 of a null Value gives 0. If the setting itself is null, s.Value
             // throws before any study is loaded.
             var tmp = await TimeStudyHelper.GetTimeStudyById(Convert.ToInt32(s.Value));
-            App.BreakTS = new TimeStudyEditControl(tmp, 0, false, isAnonymous: true);
+            App.BreakTS = new TimeStudyEditControl(tmp, 0, false, autoBindPage: true);
             App.BreakTS.DisplayInMaster = false;
         }
 
@@ -219,7 +219,7 @@ namespace PelvoFen.Views
         {
             var s = await SettingsHelper.GetAppSetting("LunchTSId");
             var tmp = await TimeStudyHelper.GetTimeStudyById(Convert.ToInt32(s.Value));
-            App.LunchTS = new TimeStudyEditControl(tmp, 0, false, isAnonymous: true);
+            App.LunchTS = new TimeStudyEditControl(tmp, 0, false, autoBindPage: true);
             App.LunchTS.DisplayInMaster = false;
         }
         private async Task InitTORRONIXServerTime()

@@ -126,13 +126,13 @@ namespace PelvoFen.Views
         }
 
         /// <summary>
-        /// Only the Clicked state opens the editor. Other closed states are ignored.
+        /// Only the Edit state opens the editor. Other closed states are ignored.
         /// </summary>
         void RecordTapped1(object sender, PhysicalReceivingInventoryGrid.FormClosedEventArgs args)
         {
             switch (args.FormClosedState)
             {
-                case PhysicalReceivingInventoryGrid.FormClosedState.Clicked:
+                case PhysicalReceivingInventoryGrid.FormClosedState.Edit:
                     // The editor receives the batch and detail carried by the grid's event, not
                     // this page's fields.
                     PhysicalInventoryTransactionEdit physicalInventoryTransactionEdit = new PhysicalInventoryTransactionEdit(args.Batch, args.BatchDetail);
@@ -145,7 +145,7 @@ namespace PelvoFen.Views
         {
             switch (args.FormClosedState)
             {
-                case PhysicalReceivingInventoryGrid.FormClosedState.Clicked:
+                case PhysicalReceivingInventoryGrid.FormClosedState.Edit:
                     PhysicalInventoryTransactionEdit physicalInventoryTransactionEdit = new PhysicalInventoryTransactionEdit(args.Batch, args.BatchDetail);
                     Navigation.PushAsync(physicalInventoryTransactionEdit);
                     break;

@@ -12,7 +12,7 @@ namespace PelvoFen.Views
         /// TwoWay lets the scoreboard control write a new ScoreboardCalcs back to this page.
         /// </summary>
         public static readonly BindableProperty ScoreboardCalcsProperty =
-            BindableProperty.Create("ScoreboardCalcs", typeof(Classes.ScoreboardCalcs), typeof(Controls.TimeStudyScoreboard), null, BindingMode.TwoWay, null);
+            BindableProperty.Create("ScoreboardCalcs", typeof(Classes.ScoreboardCalcs), typeof(ScoreBoard), null, BindingMode.TwoWay, null);
         public Classes.ScoreboardCalcs ScoreboardCalcs
         {
             get => (Classes.ScoreboardCalcs)GetValue(ScoreboardCalcsProperty);
@@ -21,7 +21,7 @@ namespace PelvoFen.Views
 
         public Command CloseCommand { get; set; }
         public static readonly BindableProperty CloseTimeStudyScoreboardProperty =
-                    BindableProperty.Create("CloseTimeStudyScoreboard", typeof(EventHandler), typeof(Controls.TimeStudyScoreboard), null, BindingMode.TwoWay, null);
+                    BindableProperty.Create("CloseTimeStudyScoreboard", typeof(EventHandler), typeof(ScoreBoard), null, BindingMode.TwoWay, null);
 
         public EventHandler CloseTimeStudyScoreboard
         {

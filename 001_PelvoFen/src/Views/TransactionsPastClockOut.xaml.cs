@@ -55,7 +55,7 @@ namespace PelvoFen.Views
             AttendanceReportEmployees = new AttendanceReportEmployees();
             // Loads the previous day's transactions: the server's current date minus one day, so a
             // run at any time on the 10th asks for the 9th.
-            await AttendanceReportEmployees.GetTransactionsPastClockOut(App.DPKServerTime.CurrentDateTime.Date.AddDays(-1));
+            await AttendanceReportEmployees.GetTransactionsPastClockOut(App.TORRONIXServerTime.CurrentDateTime.Date.AddDays(-1));
 
             // ItemsSource is set directly after the await because a new AttendanceReportEmployees
             // instance raises no change notification for the XAML binding.

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelvoFen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WoodshopUsage : ContentPage
     {
         public WoodshopUsage()

@@ -1,10 +1,8 @@
 using AutoMapper;
-using PelvoFen.Api.Controllers;
 using PelvoFen.Api.Requests;
 using PelvoFen.Api.Responses;
 using PelvoFen.Controls;
 using PelvoFen.Models;
-using PelvoFen.Models.Models.Velveria;
 using Syncfusion.SfDataGrid.XForms;
 using System;
 using Xamarin.CommunityToolkit.Extensions;
@@ -15,7 +13,6 @@ using static PelvoFen.Views.WoodshopUsage;
 
 namespace PelvoFen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WoodshopUsage : ContentPage
     {
         public class FormClosedEventArgs : EventArgs

@@ -1,6 +1,6 @@
 using AutoMapper;
 using PelvoFen.Api.Requests;
-using PelvoFen.Controls.ContainerTransaction;
+using static PelvoFen.Controls.ContainerTransaction;
 using PelvoFen.Helpers;
 using PelvoFen.Models;
 using VelveRiaApiHelper;

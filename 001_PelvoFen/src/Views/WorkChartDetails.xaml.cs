@@ -1,7 +1,7 @@
-using PelvoFen.Classes.TimeStudyReport;
+using static PelvoFen.Classes.TimeStudyReport;
 using PelvoFen.Helpers;
 using PelvoFen.Models;
-using PelvoFen.Models.WorkChartScreen;
+using static PelvoFen.Models.WorkChartScreen;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 using PelvoFen.Controls;
 using System.Threading;
 using Syncfusion.Data.Extensions;
-using PelvoFen.Models.WorkChartScreen;
+using static PelvoFen.Models.WorkChartScreen;
 
 namespace PelvoFen.Views
 {
@@ -75,6 +75,19 @@ namespace PelvoFen.Views
                 notBusy = value;
                 OnPropertyChanged(nameof(NotBusy));
             }
+        }
+        /// <summary>
+        /// Shows the work chart the monitor keeps, and follows its refreshes.
+        /// </summary>
+        public WorkChartList(WorkChartMonitor workChartMonitor)
+        {
+            WorkChartMonitor = workChartMonitor;
+            Supervisors = new List<string>();
+            ChartDetailsCommand = new Command(ChartDetailTapped);
+            InitTimeLine();
+            InitializeComponent();
+            BindingContext = this;
+            WorkChartMonitor.Refresh += RefreshWorkChart;
         }
         protected override async void OnAppearing()
         {

@@ -2,7 +2,6 @@ namespace PelvoFen.Api.Requests
 {    
     using PelvoFen.Api.Responses;
     using PelvoFen.Helpers;
-    using VelveRiaApiHelper.Models.Shared;
     using System;
     using System.Net.Http;
     /// <summary>

@@ -3,7 +3,6 @@ namespace PelvoFen.Api.Requests
     using PelvoFen.Api.Responses;
     using System;
     using System.Net.Http;
-    using VelveRiaApiHelper.Models.Shared;
 
     /// <summary>
     /// Records one employee's attendance status for a date.

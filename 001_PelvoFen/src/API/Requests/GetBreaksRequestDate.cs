@@ -11,10 +11,10 @@ namespace PelvoFen.Api.Requests
     public class GetBreaksRequestDate : ApiRequest<List<LunchRecord>>
     {
         /// <summary>
-        /// The default comes from App.DPKServerTime when the request is created, not from the
+        /// The default comes from App.TORRONIXServerTime when the request is created, not from the
         /// device clock.
         /// </summary>
-        public DateTime Date { get; set; } = App.DPKServerTime.CurrentDateTime;
+        public DateTime Date { get; set; } = App.TORRONIXServerTime.CurrentDateTime;
 
         protected override UriBuilder GetUriBuilder()
         {

@@ -1,4 +1,4 @@
-using PelvoFen.Models.Container;
+using static PelvoFen.Models.Container;
 using System.Collections.Generic;
 
 namespace PelvoFen.Api.Responses

@@ -14,7 +14,8 @@ namespace PelvoFen.Api.ViewModels
         public string Acard_Num_Ref { get; set; }
         public string Intl_Part { get; set; }
         public string PO_Num { get; set; }
-        public double Qty_Shipped { get; set; }
+        public decimal Qty_Shipped { get; set; }
+        public decimal PO_Qty { get; set; }
         public double ScrapQty { get; set; }
         public DateTime? ProcessedDate { get; set; }
         public string SelectedBy { get; set; }

@@ -1,0 +1,11 @@
+// Stand-in for Syncfusion.SfNavigationDrawer.XForms: only the namespace, which the app declares as an xmlns and never
+// uses.
+namespace Syncfusion.SfNavigationDrawer.XForms
+{
+    /// <summary>
+    /// Placeholder: the app declares this namespace but uses nothing from it.
+    /// </summary>
+    public static class NavigationDrawerPlaceholder
+    {
+    }
+}
