@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PelvoFen.Api;
+using PelvoFen.API.Requests;
 using PelvoFen.Api.Requests;
 using PelvoFen.Helpers;
 using PelvoFen.Models;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PelvoFen.Api;
+using PelvoFen.API.Requests;
 using PelvoFen.Api.Requests;
 using PelvoFen.Helpers;
 using PelvoFen.Models;
