@@ -165,7 +165,7 @@ namespace ApiServer
         public class BillingReq { public string Acard; public string PONum; public string IntlPart; }
         public class ArrayReq { public List<string> param = new List<string>(); }
         public class StringReq { public string param; }
-        public class ContainerReq { public int Id; public string PartNumber; public string partNumber; }
+        public class ContainerReq { public int Id; public string PartNumber; }
         public class ParentReq { public int id; }
         public class BomReq { public int BomTypeId; public int MaterialId; public double Length; public double Width; public double Quantity; }
         public class ContainerSaveReq { public int Id; public string Description; public int? ParentId; public string IntlPart; public decimal Length; public decimal Width; public decimal Height; public List<BomReq> Boms = new List<BomReq>(); }
@@ -207,13 +207,13 @@ namespace ApiServer
 
             app.On<ContainerReq>("POST", "api/billing/containers", r =>
             {
-                string part = r.partNumber ?? r.PartNumber;
+                string part = r.PartNumber;
                 return Db.Containers.Where(c => (r.Id != 0 && c.id == r.Id) || (!string.IsNullOrWhiteSpace(part) && Api.Same(c.partNo, part))).ToList();
             });
 
             app.On<ContainerReq>("POST", "api/billing/container", r =>
             {
-                string part = r.PartNumber ?? r.partNumber;
+                string part = r.PartNumber;
                 var c = r.Id != 0 ? Db.ContainerById(r.Id) : Db.Containers.FirstOrDefault(x => !string.IsNullOrWhiteSpace(part) && Api.Same(x.partNo, part));
                 return c == null ? Api.NotFound("Container not found") : c;
             });
@@ -263,13 +263,13 @@ namespace ApiServer
                 {
                     throw new ApiError("EmployeeName is required");
                 }
-                var e = Db.EmployeeTimes.FirstOrDefault(x => x.EndTime == null && Api.Same(x.EmployeeName, r.EmployeeName));
-                if (e == null)
+                var e = Db.EmployeeTimes.FirstOrDefault(x => x.EndTime == null && Api.Same(x.EmployeeName, r.EmployeeName))
+                    ?? new EmployeeTime { Id = Api.NextId(Db.EmployeeTimes, x => x.Id), EmployeeName = r.EmployeeName, StartTime = Clock.Now };
+                Claim(e, r.AcardId);
+                if (!Db.EmployeeTimes.Contains(e))
                 {
-                    e = new EmployeeTime { Id = Api.NextId(Db.EmployeeTimes, x => x.Id), EmployeeName = r.EmployeeName, StartTime = Clock.Now };
                     Db.EmployeeTimes.Add(e);
                 }
-                Claim(e, r.AcardId);
                 return Db.EmployeeTimeJson(e);
             });
             app.On<EmployeeTimeReq>("GET,POST", "api/SpecialAcard/employee/active", r =>

@@ -72,6 +72,7 @@ namespace ApiServer
                 NumberHandling = JsonNumberHandling.AllowReadingFromString,
                 ReadCommentHandling = JsonCommentHandling.Skip,
                 AllowTrailingCommas = true,
+                Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
             };
             o.Converters.Add(new NaiveDateTimeConverter());
             o.Converters.Add(new LenientBoolConverter());
@@ -191,7 +192,7 @@ namespace ApiServer
                 var day = Clock.Today.AddDays(int.Parse(seed.Groups[1].Value, CultureInfo.InvariantCulture));
                 return seed.Groups[2].Success ? day + TimeSpan.Parse(seed.Groups[2].Value, CultureInfo.InvariantCulture) : day;
             }
-            var iso = Regex.Match(s, @"^\d{4}-\d{2}-\d{2}(?:[T ]\d{2}:\d{2}(?::\d{2}(?:\.\d+)?)?)?");
+            var iso = Regex.Match(s, @"^\d{4}-\d{2}-\d{2}(?:[T ]\d{2}:\d{2}(?::\d{2})?)?");
             if (iso.Success)
             {
                 return DateTime.SpecifyKind(DateTime.Parse(iso.Value, CultureInfo.InvariantCulture), DateTimeKind.Unspecified);

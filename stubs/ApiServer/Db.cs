@@ -16,9 +16,9 @@ namespace ApiServer
         /// <summary>The state every handler works on (replaced by a reset).</summary>
         public static Db Current;
 
-        /// <summary>Path of the seed file.</summary>
+        /// <summary>Path of the seed file: PELVOFEN_SEED, else ./seed.json, else the copy beside the program.</summary>
         public static string SeedPath => Environment.GetEnvironmentVariable("PELVOFEN_SEED")
-            ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
+            ?? (File.Exists("seed.json") ? Path.GetFullPath("seed.json") : Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
         /// <summary>Loads (or reloads) the seed; "D-1 08:00" dates resolve against today.</summary>
         public static void Load()

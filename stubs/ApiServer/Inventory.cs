@@ -142,7 +142,7 @@ namespace ApiServer
         public class ExpectedReq { public int ContainerId; public int Quantity; }
         public class CreateBatchReq { public DateTime batchDate; public int inventoryTransactionType; public string user; public bool isBatchOpen = true; public string compareUser; }
         public class BatchesReq { public bool includeProcessed; }
-        public class BatchReq { public int batchId; public int BatchId; public DateTime batchDate; public bool IsBatchOpen; public string CompareUser; }
+        public class BatchReq { public int batchId; public DateTime batchDate; public bool IsBatchOpen; public string CompareUser; }
         public class DetailReq : BatchDetail { }
         public class AdjustReq { public int Inventory_Id; public DateTime DateEntered; public string Memo; public decimal TransactionQty; public int TransactionTypeId; public int? ACardHeaderId; }
         public class RangeReq { public int InventoryId; public DateTime StartDate; public DateTime EndDate; }
@@ -155,8 +155,8 @@ namespace ApiServer
 
         public static void Map(WebApplication app)
         {
-            app.On("GET", "api/billing/wood", () => new { Containers = Db.Materials.Where(m => m.typeId == 2).OrderBy(m => m.description).ToList() });
-            app.On("GET", "api/billing/cardboard", () => new { Containers = Db.Materials.Where(m => m.typeId == 3).OrderBy(m => m.description).ToList() });
+            app.On("GET", "api/billing/wood", () => RawMaterials(2));
+            app.On("GET", "api/billing/cardboard", () => RawMaterials(3));
 
             app.On<ItemReq>("POST", "api/inventory", r =>
             {
@@ -271,7 +271,7 @@ namespace ApiServer
 
             app.On<BatchReq>("POST", "api/timestudy/updatebatch", r =>
             {
-                var b = Db.Batches.FirstOrDefault(x => x.id == r.BatchId) ?? throw new ApiError($"Batch {r.BatchId} not found");
+                var b = Db.Batches.FirstOrDefault(x => x.id == r.batchId) ?? throw new ApiError($"Batch {r.batchId} not found");
                 b.isBatchOpen = r.IsBatchOpen;
                 b.compareUser = r.CompareUser;
                 return Api.Status();
@@ -350,6 +350,12 @@ namespace ApiServer
                 return true;
             });
         }
+
+        static object RawMaterials(int typeId) => new
+        {
+            Containers = Db.Materials.Where(m => m.typeId == typeId).OrderBy(m => m.description)
+                .Select(m => new { m.id, m.typeId, m.description, m.extendedDescription, m.length, m.width, m.cost, onHand = Db.OnHand(m.id) }).ToList(),
+        };
 
         static Material Item(int id) => Db.MaterialById(id) ?? throw new ApiError($"Inventory item {id} not found");
 

@@ -1,9 +1,10 @@
 // Stand-in for the plant back end at api.timestudy.example (https :443 and http :80) and for AWS
-// S3 (http :9000). Env: PELVOFEN_SEED (seed file), PELVOFEN_TZ (server zone), PELVOFEN_PFX /
+// S3 (http or https :9000). Env: PELVOFEN_SEED (seed file), PELVOFEN_TZ (server zone), PELVOFEN_PFX /
 // PELVOFEN_PFX_PASSWORD (certificate from stubs/setup.sh), PELVOFEN_HTTP_PORT, PELVOFEN_HTTPS_PORT,
 // PELVOFEN_S3_PORT, PELVOFEN_HOST_IP (listen address, default 127.0.0.1).
 using System;
 using System.Net;
+using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -28,6 +29,7 @@ namespace ApiServer
             string pfxPassword = Environment.GetEnvironmentVariable("PELVOFEN_PFX_PASSWORD") ?? "standin";
 
             Db.Load();
+            var certificate = X509CertificateLoader.LoadPkcs12FromFile(pfx, pfxPassword);
 
             var builder = WebApplication.CreateSlimBuilder(args);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -41,9 +43,9 @@ namespace ApiServer
                 }
                 if (httpsPort > 0)
                 {
-                    k.Listen(ip, httpsPort, o => o.UseHttps(pfx, pfxPassword));
+                    k.Listen(ip, httpsPort, o => o.UseHttps(certificate));
                 }
-                k.Listen(ip, s3Port);
+                k.Listen(ip, s3Port, o => o.UseHttpOrHttps(certificate));
             });
             var app = builder.Build();
 
@@ -54,6 +56,7 @@ namespace ApiServer
             app.MapPost("/_standin/reset", () =>
             {
                 Db.Load();
+            var certificate = X509CertificateLoader.LoadPkcs12FromFile(pfx, pfxPassword);
                 return Results.Json(Api.Status("Reset"), Api.Json);
             });
 
