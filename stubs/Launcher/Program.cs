@@ -4,6 +4,7 @@
 // looper until `quit` or the end of input.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -78,6 +79,12 @@ namespace Launcher
                 return 2;
             }
 
+            // A device always has a locale: a host without one (LANG=C) gets the tablet's en-US.
+            if (CultureInfo.CurrentCulture.Name.Length == 0)
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
+                CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            }
             Looper.PrepareMainLooper();
             ConsoleScreen.Start(Console.In, Console.Out, Console.IsInputRedirected).SettleTimeoutMs = settleMs;
             new Handler(Looper.MainLooper).Post(() =>

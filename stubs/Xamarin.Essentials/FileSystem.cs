@@ -10,14 +10,14 @@ namespace Xamarin.Essentials
     public static class FileSystem
     {
         /// <summary>
-        /// The app's private data folder: PELVOFEN_DATA_DIR if set, else PelvoFen under the user's local data folder
-        /// (e.g. ~/.local/share/PelvoFen). It is created if missing.
+        /// The app's private data folder: the activity's files folder on the device, else PELVOFEN_DATA_DIR if set,
+        /// else PelvoFen under the user's local data folder (e.g. ~/.local/share/PelvoFen). It is created if missing.
         /// </summary>
         public static string AppDataDirectory
         {
             get
             {
-                string path = Environment.GetEnvironmentVariable("PELVOFEN_DATA_DIR");
+                string path = Platform.CurrentActivity?.FilesDir.AbsolutePath ?? Environment.GetEnvironmentVariable("PELVOFEN_DATA_DIR");
                 if (string.IsNullOrEmpty(path))
                 {
                     path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PelvoFen");

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials (Platform): the Android-typed Init and OnRequestPermissionsResult are added
-// in another file of this partial class.
+// Stand-in for Xamarin.Essentials (Platform): the Android-typed Init and OnRequestPermissionsResult are
+// in Platform.Android.cs.
 namespace Xamarin.Essentials
 {
     /// <summary>

@@ -108,7 +108,8 @@ namespace Xamarin.Forms.Platform.Android
                 Open(new PendingDialog("Prompt", a.Title, message, new[] { a.Accept, a.Cancel },
                     answer => a.SetResult(answer == a.Cancel ? null : answer == a.Accept ? a.InitialValue : answer)));
             });
-            Update();
+            // Pages appear once the activity is in front, as a renderer attaches them after OnResume.
+            Schedule();
         }
 
         /// <summary>Answers the dialog on top with a button text (a prompt takes its text or a button);

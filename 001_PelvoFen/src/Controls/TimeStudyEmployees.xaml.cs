@@ -232,7 +232,7 @@ namespace PelvoFen.Controls
             // Any previous timer is stopped and disposed before a new one is made, so at most one
             // save timer exists for this control.
             StopAutoSave();
-            SaveTimePointTimer = new BackgroundTimer($"SaveTimePoint-{TimeStudy.Id}", App.AutoSaveInterval, SaveTimeStudyTimePoint);
+            SaveTimePointTimer = new BackgroundTimer($"SaveTimePoint-{TimeStudy.Id}", App.AutoSaveInterval * 1000, SaveTimeStudyTimePoint);
             SaveTimePointTimer.Start();
         }
 

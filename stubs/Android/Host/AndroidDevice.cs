@@ -37,8 +37,10 @@ namespace Android.Host
         /// <summary>The activity in front.</summary>
         public static Activity CurrentActivity { get; set; }
 
-        /// <summary>Root folder of the device's storage.</summary>
-        public static string StorageRoot { get; private set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-device");
+        /// <summary>Root folder of the device's storage (kept between runs, as a device keeps it): by default
+        /// android-device under the user's local data folder (e.g. ~/.local/share/android-device).</summary>
+        public static string StorageRoot { get; private set; } = System.IO.Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "android-device");
 
         /// <summary>Raised with a one-line description of each thing the device shows or does outside the app.</summary>
         public static event Action<string> Reported;

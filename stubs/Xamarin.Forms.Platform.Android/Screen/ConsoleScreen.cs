@@ -70,14 +70,17 @@ namespace Xamarin.Forms.Platform.Android
                 }
             };
             AndroidDevice.NotificationManager.Cancelled += id => Say("[notification " + id + " removed]");
-            Looper.UncaughtException += ex =>
-            {
-                Say("!! FATAL EXCEPTION in main (on a device the app would stop): " + ex.GetType().FullName + ": " + ex.Message);
-                Console.Error.WriteLine(ex);
-            };
+            Looper.UncaughtException += Crashed;
             new Handler(Looper.MainLooper).Post(screen.Watch);
             new Thread(screen.Drive) { IsBackground = true, Name = "console-screen" }.Start();
             return screen;
+        }
+
+        // An exception that escapes the app's code on the main thread: the line goes to the screen, the trace to stderr.
+        static void Crashed(Exception ex)
+        {
+            Say("!! FATAL EXCEPTION in main (on a device the app would stop): " + ex.GetType().FullName + ": " + ex.Message);
+            Console.Error.WriteLine(ex);
         }
 
         /// <summary>Prints a line.</summary>
@@ -261,8 +264,7 @@ namespace Xamarin.Forms.Platform.Android
                     }
                     catch (Exception ex)
                     {
-                        Say("!! " + ex.GetType().FullName + ": " + ex.Message);
-                        Console.Error.WriteLine(ex);
+                        Crashed(ex);
                     }
                     finally
                     {

@@ -154,7 +154,7 @@ namespace Xamarin.Forms.Platform.Android
             ScreenRegistry.Register("SwipeItem", new ScreenKind
             {
                 Text = o => ((SwipeItem)o).Text,
-                Describe = o => "swipe [" + ((SwipeItem)o).Text + "]",
+                Describe = o => "[" + ((SwipeItem)o).Text + "]",
                 Tap = o => Do(() => ((SwipeItem)o).OnInvoked()),
             });
             ScreenRegistry.Register("TextCell", new ScreenKind
