@@ -94,6 +94,7 @@ namespace PelvoFen.Views
             // Assigns the field so the setter does not try to filter before a material is
             // selected.
             currentDate = serverTime;
+            OnPropertyChanged(nameof(CurrentDate));
             BindPage();
         }
 
