@@ -1,7 +1,8 @@
 // Stand-in for the device's screen and finger: prints the page in front after each step and reads one command a line
 // from standard input (type, tap, pick, select, toggle, answer, back, flyout, go, wait, print, quit, plus the commands
-// registered through ScreenRegistry). Commands run on the main looper; after each one the screen waits until the app
-// is quiet (no due looper work, no async void handler running, no HTTP request in flight) before it prints.
+// registered through ScreenRegistry, e.g. scan, camera, network, notify). Commands run on the main looper; after each
+// one the screen waits until the app is quiet (no due looper work, no async void handler running, no HTTP request in
+// flight) before it prints.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -19,11 +20,13 @@ namespace Xamarin.Forms.Platform.Android
     public sealed class ConsoleScreen
     {
         const string Help =
-            "commands (names match x:Name first, then visible text; quote a name with spaces; name@N takes the N-th match):\n" +
+            "commands (names match x:Name, then a key such as a ControlKey, then visible text, then the kind (e.g. SfDatePicker);\n" +
+            "quote a name with spaces; name@N takes the match in list/grid row N, else the N-th match):\n" +
             "  type <name> <text>        type into an Entry/Editor/SearchBar and press Enter\n" +
             "  tap <name or text>        tap a button, tappable view, toolbar/menu/swipe item, list row, or the open dialog's button\n" +
-            "  pick <name> <value>       Picker item (text or index), DatePicker date, TimePicker time, Slider/Stepper value\n" +
-            "  select <list> <row>       select row N of a ListView/CollectionView\n" +
+            "  pick <name> <value>       Picker item (text or index), (Sf)DatePicker date, (Sf)TimePicker time, Slider/Stepper value;\n" +
+            "                            an open SfDatePicker/SfTimePicker also takes `ok` or `cancel`\n" +
+            "  select <list> <row>       select row N of a ListView/CollectionView/SfDataGrid\n" +
             "  toggle <name>             flip a Switch/CheckBox\n" +
             "  answer <button or text>   answer the open alert/action sheet (a prompt takes its text)\n" +
             "  back                      the back button\n" +
@@ -62,6 +65,7 @@ namespace Xamarin.Forms.Platform.Android
             var screen = new ConsoleScreen(input, echo);
             Current = screen;
             AndroidDevice.Reported += line => Say("[device] " + line);
+            Xamarin.Essentials.StandIn.DeviceHost.Activity += line => Say("[device] " + line);
             AndroidDevice.NotificationManager.Posted += (id, n, isNew) =>
             {
                 if (isNew)
@@ -473,14 +477,21 @@ namespace Xamarin.Forms.Platform.Android
             {
                 n => n.Name == query,
                 n => string.Equals(n.Name, query, StringComparison.OrdinalIgnoreCase),
+                n => string.Equals(n.Key, query, StringComparison.OrdinalIgnoreCase),
                 n => string.Equals(n.Text?.Trim(), query, StringComparison.OrdinalIgnoreCase),
                 n => n.Text != null && n.Text.IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0,
+                n => n.Element != null && string.Equals(ScreenBuilder.TypeName(n.Element), query, StringComparison.OrdinalIgnoreCase),
             };
             foreach (var level in levels)
             {
                 var found = nodes.Where(level).Select(n => Resolve(nodes, n, can)).Where(n => n != null).Distinct().ToList();
                 if (found.Count > 0)
                 {
+                    ScreenNode inRow = m.Success ? found.FirstOrDefault(n => RowOf(n) == nth) : null;
+                    if (inRow != null)
+                    {
+                        return inRow;
+                    }
                     if (nth >= found.Count)
                     {
                         Say("! only " + found.Count + " match(es) for " + ScreenKinds.Quote(query) + "; using the last");
@@ -498,6 +509,18 @@ namespace Xamarin.Forms.Platform.Android
                 return node;
             }
             return nodes.Skip(nodes.IndexOf(node) + 1).FirstOrDefault(n => can(n) && IsInside(n, node));
+        }
+
+        static int RowOf(ScreenNode node)
+        {
+            for (ScreenNode n = node; n != null; n = n.Parent)
+            {
+                if (n.RowIndex >= 0)
+                {
+                    return n.RowIndex;
+                }
+            }
+            return -1;
         }
 
         static bool IsInside(ScreenNode node, ScreenNode ancestor)
@@ -529,7 +552,7 @@ namespace Xamarin.Forms.Platform.Android
             return space < 0 ? text : text.Substring(0, space);
         }
 
-        static string Unquote(string text)
+        internal static string Unquote(string text)
         {
             text = text.Trim();
             return text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;

@@ -17,6 +17,7 @@ namespace Xamarin.Forms.Platform.Android
         public ScreenKind Kind;
         public string Name;
         public string Text;
+        public string Key;
         public ScreenNode Parent;
         public ScreenNode List;
         public int RowIndex = -1;
@@ -64,6 +65,10 @@ namespace Xamarin.Forms.Platform.Android
             var overlays = ScreenRegistry.Overlays.ToList();
             foreach (object overlay in overlays)
             {
+                for (Element p = (overlay as Element)?.Parent; p != null; p = p.Parent)
+                {
+                    CollectNames(p);
+                }
                 Line(0, "--- over the page ---");
                 Walk(overlay, 1, null);
             }
@@ -217,6 +222,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             var node = new ScreenNode { Element = element, Kind = kind, Parent = parent, Name = _names.TryGetValue(element, out string n) ? n : null };
             node.Text = kind.Text == null ? null : Safe(() => kind.Text(element), null);
+            node.Key = kind.Key == null ? null : Safe(() => kind.Key(element), null);
             Nodes.Add(node);
             bool tappable = HasTaps(element);
             int childDepth = depth;
@@ -317,7 +323,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 foreach (var pair in names)
                 {
-                    if (pair.Value != null)
+                    if (pair.Value != null && pair.Value != element)
                     {
                         _names.TryAdd(pair.Value, pair.Key);
                     }
@@ -333,6 +339,17 @@ namespace Xamarin.Forms.Platform.Android
                     }
                 }
             }
+        }
+
+        /// <summary>x:Name of an element, from the name scopes and fields of its ancestors; null when unnamed.</summary>
+        internal static string NameOf(Element element)
+        {
+            var b = new ScreenBuilder();
+            for (Element p = element.Parent; p != null; p = p.Parent)
+            {
+                b.CollectNames(p);
+            }
+            return b._names.TryGetValue(element, out string name) ? name : null;
         }
 
         static T Safe<T>(Func<T> f, T fallback)

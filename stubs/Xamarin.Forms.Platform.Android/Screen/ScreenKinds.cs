@@ -17,7 +17,7 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static string Quote(string s) => s == null ? "\"\"" : "\"" + s.Replace("\n", "\\n") + "\"";
 
-        static IEnumerable<object> None(object o) => Enumerable.Empty<object>();
+        internal static IEnumerable<object> None(object o) => Enumerable.Empty<object>();
 
         internal static void RegisterBuiltIns()
         {
@@ -206,13 +206,13 @@ namespace Xamarin.Forms.Platform.Android
             });
         }
 
-        static bool Do(Action action)
+        internal static bool Do(Action action)
         {
             action();
             return true;
         }
 
-        static bool Enabled(object o)
+        internal static bool Enabled(object o)
         {
             if (o is VisualElement ve && !ve.IsEnabled)
             {
@@ -222,7 +222,7 @@ namespace Xamarin.Forms.Platform.Android
             return true;
         }
 
-        static bool Parsed(bool ok, string value, Action set)
+        internal static bool Parsed(bool ok, string value, Action set)
         {
             if (!ok)
             {
@@ -286,7 +286,7 @@ namespace Xamarin.Forms.Platform.Android
             return i;
         }
 
-        static bool RowIndex(string row, int count, out int index)
+        internal static bool RowIndex(string row, int count, out int index)
         {
             if (!int.TryParse(row, out index) || index < 0 || index >= count)
             {

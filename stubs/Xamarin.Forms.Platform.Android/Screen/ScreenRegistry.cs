@@ -37,7 +37,9 @@ namespace Xamarin.Forms.Platform.Android
         public bool Hidden { get; set; }
         /// <summary>False hides the element for now (e.g. an ActivityIndicator that isn't running).</summary>
         public Func<object, bool> IsShown { get; set; }
-        /// <summary>The visible text commands find the element by (after its x:Name).</summary>
+        /// <summary>Another name commands find the element by, after its x:Name (e.g. a localization key).</summary>
+        public Func<object, string> Key { get; set; }
+        /// <summary>The visible text commands find the element by (after its x:Name and Key).</summary>
         public Func<object, string> Text { get; set; }
         /// <summary>The value printed after kind and name; by default the Text in quotes.</summary>
         public Func<object, string> Describe { get; set; }
@@ -68,6 +70,9 @@ namespace Xamarin.Forms.Platform.Android
         static ScreenRegistry()
         {
             ScreenKinds.RegisterBuiltIns();
+            SyncfusionScreen.Register();
+            DeviceScreen.Register();
+            LocalControlsScreen.Register();
         }
 
         /// <summary>Registers (or replaces) the kind for a type, by simple or full type name. An element uses the kind
