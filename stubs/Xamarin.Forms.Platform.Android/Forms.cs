@@ -33,6 +33,9 @@ namespace Xamarin.Forms
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             Device.SetFlags(Array.Empty<string>());
             DependencyService.Register<ISystemResourcesProvider, HeadlessResourcesProvider>();
+            // The XAML assembly registers the resource loader style sheets are read with; it must be loaded
+            // before DependencyService first looks through the loaded assemblies.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Xamarin.Forms.Xaml.Extensions).TypeHandle);
             NetworkActivity.Start();
             IsInitialized = true;
         }
