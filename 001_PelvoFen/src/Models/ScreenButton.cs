@@ -11,6 +11,10 @@ namespace PelvoFen.Models
         public Command Command { get; set; }
         public NamedSize FontSize { get; set; }
         public string BackgroundColor { get; set; }
-        public bool IsVisable { get; set; }
+
+        /// <summary>
+        /// Whether the button can be tapped; on unless set.
+        /// </summary>
+        public bool IsVisable { get; set; } = true;
     }
 }

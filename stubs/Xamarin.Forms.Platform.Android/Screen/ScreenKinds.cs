@@ -39,13 +39,14 @@ namespace Xamarin.Forms.Platform.Android
                 Text = o => ((Button)o).Text,
                 Describe = o => "[" + ((Button)o).Text + "]",
                 Children = None,
-                Tap = o => Enabled(o) && Do(() => ((Button)o).SendClicked()),
+                // A finger presses, releases and so clicks.
+                Tap = o => Enabled(o) && Do(() => { ((IButtonController)o).SendPressed(); ((IButtonController)o).SendReleased(); ((IButtonController)o).SendClicked(); }),
             });
             ScreenRegistry.Register("ImageButton", new ScreenKind
             {
                 Text = o => Source(((ImageButton)o).Source),
                 Describe = o => "[image " + Source(((ImageButton)o).Source) + "]",
-                Tap = o => Enabled(o) && Do(() => ((IButtonController)o).SendClicked()),
+                Tap = o => Enabled(o) && Do(() => { ((IButtonController)o).SendPressed(); ((IButtonController)o).SendReleased(); ((IButtonController)o).SendClicked(); }),
             });
             ScreenRegistry.Register("Entry", new ScreenKind
             {
