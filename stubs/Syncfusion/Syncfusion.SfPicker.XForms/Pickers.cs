@@ -72,32 +72,142 @@ namespace Syncfusion.XForms.Pickers
     }
 
     /// <summary>
+    /// A picker dialog of values of type T: while open, Value holds the value being picked; OK keeps it, Cancel puts
+    /// back the value it had when opened.
+    /// </summary>
+    public abstract class PickerDialog<T> : View where T : struct
+    {
+        /// <summary>Bindable IsOpen.</summary>
+        public static readonly BindableProperty IsOpenProperty =
+            BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(PickerDialog<T>), false, BindingMode.TwoWay, propertyChanged: OnIsOpenChanged);
+
+        /// <summary>Bindable OkCommand.</summary>
+        public static readonly BindableProperty OkCommandProperty =
+            BindableProperty.Create(nameof(OkCommand), typeof(ICommand), typeof(PickerDialog<T>), null);
+
+        /// <summary>Bindable CancelCommand.</summary>
+        public static readonly BindableProperty CancelCommandProperty =
+            BindableProperty.Create(nameof(CancelCommand), typeof(ICommand), typeof(PickerDialog<T>), null);
+
+        /// <summary>Bindable HeaderText.</summary>
+        public static readonly BindableProperty HeaderTextProperty =
+            BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(PickerDialog<T>), null);
+
+        private T? _opened;
+
+        /// <summary>The picked value (Date or Time).</summary>
+        protected abstract T Value { get; set; }
+
+        /// <summary>Raises OkButtonClicked or CancelButtonClicked with the value when opened and after.</summary>
+        protected abstract void RaiseClicked(bool ok, T oldValue, T newValue);
+
+        /// <summary>Whether the dialog is shown.</summary>
+        public bool IsOpen
+        {
+            get { return (bool)GetValue(IsOpenProperty); }
+            set { SetValue(IsOpenProperty, value); }
+        }
+
+        /// <summary>Run by ClickOk with the picked value.</summary>
+        public ICommand OkCommand
+        {
+            get { return (ICommand)GetValue(OkCommandProperty); }
+            set { SetValue(OkCommandProperty, value); }
+        }
+
+        /// <summary>Run by ClickCancel with the restored value.</summary>
+        public ICommand CancelCommand
+        {
+            get { return (ICommand)GetValue(CancelCommandProperty); }
+            set { SetValue(CancelCommandProperty, value); }
+        }
+
+        /// <summary>Header text of the dialog.</summary>
+        public string HeaderText
+        {
+            get { return (string)GetValue(HeaderTextProperty); }
+            set { SetValue(HeaderTextProperty, value); }
+        }
+
+        /// <summary>Whether the header is shown.</summary>
+        public bool ShowHeader { get; set; } = true;
+
+        /// <summary>Whether the OK/Cancel footer is shown.</summary>
+        public bool ShowFooter { get; set; }
+
+        /// <summary>Width of the dialog.</summary>
+        public double PickerWidth { get; set; } = 300;
+
+        /// <summary>Height of the footer.</summary>
+        public double FooterHeight { get; set; } = 40;
+
+        /// <summary>Height of the column headers.</summary>
+        public double ColumnHeaderHeight { get; set; } = 40;
+
+        /// <summary>Font size of the selected item.</summary>
+        public double SelectedItemFontSize { get; set; } = 16;
+
+        /// <summary>Font size of the other items.</summary>
+        public double UnselectedItemFontSize { get; set; } = 16;
+
+        /// <summary>How the picker is shown.</summary>
+        public PickerMode PickerMode { get; set; }
+
+        /// <summary>
+        /// Presses OK: raises OkButtonClicked (OldValue = value when opened, NewValue = the value), runs OkCommand with
+        /// the value and closes the dialog.
+        /// </summary>
+        public void ClickOk()
+        {
+            T opened = _opened ?? Value;
+            RaiseClicked(true, opened, Value);
+            Execute(OkCommand, Value);
+            Close();
+        }
+
+        /// <summary>
+        /// Presses Cancel: restores the value the picker had when opened, raises CancelButtonClicked (OldValue and
+        /// NewValue = that value), runs CancelCommand with it and closes the dialog.
+        /// </summary>
+        public void ClickCancel()
+        {
+            T opened = _opened ?? Value;
+            Value = opened;
+            RaiseClicked(false, opened, Value);
+            Execute(CancelCommand, Value);
+            Close();
+        }
+
+        private void Close()
+        {
+            IsOpen = false;
+            _opened = null;
+        }
+
+        private static void Execute(ICommand command, object parameter)
+        {
+            if (command != null && command.CanExecute(parameter))
+            {
+                command.Execute(parameter);
+            }
+        }
+
+        private static void OnIsOpenChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var picker = (PickerDialog<T>)bindable;
+            picker._opened = (bool)newValue ? picker.Value : (T?)null;
+        }
+    }
+
+    /// <summary>
     /// A date picker dialog.
     /// </summary>
-    public class SfDatePicker : View
+    public class SfDatePicker : PickerDialog<DateTime>
     {
         /// <summary>Bindable Date.</summary>
         public static readonly BindableProperty DateProperty =
             BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(SfDatePicker), default(DateTime), BindingMode.TwoWay,
                 defaultValueCreator: b => DateTime.Today);
-
-        /// <summary>Bindable IsOpen.</summary>
-        public static readonly BindableProperty IsOpenProperty =
-            BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(SfDatePicker), false, BindingMode.TwoWay, propertyChanged: OnIsOpenChanged);
-
-        /// <summary>Bindable OkCommand.</summary>
-        public static readonly BindableProperty OkCommandProperty =
-            BindableProperty.Create(nameof(OkCommand), typeof(ICommand), typeof(SfDatePicker), null);
-
-        /// <summary>Bindable CancelCommand.</summary>
-        public static readonly BindableProperty CancelCommandProperty =
-            BindableProperty.Create(nameof(CancelCommand), typeof(ICommand), typeof(SfDatePicker), null);
-
-        /// <summary>Bindable HeaderText.</summary>
-        public static readonly BindableProperty HeaderTextProperty =
-            BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(SfDatePicker), null);
-
-        private DateTime? _openedDate;
 
         /// <summary>Raised by ClickOk.</summary>
         public event EventHandler<DateChangedEventArgs> OkButtonClicked;
@@ -112,134 +222,30 @@ namespace Syncfusion.XForms.Pickers
             set { SetValue(DateProperty, value); }
         }
 
-        /// <summary>Whether the dialog is shown.</summary>
-        public bool IsOpen
-        {
-            get { return (bool)GetValue(IsOpenProperty); }
-            set { SetValue(IsOpenProperty, value); }
-        }
-
-        /// <summary>Run by ClickOk with the picked date.</summary>
-        public ICommand OkCommand
-        {
-            get { return (ICommand)GetValue(OkCommandProperty); }
-            set { SetValue(OkCommandProperty, value); }
-        }
-
-        /// <summary>Run by ClickCancel with the restored date.</summary>
-        public ICommand CancelCommand
-        {
-            get { return (ICommand)GetValue(CancelCommandProperty); }
-            set { SetValue(CancelCommandProperty, value); }
-        }
-
-        /// <summary>Header text of the dialog.</summary>
-        public string HeaderText
-        {
-            get { return (string)GetValue(HeaderTextProperty); }
-            set { SetValue(HeaderTextProperty, value); }
-        }
-
-        /// <summary>Whether the header is shown.</summary>
-        public bool ShowHeader { get; set; } = true;
-
-        /// <summary>Whether the OK/Cancel footer is shown.</summary>
-        public bool ShowFooter { get; set; }
-
-        /// <summary>Width of the dialog.</summary>
-        public double PickerWidth { get; set; } = 300;
-
-        /// <summary>Height of the footer.</summary>
-        public double FooterHeight { get; set; } = 40;
-
-        /// <summary>Height of the column headers.</summary>
-        public double ColumnHeaderHeight { get; set; } = 40;
-
-        /// <summary>Font size of the selected item.</summary>
-        public double SelectedItemFontSize { get; set; } = 16;
-
-        /// <summary>Font size of the other items.</summary>
-        public double UnselectedItemFontSize { get; set; } = 16;
-
         /// <summary>Column layout.</summary>
         public DateFormat Format { get; set; }
 
-        /// <summary>How the picker is shown.</summary>
-        public PickerMode PickerMode { get; set; }
-
-        /// <summary>
-        /// Presses OK: raises OkButtonClicked (OldValue = date when opened, NewValue = Date), runs OkCommand with Date
-        /// and closes the dialog.
-        /// </summary>
-        public void ClickOk()
+        protected override DateTime Value
         {
-            DateTime opened = _openedDate ?? Date;
-            OkButtonClicked?.Invoke(this, new DateChangedEventArgs(opened, Date));
-            Execute(OkCommand, Date);
-            Close();
+            get => Date;
+            set => Date = value;
         }
 
-        /// <summary>
-        /// Presses Cancel: restores the date the picker had when opened, raises CancelButtonClicked (OldValue and
-        /// NewValue = that date), runs CancelCommand with it and closes the dialog.
-        /// </summary>
-        public void ClickCancel()
+        protected override void RaiseClicked(bool ok, DateTime oldValue, DateTime newValue)
         {
-            DateTime opened = _openedDate ?? Date;
-            Date = opened;
-            CancelButtonClicked?.Invoke(this, new DateChangedEventArgs(opened, Date));
-            Execute(CancelCommand, Date);
-            Close();
-        }
-
-        private void Close()
-        {
-            IsOpen = false;
-            _openedDate = null;
-        }
-
-        private static void Execute(ICommand command, object parameter)
-        {
-            if (command != null && command.CanExecute(parameter))
-            {
-                command.Execute(parameter);
-            }
-        }
-
-        private static void OnIsOpenChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            var picker = (SfDatePicker)bindable;
-            picker._openedDate = (bool)newValue ? picker.Date : (DateTime?)null;
+            (ok ? OkButtonClicked : CancelButtonClicked)?.Invoke(this, new DateChangedEventArgs(oldValue, newValue));
         }
     }
 
     /// <summary>
     /// A time picker dialog.
     /// </summary>
-    public class SfTimePicker : View
+    public class SfTimePicker : PickerDialog<TimeSpan>
     {
         /// <summary>Bindable Time.</summary>
         public static readonly BindableProperty TimeProperty =
             BindableProperty.Create(nameof(Time), typeof(TimeSpan), typeof(SfTimePicker), default(TimeSpan), BindingMode.TwoWay,
                 defaultValueCreator: b => TimeSpan.FromMinutes(Math.Floor(DateTime.Now.TimeOfDay.TotalMinutes)));
-
-        /// <summary>Bindable IsOpen.</summary>
-        public static readonly BindableProperty IsOpenProperty =
-            BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(SfTimePicker), false, BindingMode.TwoWay, propertyChanged: OnIsOpenChanged);
-
-        /// <summary>Bindable OkCommand.</summary>
-        public static readonly BindableProperty OkCommandProperty =
-            BindableProperty.Create(nameof(OkCommand), typeof(ICommand), typeof(SfTimePicker), null);
-
-        /// <summary>Bindable CancelCommand.</summary>
-        public static readonly BindableProperty CancelCommandProperty =
-            BindableProperty.Create(nameof(CancelCommand), typeof(ICommand), typeof(SfTimePicker), null);
-
-        /// <summary>Bindable HeaderText.</summary>
-        public static readonly BindableProperty HeaderTextProperty =
-            BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(SfTimePicker), null);
-
-        private TimeSpan? _openedTime;
 
         /// <summary>Raised by ClickOk.</summary>
         public event EventHandler<TimeChangedEventArgs> OkButtonClicked;
@@ -254,104 +260,18 @@ namespace Syncfusion.XForms.Pickers
             set { SetValue(TimeProperty, value); }
         }
 
-        /// <summary>Whether the dialog is shown.</summary>
-        public bool IsOpen
-        {
-            get { return (bool)GetValue(IsOpenProperty); }
-            set { SetValue(IsOpenProperty, value); }
-        }
-
-        /// <summary>Run by ClickOk with the picked time.</summary>
-        public ICommand OkCommand
-        {
-            get { return (ICommand)GetValue(OkCommandProperty); }
-            set { SetValue(OkCommandProperty, value); }
-        }
-
-        /// <summary>Run by ClickCancel with the restored time.</summary>
-        public ICommand CancelCommand
-        {
-            get { return (ICommand)GetValue(CancelCommandProperty); }
-            set { SetValue(CancelCommandProperty, value); }
-        }
-
-        /// <summary>Header text of the dialog.</summary>
-        public string HeaderText
-        {
-            get { return (string)GetValue(HeaderTextProperty); }
-            set { SetValue(HeaderTextProperty, value); }
-        }
-
-        /// <summary>Whether the header is shown.</summary>
-        public bool ShowHeader { get; set; } = true;
-
-        /// <summary>Whether the OK/Cancel footer is shown.</summary>
-        public bool ShowFooter { get; set; }
-
-        /// <summary>Width of the dialog.</summary>
-        public double PickerWidth { get; set; } = 300;
-
-        /// <summary>Height of the footer.</summary>
-        public double FooterHeight { get; set; } = 40;
-
-        /// <summary>Height of the column headers.</summary>
-        public double ColumnHeaderHeight { get; set; } = 40;
-
-        /// <summary>Font size of the selected item.</summary>
-        public double SelectedItemFontSize { get; set; } = 16;
-
-        /// <summary>Font size of the other items.</summary>
-        public double UnselectedItemFontSize { get; set; } = 16;
-
         /// <summary>Column layout.</summary>
         public TimeFormat Format { get; set; }
 
-        /// <summary>How the picker is shown.</summary>
-        public PickerMode PickerMode { get; set; }
-
-        /// <summary>
-        /// Presses OK: raises OkButtonClicked (OldValue = time when opened, NewValue = Time), runs OkCommand with Time
-        /// and closes the dialog.
-        /// </summary>
-        public void ClickOk()
+        protected override TimeSpan Value
         {
-            TimeSpan opened = _openedTime ?? Time;
-            OkButtonClicked?.Invoke(this, new TimeChangedEventArgs(opened, Time));
-            Execute(OkCommand, Time);
-            Close();
+            get => Time;
+            set => Time = value;
         }
 
-        /// <summary>
-        /// Presses Cancel: restores the time the picker had when opened, raises CancelButtonClicked (OldValue and
-        /// NewValue = that time), runs CancelCommand with it and closes the dialog.
-        /// </summary>
-        public void ClickCancel()
+        protected override void RaiseClicked(bool ok, TimeSpan oldValue, TimeSpan newValue)
         {
-            TimeSpan opened = _openedTime ?? Time;
-            Time = opened;
-            CancelButtonClicked?.Invoke(this, new TimeChangedEventArgs(opened, Time));
-            Execute(CancelCommand, Time);
-            Close();
-        }
-
-        private void Close()
-        {
-            IsOpen = false;
-            _openedTime = null;
-        }
-
-        private static void Execute(ICommand command, object parameter)
-        {
-            if (command != null && command.CanExecute(parameter))
-            {
-                command.Execute(parameter);
-            }
-        }
-
-        private static void OnIsOpenChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            var picker = (SfTimePicker)bindable;
-            picker._openedTime = (bool)newValue ? picker.Time : (TimeSpan?)null;
+            (ok ? OkButtonClicked : CancelButtonClicked)?.Invoke(this, new TimeChangedEventArgs(oldValue, newValue));
         }
     }
 }
