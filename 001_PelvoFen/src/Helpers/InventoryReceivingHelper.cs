@@ -124,7 +124,8 @@ namespace PelvoFen.Helpers
                 lengthin = batchDetail.lengthin,
                 widthft = batchDetail.widthft,
                 widthin = batchDetail.widthin,
-                memo = batchDetail.memo
+                memo = batchDetail.memo,
+                cost = batchDetail.cost
             };
 
             try

@@ -230,9 +230,7 @@ namespace PelvoFen.Views
 
         /// <summary>
         /// Keeps at most two rows selected: when a third row is added, the oldest selection at
-        /// index 0 is dropped, so the compare link stays visible with exactly two. The grid is
-        /// declared with SelectionMode Single in XAML, so a count of 2 or 3 only arises if that
-        /// mode allows multiple rows.
+        /// index 0 is dropped, so the compare link stays visible with exactly two.
         /// </summary>
         private void BatchSelected(object sender,  GridSelectionChangedEventArgs e)
         {
