@@ -96,7 +96,7 @@ namespace PelvoFen.Classes
                         Id = item.id,
                         ACard = item.receiver,
                         PO = item.poNumber,
-                        PartNo = item.poNumber,
+                        PartNo = item.intlPart,
                         Quantity = item.quantity,
                         Packages = item.packages,
                         StartTime = item.startTime,

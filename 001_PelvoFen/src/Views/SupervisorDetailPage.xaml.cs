@@ -98,8 +98,7 @@ namespace PelvoFen.Views
             else
             {
                 // A new entry has Id 0, which SaveTapped uses to choose create over update.
-                TimeEntry = new GetSupervisorResponse();
-                TimeEntry.NumberOfSupervisors = 1;
+                TimeEntry = new GetSupervisorResponse { NumberOfSupervisors = 1 };
             }
         }
 

@@ -87,11 +87,13 @@ namespace PelvoFen.Views
             InitTimeLine();
             InitializeComponent();
             BindingContext = this;
-            WorkChartMonitor.Refresh += RefreshWorkChart;
         }
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            // Attaches on every appearance, as OnDisappearing detaches, so the chart follows the
+            // monitor again after the details page closes.
+            WorkChartMonitor.Refresh += RefreshWorkChart;
             BindScreen();
         }
         private void BindScreen()
