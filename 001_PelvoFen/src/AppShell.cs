@@ -75,7 +75,7 @@ namespace PelvoFen
             IsBusy = false;
         }
 
-        // Prepares the local location for the APK while the button shows progress
+        // Downloads the APK to local storage and hands it to the installer while the button shows progress
         internal async Task DownloadAPKFromAWS(string key)
         {
             // The flag makes a second tap during an update return at once. Clicks run on the UI
@@ -103,6 +103,14 @@ namespace PelvoFen
                 string filePath = Path.Combine(storageDirectory, key);
 
                 Console.WriteLine("Saving APK to: " + filePath);
+
+                // The APK comes from the apps bucket the server names for this app.
+                var app = (await new AppHelper().GetApps()).First(x => x.app.appName == "Time Study App");
+                using (var response = await AWSHelper.GetS3Object(app.awsRegionEndpoint, app.awsAccessKey, app.awsSecretKey, app.appBucket, key))
+                {
+                    await response.WriteResponseStreamToFileAsync(filePath, false, CancellationToken.None);
+                }
+                _installer.InstallApk(filePath);
             }
             finally
             {

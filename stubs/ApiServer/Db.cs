@@ -29,6 +29,10 @@ namespace ApiServer
             {
                 Current = db;
                 S3.Reset(db.Apps.Select(a => a.appBucket).Where(b => !string.IsNullOrEmpty(b)));
+                foreach (var o in db.S3Objects)
+                {
+                    S3.Put(o.bucket, o.key, System.Text.Encoding.UTF8.GetBytes(o.text));
+                }
             }
         }
 

@@ -2,7 +2,7 @@
 // PutObject (aws-chunked / STREAMING-* bodies decoded), GetObject (with Range), HeadObject,
 // DeleteObject, ListObjectsV2 / ListObjects, multipart upload (create / part / complete / abort),
 // presigned GETs (query signatures accepted unchecked). Objects are kept in memory per bucket;
-// the buckets are the appBucket values of the seed's apps.
+// the buckets are the appBucket values of the seed's apps, holding the seed's S3Objects at load.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,6 +52,17 @@ namespace ApiServer
                 buckets = names.Distinct().ToDictionary(n => n, n => new SortedDictionary<string, StoredObject>(StringComparer.Ordinal));
                 uploads = new Dictionary<string, Upload>();
             }
+        }
+
+        /// <summary>Stores an object in an existing bucket (the seed's files).</summary>
+        public static void Put(string bucket, string key, byte[] data)
+        {
+            SortedDictionary<string, StoredObject> store;
+            lock (Lock)
+            {
+                store = buckets[bucket];
+            }
+            Store(store, key, data, null);
         }
 
         /// <summary>Handles one S3 request.</summary>

@@ -52,12 +52,21 @@ namespace ApiServer
         public string versionNumber;
     }
 
+    /// <summary>A file already in an app bucket (e.g. an APK the tablet downloads), put into S3 at load.</summary>
+    public class S3Seed
+    {
+        public string bucket;
+        public string key;
+        public string text;
+    }
+
     public partial class Db
     {
         public List<Setting> Settings = new List<Setting>();
         public List<Localization> Localizations = new List<Localization>();
         public List<DeviceInfo> DeviceInfos = new List<DeviceInfo>();
         public List<AppEntry> Apps = new List<AppEntry>();
+        public List<S3Seed> S3Objects = new List<S3Seed>();
 
         /// <summary>A setting's value, or the fallback.</summary>
         public string SettingValue(string name, string fallback = null)

@@ -21,9 +21,10 @@ namespace Xamarin.Essentials.StandIn
         public static event Action<string> Activity;
 
         /// <summary>
-        /// The app version AppInfo.VersionString reports; null means the entry assembly's version.
+        /// The app version AppInfo.VersionString reports (at start, env PELVOFEN_APP_VERSION); null means the entry
+        /// assembly's version.
         /// </summary>
-        public static string VersionString { get; set; }
+        public static string VersionString { get; set; } = Environment.GetEnvironmentVariable("PELVOFEN_APP_VERSION");
 
         /// <summary>
         /// Every address Browser.OpenAsync was asked to open, oldest first.
