@@ -124,7 +124,9 @@ namespace ApiServer
                 {
                     lastEnd = day.AddDays(1).AddSeconds(-1);
                 }
-                AddTa(t.employeeId, 2, lastEnd, 3, "Automatic clock-out", 1);
+                // Stamped at the end of that day, when the nightly close runs (the app dates its
+                // correction by modifiedDateTime).
+                AddTa(t.employeeId, 2, lastEnd, 3, "Automatic clock-out", 1).modifiedDateTime = day.AddDays(1).AddSeconds(-1);
             }
         }
 
@@ -367,9 +369,14 @@ namespace ApiServer
                 return rows;
             });
 
+            // The app edits the end and clock-out times as the plant's clock reads them (the *CST
+            // fields) and sends them back in endTime and clockout: those two are plant time, one
+            // hour behind the server's; startTime comes back unchanged in server time.
             app.On<ReviewReq>("POST", "api/timestudy/update-review", r =>
             {
                 var d = Db.Details.FirstOrDefault(x => x.Id == r.id) ?? throw new ApiError("Time study detail not found");
+                r.endTime = r.endTime.AddHours(1);
+                r.clockout = r.clockout == default ? default : r.clockout.AddHours(1);
                 if (r.endTime < r.startTime)
                 {
                     throw new ApiError("End time is before start time");

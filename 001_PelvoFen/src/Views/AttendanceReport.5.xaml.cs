@@ -26,7 +26,7 @@ namespace PelvoFen.Views
                         Text = "\uf1da",
                         FontSize = 24,
                         TextColor = Color.Red,
-                        FontFamily = (string)Application.Current.Resources["FontAwesomeSolid"],
+                        FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
                         HorizontalTextAlignment = TextAlignment.Center,
                         VerticalTextAlignment = TextAlignment.Center,
                         GestureRecognizers = {

@@ -264,7 +264,7 @@ namespace PelvoFen.Views
         /// <summary>
         /// Opens the report of a supervisor's employees (0 for all) on the tab the caller names.
         /// </summary>
-        public AttendanceReport(int supervisorId, AlertControlType initialScreen) : this()
+        public AttendanceReport(int supervisorId, AlertControlType initialScreen)
         {
             AttendanceHelper = new AttendanceHelper();
             WorkCenterHelper = new WorkCenterHelper();
@@ -297,6 +297,9 @@ namespace PelvoFen.Views
             PopupClockOutLabel = LocalizationHelper.LocalizationText("AttendancePopupClockOut");
             AutoClockOutTimeLabel = LocalizationHelper.LocalizationText("AttendanceAutoClockOutTime");
 
+            // The grids read the column header labels when they are built, so they are built
+            // after the labels are loaded.
+            InitializeComponent();
             SupervisorId = supervisorId;
             InitialScreen = initialScreen;
             BindingContext = this;
