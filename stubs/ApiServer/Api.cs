@@ -25,8 +25,21 @@ namespace ApiServer
         /// <summary>The server's time zone.</summary>
         public static TimeZoneInfo Zone = TimeZoneInfo.FindSystemTimeZoneById(Environment.GetEnvironmentVariable("PELVOFEN_TZ") ?? "America/New_York");
 
+        static TimeSpan shift;
+
         /// <summary>Now in the server zone, Kind Unspecified.</summary>
-        public static DateTime Now => DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, Zone), DateTimeKind.Unspecified);
+        public static DateTime Now => DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, Zone), DateTimeKind.Unspecified) + shift;
+
+        /// <summary>
+        /// Sets the clock to a time of day today ("HH:mm"), running on from there; null or empty keeps the real time.
+        /// Tests pin it (env PELVOFEN_CLOCK, or the reset hook's clock) so the seed's "today" reads alike at any hour.
+        /// </summary>
+        public static void Set(string timeOfDay)
+        {
+            shift = TimeSpan.Zero;
+            if (!string.IsNullOrEmpty(timeOfDay))
+                shift = Today + TimeSpan.Parse(timeOfDay) - Now;
+        }
 
         /// <summary>Today's date in the server zone.</summary>
         public static DateTime Today => Now.Date;

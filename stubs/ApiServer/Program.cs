@@ -1,7 +1,8 @@
 // Stand-in for the plant back end at api.timestudy.example (https :443 and http :80) and for AWS
 // S3 (http or https :9000). Env: PELVOFEN_SEED (seed file), PELVOFEN_TZ (server zone), PELVOFEN_PFX /
 // PELVOFEN_PFX_PASSWORD (certificate from stubs/setup.sh), PELVOFEN_HTTP_PORT, PELVOFEN_HTTPS_PORT,
-// PELVOFEN_S3_PORT, PELVOFEN_HOST_IP (listen address, default 127.0.0.1).
+// PELVOFEN_S3_PORT, PELVOFEN_HOST_IP (listen address, default 127.0.0.1), PELVOFEN_CLOCK (HH:mm: the server's time of
+// day at start, for tests).
 using System;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -28,6 +29,7 @@ namespace ApiServer
             string pfx = Environment.GetEnvironmentVariable("PELVOFEN_PFX") ?? "/var/lib/pelvofen-standin/server.pfx";
             string pfxPassword = Environment.GetEnvironmentVariable("PELVOFEN_PFX_PASSWORD") ?? "standin";
 
+            Clock.Set(Environment.GetEnvironmentVariable("PELVOFEN_CLOCK"));
             Db.Load();
             var certificate = X509CertificateLoader.LoadPkcs12FromFile(pfx, pfxPassword);
 
@@ -52,11 +54,11 @@ namespace ApiServer
             // The S3 port answers S3 requests only.
             app.MapWhen(c => c.Connection.LocalPort == s3Port, s3 => s3.Run(S3.Handle));
 
-            // Test hook: a fresh state from the seed.
-            app.MapPost("/_standin/reset", () =>
+            // Test hook: a fresh state from the seed, with the clock pinned to ?clock=HH:mm (else the real time).
+            app.MapPost("/_standin/reset", (string clock = null) =>
             {
+                Clock.Set(clock);
                 Db.Load();
-            var certificate = X509CertificateLoader.LoadPkcs12FromFile(pfx, pfxPassword);
                 return Results.Json(Api.Status("Reset"), Api.Json);
             });
 

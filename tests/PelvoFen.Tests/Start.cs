@@ -39,11 +39,12 @@ namespace PelvoFen.Tests
         }
 
         /// <summary>
-        /// Puts the back end back to its seed.
+        /// Puts the back end back to its seed, with its clock at a time of day today (06:30 unless a
+        /// test needs another), so that the seed's "today" reads alike whenever the tests run.
         /// </summary>
-        public void Reset()
+        public void Reset(string clock = "06:30")
         {
-            Http.PostAsync("_standin/reset", null).Result.EnsureSuccessStatusCode();
+            Http.PostAsync("_standin/reset?clock=" + clock, null).Result.EnsureSuccessStatusCode();
         }
 
         /// <summary>
