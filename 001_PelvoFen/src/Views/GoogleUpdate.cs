@@ -12,7 +12,8 @@ namespace PelvoFen.Views
         {
             base.OnAppearing();
             await Browser.OpenAsync("https://play.google.com/store/apps/details?id=com.bravario.pelvofen");
-            await Navigation.PopAsync();
+            // Popped once the push that showed this page has finished.
+            Device.BeginInvokeOnMainThread(async () => await Navigation.PopAsync());
         }
     }
 }
