@@ -94,6 +94,16 @@ namespace ApiServer
         public DateTime StartTime;
         public DateTime? EndTime;
         public List<int> AcardIds = new List<int>();
+        public List<TimeRecord> TimeRecords = new List<TimeRecord>();
+    }
+
+    /// <summary>One timed stretch of an employee time on an A-card line (running while EndTime is null).</summary>
+    public class TimeRecord
+    {
+        public int Id;
+        public int AcardId;
+        public DateTime StartTime;
+        public DateTime? EndTime;
     }
 
     public partial class Db
@@ -152,10 +162,17 @@ namespace ApiServer
             };
         }
 
-        /// <summary>The employee-time reply.</summary>
+        /// <summary>The employee-time reply, with its time records (each named by its line's A-card).</summary>
         public object EmployeeTimeJson(EmployeeTime e)
         {
-            return new { EmployeeTime = e == null ? null : new { e.Id, e.EmployeeName, e.StartTime, e.EndTime, AcardIds = e.AcardIds, Acards = e.AcardIds.Select(LineById).Where(l => l != null).Select(LineJson).ToList() } };
+            return new
+            {
+                EmployeeTime = e == null ? null : new { e.Id, e.EmployeeName, e.StartTime, e.EndTime, AcardIds = e.AcardIds, Acards = e.AcardIds.Select(LineById).Where(l => l != null).Select(LineJson).ToList() },
+                TimeRecords = (e?.TimeRecords ?? new List<TimeRecord>()).OrderBy(r => r.StartTime).Select(r => new
+                {
+                    r.Id, EmployeeTimeId = e.Id, r.AcardId, LineById(r.AcardId)?.Acard_Num_Ref, r.StartTime, r.EndTime,
+                }).ToList(),
+            };
         }
     }
 
@@ -173,6 +190,7 @@ namespace ApiServer
         public class UserReq { public string username; public string EmployeeName; }
         public class TypeReq { public int TypeId; }
         public class EmployeeTimeReq { public int Id; public int EmployeeTimeId; public int AcardId; public string EmployeeName; }
+        public class TimeReq { public int Id; public int EmployeeTimeId; public DateTime? EndTime; }
 
         static Db Db => Db.Current;
 
@@ -291,11 +309,33 @@ namespace ApiServer
                 Db.EmployeeTimes.Remove(Find(r));
                 return Api.Status();
             });
+            // Closing ends the employee time and every record still running.
             app.On<EmployeeTimeReq>("PUT", "api/SpecialAcard/employee/close", r =>
             {
                 var e = Find(r);
                 e.EndTime = Clock.Now;
-                return Db.EmployeeTimeJson(e);
+                e.TimeRecords.Where(x => x.EndTime == null).ToList().ForEach(x => x.EndTime = e.EndTime);
+                return Api.Status();
+            });
+
+            // Time records: add starts one on a line (Id) of the employee time; update ends record Id.
+            app.On<TimeReq>("POST", "api/SpecialAcard/repack/time/add", r =>
+            {
+                var e = Find(new EmployeeTimeReq { EmployeeTimeId = r.EmployeeTimeId });
+                StartRecord(e, r.Id);
+                return Api.Status();
+            });
+            app.On<TimeReq>("PUT", "api/SpecialAcard/repack/time/update", r =>
+            {
+                var e = Find(new EmployeeTimeReq { EmployeeTimeId = r.EmployeeTimeId });
+                var record = e.TimeRecords.FirstOrDefault(x => x.Id == r.Id) ?? throw new ApiError($"Time record {r.Id} not found");
+                var end = r.EndTime ?? Clock.Now;
+                if (end < record.StartTime)
+                {
+                    throw new ApiError("EndTime is before the record's StartTime");
+                }
+                record.EndTime = end;
+                return Api.Status();
             });
         }
 
@@ -323,7 +363,17 @@ namespace ApiServer
             if (!e.AcardIds.Contains(lineId))
             {
                 e.AcardIds.Add(lineId);
+                StartRecord(e, lineId);
             }
+        }
+
+        static void StartRecord(EmployeeTime e, int lineId)
+        {
+            if (Db.LineById(lineId) == null)
+            {
+                throw new ApiError($"A-card line {lineId} not found");
+            }
+            e.TimeRecords.Add(new TimeRecord { Id = Api.NextId(Db.EmployeeTimes.SelectMany(x => x.TimeRecords), x => x.Id), AcardId = lineId, StartTime = Clock.Now });
         }
 
         static List<object> Pending(int typeId)

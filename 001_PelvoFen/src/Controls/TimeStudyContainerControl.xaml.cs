@@ -52,8 +52,8 @@ namespace PelvoFen.Controls
 
         private void ContainerEditted(object sender, ContainersList.TimeStudyContainersCompleteEventArgs e)
         {
-            // A null result ends the edit with the current container left as it is.
-            if (e == null)
+            // A null or cancelled result ends the edit with the current container left as it is.
+            if (e == null || e.FormState != ContainersList.CompletedFormState.Save)
             {
                 return;
             }

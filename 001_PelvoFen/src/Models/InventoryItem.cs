@@ -15,13 +15,23 @@ namespace PelvoFen.Models
             private bool quantityFieldVisible;
             private bool lengthVisible;
             private bool widthVisible;
+            private WholePartialUnit wholePartialUnit;
 
             public int id { get; set; }
             public string description { get; set; }
             public string extendedDescription { get; set; }
             public double length { get; set; }
             public double width { get; set; }
-            public WholePartialUnit WholePartialUnit { get; set; }
+            public WholePartialUnit WholePartialUnit
+            {
+                get => wholePartialUnit;
+                set
+                {
+                    wholePartialUnit = value;
+                    OnPropertyChanged(nameof(WholePartialUnit));
+                }
+            }
+
             public int PreUsageInventoryQuantity { get; set; }
 
             public bool QuantityFieldVisible

@@ -578,11 +578,12 @@ namespace PelvoFen.Views
             new ScreenButton { ControlKey = "NewTimeStudies", Command = TimeStudiesNewCommand, FontSize = NamedSize.Medium, BackgroundColor = "DarkGreen" },
             new ScreenButton { ControlKey = "HomeInventoryAdjustment", Command = InventoryAdjustmentCommand, FontSize = NamedSize.Medium, BackgroundColor = App.BlueColor },
             new ScreenButton { ControlKey = "HomePhysicalInventory", Command = PhysicalInventoryCommand, FontSize = NamedSize.Medium, BackgroundColor = "Red" },
-            new ScreenButton { ControlKey = "HomeDailyInventory", Command = DailyInventoryCommand, FontSize = NamedSize.Medium, BackgroundColor = "Orange" }
+            new ScreenButton { ControlKey = "HomeDailyInventory", Command = DailyInventoryCommand, FontSize = NamedSize.Medium, BackgroundColor = "Orange" },
+            new ScreenButton { ControlKey = "HomeUDO", Command = UDOCommand, FontSize = NamedSize.Medium, BackgroundColor = "DarkGray" }
             };
 
             // Supervisor-only buttons are appended after the common ones, so in the two-column
-            // grid they always follow the eight shared buttons.
+            // grid they always follow the nine shared buttons.
             if (App.IsSupervisor || App.IsPlantSupervisor)
             {
                 ScreenButtons.Add(new ScreenButton { ControlKey = "HomeActiveEmployees", Command = ActiveEmployeesCommand, FontSize = NamedSize.Medium, BackgroundColor = "DarkGray" });

@@ -46,8 +46,7 @@ namespace PelvoFen.Views
             {
                 object fontFamily;
                 // The page's own resources are checked first, so a page-level FontAwesomeSolid
-                // overrides the application-wide one; if neither defines it, the cast yields a
-                // null font family.
+                // overrides the application-wide one.
                 if (!Resources.TryGetValue("FontAwesomeSolid", out fontFamily))
                     Application.Current.Resources.TryGetValue("FontAwesomeSolid", out fontFamily);
 
@@ -56,7 +55,7 @@ namespace PelvoFen.Views
                     Text = "\uF056",
                     FontSize = 24,
                     TextColor = Color.Red,
-                    FontFamily = (string)fontFamily,
+                    FontFamily = (OnPlatform<string>)fontFamily,
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalTextAlignment = TextAlignment.Center
                 };

@@ -5,6 +5,7 @@ using PelvoFen.Helpers;
 using PelvoFen.Models;
 using VelveRiaApiHelper;
 using Syncfusion.Data.Extensions;
+using Syncfusion.SfDataGrid.XForms;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -177,6 +178,10 @@ namespace PelvoFen.Views
             DeleteItemCommand = new Command(DeleteItemTapped);
 
             InitializeComponent();
+            // The XAML leaves the BOM row and the Delete cell templates empty; they are built in code.
+            ContainerTransactionList.ItemTemplate = CreateContainerTransactionTemplate();
+            ((GridTemplateColumn)TakeGrid.Columns.First(x => x.MappingName == "Delete")).CellTemplate = CreateDeleteItemTemplate();
+            ((GridTemplateColumn)ReturnGrid.Columns.First(x => x.MappingName == "Delete")).CellTemplate = CreateDeleteItemTemplate();
             TimeStudy = timeStudy;
             ACardHeaderId = aCardHeaderId;
             // Packages is cast to int, so any fraction is dropped.

@@ -31,7 +31,8 @@ namespace Xamarin.Forms.Platform.Android
             ScreenRegistry.Register("Image", new ScreenKind { Quiet = true, Text = o => Source(((Image)o).Source), Children = None });
             ScreenRegistry.Register("Label", new ScreenKind
             {
-                Text = o => ((Label)o).FormattedText?.ToString() ?? ((Label)o).Text,
+                // An empty label (no text yet) matches `tap @N`, so a tappable blank in a list row can be reached.
+                Text = o => ((Label)o).FormattedText?.ToString() ?? ((Label)o).Text ?? "",
                 Children = None,
             });
             ScreenRegistry.Register("Button", new ScreenKind
