@@ -130,7 +130,7 @@ namespace PelvoFen.Views
             var addContainerLabel = new Label
             {
                 Text = "\uF055",
-                FontFamily = (OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
+                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
                 FontSize = 30,
                 TextColor = Color.Green,
                 HorizontalTextAlignment = TextAlignment.End
@@ -192,7 +192,7 @@ namespace PelvoFen.Views
             var addRecipeLabel = new Label
             {
                 Text = "\uF055",
-                FontFamily = (OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
+                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
                 FontSize = 30,
                 TextColor = Color.Green,
                 HorizontalTextAlignment = TextAlignment.End

@@ -55,7 +55,7 @@ namespace PelvoFen.Views
                     Text = "\uF056",
                     FontSize = 24,
                     TextColor = Color.Red,
-                    FontFamily = (OnPlatform<string>)fontFamily,
+                    FontFamily = (string)(OnPlatform<string>)fontFamily,
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalTextAlignment = TextAlignment.Center
                 };
