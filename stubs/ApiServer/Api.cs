@@ -25,8 +25,11 @@ namespace ApiServer
         /// <summary>The server's time zone.</summary>
         public static TimeZoneInfo Zone = TimeZoneInfo.FindSystemTimeZoneById(Environment.GetEnvironmentVariable("PELVOFEN_TZ") ?? "America/New_York");
 
+        /// <summary>How far the clock is set from the real time (test hook `_standin/clock`; a reset clears it).</summary>
+        public static TimeSpan Offset;
+
         /// <summary>Now in the server zone, Kind Unspecified.</summary>
-        public static DateTime Now => DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, Zone), DateTimeKind.Unspecified);
+        public static DateTime Now => DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, Zone), DateTimeKind.Unspecified) + Offset;
 
         /// <summary>Today's date in the server zone.</summary>
         public static DateTime Today => Now.Date;

@@ -55,9 +55,18 @@ namespace ApiServer
             // Test hook: a fresh state from the seed.
             app.MapPost("/_standin/reset", () =>
             {
+                Clock.Offset = TimeSpan.Zero;
                 Db.Load();
             var certificate = X509CertificateLoader.LoadPkcs12FromFile(pfx, pfxPassword);
                 return Results.Json(Api.Status("Reset"), Api.Json);
+            });
+
+            // Test hook: sets the clock to a time of today (?at=10:05), e.g. to reach a break window.
+            app.MapPost("/_standin/clock", (string at) =>
+            {
+                Clock.Offset = TimeSpan.Zero;
+                Clock.Offset = Clock.Today + TimeSpan.Parse(at, System.Globalization.CultureInfo.InvariantCulture) - Clock.Now;
+                return Results.Json(new { ServerDate = Clock.Now }, Api.Json);
             });
 
             UsersApi.Map(app);

@@ -70,6 +70,7 @@ namespace PelvoFen.Controls
             SearchACard = new Command(ProcessSearch);
             ScannerCommand = new Command(ScannerTapped);
             InitializeComponent();
+            BindingContext = this;
         }
 
         public GetAcardBillingRequest AcardBillingRequest

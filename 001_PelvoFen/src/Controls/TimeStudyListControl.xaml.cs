@@ -122,6 +122,13 @@ namespace PelvoFen.Controls
             CurrentWorkCenter = App.DeviceInfoData.WorkCenter.Workcenter;
             await PopulateTimestudies(App.DeviceInfoData.WorkCenter.Id, SelectedDate);
 
+            // Studies whose save failed were kept in offline files; the panel shows only when
+            // there are some, and continuing one opens it in the editor.
+            OfflineFilesControl = new OfflineFiles();
+            OfflineFilesControl.OnFormClosed += HandleOfflineFiles;
+            OfflineFilesView.Content = OfflineFilesControl;
+            await OfflineFilesControl.GetOfflineFiles();
+
             TimeStudyListVisible = true;
             TimeStudyFilterText = "";            
 
@@ -362,7 +369,7 @@ namespace PelvoFen.Controls
         {
             // Which edit screen opens is chosen by the bindable TimeStudyEditScreen, and the same
             // choice is made in EditTimestudy.
-            if (TimeStudyEditScreen == TimeStudyEditScreen.Default)
+            if (TimeStudyEditScreen == TimeStudyEditScreen.UseOld)
             {
                 var timeStudy = await TimeStudyHelper.GetTimeStudyById(e.TimeStudy.Id);
                 var test = new EditTimeStudy(timeStudy);
@@ -393,7 +400,7 @@ namespace PelvoFen.Controls
             // reached from background continuations.
             await LockEditForLoading(true);
 
-            if (TimeStudyEditScreen == TimeStudyEditScreen.Default)
+            if (TimeStudyEditScreen == TimeStudyEditScreen.UseOld)
             {
                 var getTimeStudyResponse = await TimeStudyHelper.GetTimeStudyById(timeStudy.Id);
 
@@ -720,7 +727,8 @@ namespace PelvoFen.Controls
                 // The current user is the only employee, and the quantity is fixed at one.
                 employees.Add(App.DeviceInfoData.User);
                 indirectTimeStudies[0].PONum = "INDIRECT";
-                var viewModel = new TimeStudyEditControl(indirectTimeStudies[0], e.IndirectOption.Id, true, true);
+                var viewModel = new TimeStudyEditControl(indirectTimeStudies[0], e.IndirectOption.Id, true, false);
+                await viewModel.BindPage(indirectTimeStudies[0], true);
                 viewModel.TimeStudyEmployees.AddTimeStudyEmployees(employees);
                 viewModel.TimeStudy.Quantity = Decimal.One;
                 var test = new EditTimeStudy(viewModel);

@@ -64,7 +64,7 @@ namespace PelvoFen.Api.Requests
     }
 
     /// <summary>
-    /// Media entry for a time study; ImageSource is serialized too unless the server ignores it.
+    /// Media entry for a time study; ImageSource is only for the preview and is not sent.
     /// </summary>
     public class CreateTimeStudyMediaRequest
     {
@@ -88,6 +88,7 @@ namespace PelvoFen.Api.Requests
             }
         }
 
+        [Newtonsoft.Json.JsonIgnore]
         public Xamarin.Forms.ImageSource ImageSource { get; set; }
     }
 }
