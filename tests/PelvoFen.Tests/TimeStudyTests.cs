@@ -97,7 +97,7 @@ namespace PelvoFen.Tests
         public void DuringABreakOnlyOverrideStartsAStudy()
         {
             // A new device takes the first work center (Assembly, break group B: break 09:30-09:45).
-            Post("_standin/clock?at=09:35");
+            backEnd.Reset("09:35");
             var screen = Tablet.Run(OpenList("Sam Carter", "Line 1") + "tap Add\nanswer OK\nprint\ntap Add\nanswer Override");
 
             Assert.Contains("Timestudies cannot be started during breaks and lunch.", screen);
