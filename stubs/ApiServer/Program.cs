@@ -4,6 +4,7 @@
 // PELVOFEN_S3_PORT, PELVOFEN_HOST_IP (listen address, default 127.0.0.1), PELVOFEN_CLOCK (HH:mm: the server's time of
 // day at start, for tests).
 using System;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
@@ -60,6 +61,16 @@ namespace ApiServer
                 Clock.Set(clock);
                 Db.Load();
                 return Results.Json(Api.Status("Reset"), Api.Json);
+            });
+
+            // Test hook: one app setting's value until the next reset (e.g. a short autosave interval).
+            app.MapPost("/_standin/setting", (string name, string value) =>
+            {
+                lock (Api.Gate)
+                {
+                    Db.Current.Settings.First(s => Api.Same(s.Name, name)).Value = value;
+                }
+                return Results.Json(Api.Status("Set"), Api.Json);
             });
 
             UsersApi.Map(app);

@@ -631,6 +631,10 @@ namespace PelvoFen.Controls
             // toggle runs once per load, so after the first load the scoreboard is hidden.
             ShowHideStatsTapped(null, null);
             TimeStudyLoaded = true;
+            // Workers recorded on the details but not on the study now (an INDIRECT card loads
+            // none from its details) are offered to be added again. The listener trims the list
+            // it is given, so it gets a copy.
+            OnExistingEmployees?.Invoke(this, new ExistingEmployeesEventArgs { TimeStudyDetails = timeStudy.Details.ToList(), SavedEmployees = TimeStudyEmployees.SelectedEmployees().ToList() });
         }
 
         private async Task GetContainer(int? containerId)

@@ -351,6 +351,7 @@ namespace PelvoFen.Controls
         private void AddNewTimeStudyEmployees(object sender, SelectTimeStudyEmployees.FormClosedEventArgs e)
         {
             AddTimeStudyEmployees(e.SelectedEmployees);
+            OnEmployeesAdded?.Invoke(this, new EmployeesAddedEventArgs { Employees = e.SelectedEmployees });
         }
 
         public void AddTimeStudyEmployees(List<TimeStudyDetail> employees)

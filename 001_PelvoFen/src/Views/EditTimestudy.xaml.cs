@@ -217,8 +217,7 @@ namespace PelvoFen.Views
         }
 
         /// <summary>
-        /// Resumes an existing control and saves it as Active on open. This constructor creates
-        /// only two of the commands.
+        /// Resumes an existing control and saves it as Active on open.
         /// </summary>
         public EditTimeStudy(TimeStudyEditControl timeStudyEditControl) 
         {
@@ -226,6 +225,11 @@ namespace PelvoFen.Views
             GuidString = Guid.NewGuid().ToString();
             ReloadSchedulesCommand = new Command(ReloadSchedulesTapped);
             ContinueTimeStudiesCommand = new Command(ContinueTimeStudyTapped);
+            ExistingEmployeesCancelCommand = new Command(ExistingEmployeesCancelled);
+            ExistingEmployeesAddCommand = new Command(ExistingEmployeesAdded);
+            CloseScoreboardCommand = new Command(CloseScoreboardTapped);
+            NewTimeStudyCommand = new Command(NewTimeStudyTapped);
+            SuspendTimeStudyCommand = new Command(SuspendTimeStudyTapped);
 
             GetTabletLogSetting(timeStudyEditControl.TimeStudy.Id, timeStudyEditControl.TimeStudy.AcardNumber, timeStudyEditControl.TimeStudy.IntlPart, timeStudyEditControl.TimeStudy.PONum);
             InitializeComponent();
@@ -528,6 +532,7 @@ namespace PelvoFen.Views
             timeStudyEditControl.OnFormClosed += TimeStudyClosed;
             timeStudyEditControl.OnExistingEmployees += AddExistingEmployees;
             timeStudyEditControl.OnShowScorebard += ShowScoreboard;
+            timeStudyEditControl.TimeStudyEmployees.OnEmployeeTapped += EmployeeTapped;
         }
         
         /// <summary>

@@ -255,10 +255,11 @@ namespace PelvoFen.Views
             Application.Current.MainPage.Navigation.PushAsync(nextPage);
         }
 
-        private void ACardScanClosed(object sender, ACards.FormClosedEventArgs args)
+        private async void ACardScanClosed(object sender, ACards.FormClosedEventArgs args)
         {
-            var nextPage = new EditTimeStudy(args.TimeStudy);
-            Application.Current.MainPage.Navigation.PushAsync(nextPage);
+            // The A-card form hands back only part of the study, so it is fetched again by id.
+            var nextPage = new EditTimeStudy(await new Helpers.TimeStudyHelper().GetTimeStudyById(args.TimeStudy.Id));
+            await Application.Current.MainPage.Navigation.PushAsync(nextPage);
         }
     }
 }
