@@ -246,7 +246,7 @@ namespace ApiServer
                 FileExtension = extension ?? System.IO.Path.GetExtension(name).TrimStart('.').ToLowerInvariant(),
                 FileName = name,
                 PublicId = publicId ?? name,
-                Thumbnail = thumbnail ?? url,
+                Thumbnail = thumbnail,
             };
             Media.Add(m);
             return m;

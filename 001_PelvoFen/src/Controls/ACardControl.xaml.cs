@@ -524,8 +524,8 @@ namespace PelvoFen.Controls
 
                 var validatedAcard = taskCardInfo.Result;
 
-                // Fields are filled only on exactly one match. No match or several matches only
-                // show an alert and leave the entries as they were.
+                // Fields are filled only on exactly one match. No match or several matches show an
+                // alert, then open the barcode scanner for a manual scan.
                 if (validatedAcard != null && validatedAcard.acards.Count == 1)
                 {
                     //Get Values and Set to Entry Boxes
@@ -538,6 +538,12 @@ namespace PelvoFen.Controls
                 {
                     //Show that a Card was not able to be found, so user should scan manually
                     await Application.Current.MainPage.DisplayAlert("Alert", "Acard not found", "Ok");
+
+                    // The manual scan reads the card's three barcodes (part, PO, receiver) into
+                    // the fields.
+                    var barcodeScanner = new Views.BarcodeScanner(3);
+                    barcodeScanner.OnBarcodesRead += BarcodesRead;
+                    await Application.Current.MainPage.Navigation.PushModalAsync(barcodeScanner);
 
                 }
 
@@ -583,7 +589,7 @@ namespace PelvoFen.Controls
             SetEntryField(this.ReceiverNo, barCodes[2]);
 
             //Use Values to verify ReceiverNo with Acard System
-            var resp = await ACardHelper.SearchACard(barCodes[0], barCodes[1], barCodes[2]);
+            var resp = await ACardHelper.SearchACard(barCodes[2], barCodes[1], barCodes[0]);
 
             // Fields are replaced by the stored card values only on exactly one match; otherwise
             // the raw scanned text stays.

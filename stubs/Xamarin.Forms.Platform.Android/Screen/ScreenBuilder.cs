@@ -226,7 +226,8 @@ namespace Xamarin.Forms.Platform.Android
             Nodes.Add(node);
             bool tappable = HasTaps(element);
             int childDepth = depth;
-            if (!kind.Quiet || node.Name != null || tappable)
+            // A picture loaded from a URL (a photo being viewed) is content, not decoration: it gets its line.
+            if (!kind.Quiet || node.Name != null || tappable || (element is Image image && image.Source is UriImageSource))
             {
                 Line(depth, _rowParts != null ? Part(node, tappable) : Format(node, tappable));
                 childDepth++;
