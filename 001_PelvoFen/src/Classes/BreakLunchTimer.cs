@@ -79,6 +79,18 @@ namespace PelvoFen.Classes
         }
 
         /// <summary>
+        /// Work goes on through the current window: a break not yet begun is not raised, and the
+        /// window's end still raises ExitBreakLunch.
+        /// </summary>
+        public void Continue()
+        {
+            if (BLEvent != BLEvent.Nothing)
+            {
+                BLEvent = BLEvent.Continue;
+            }
+        }
+
+        /// <summary>
         /// Fetches the work center's schedules into App.Schedules and keeps those of its break
         /// group. A failed fetch is shown, and the schedules already held are filtered instead.
         /// </summary>

@@ -142,8 +142,6 @@ namespace PelvoFen.Classes
             TimeStudyActive timeStudyActive = new TimeStudyActive(timeStudy, categoryId);
             await timeStudyActive.LoadTimeStudy(loadPreviousTimes);
 
-            // The study is set only once its crew is loaded, because the employee list hooks the
-            // employees present when it is bound.
             TimeStudyEditControlII control = new TimeStudyEditControlII();
             control.TimeStudy = timeStudyActive;
             control.BreakLunchTimer = BreakLunchTimer;

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 
 using System.Collections.ObjectModel;
 
+using System.Collections.Specialized;
+
 using Xamarin.Forms;
 
 using Xamarin.Forms.Xaml;
@@ -81,8 +83,8 @@ namespace PelvoFen.Controls
 
 
         /// <summary>
-        /// Runs each time TimeStudy is assigned and hooks the timer events of the employees present
-        /// at that moment, plus the removal event.
+        /// Runs each time TimeStudy is assigned and hooks the timer events of its employees, those
+        /// added later included, plus the removal event.
         /// </summary>
         private static void TimeStudyPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 
@@ -283,6 +285,24 @@ namespace PelvoFen.Controls
             }
 
             timeStudy.EmployeeRemoved += EmployeeRemoved;
+
+            timeStudy.TimeStudyEmployees.CollectionChanged += EmployeesChanged;
+
+        }
+
+        private void EmployeesChanged(object sender, NotifyCollectionChangedEventArgs e)
+
+        {
+
+            foreach (Classes.TimeStudyEmployee employee in e.NewItems ?? new List<Classes.TimeStudyEmployee>())
+
+            {
+
+                employee.TimerStarted += TimerStarted;
+
+                employee.TimerStopped += TimerStopped;
+
+            }
 
         }
 

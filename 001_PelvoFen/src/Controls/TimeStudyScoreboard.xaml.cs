@@ -42,9 +42,9 @@ namespace PelvoFen.Controls {
         }
 
         private void ShowScoreboardTapped(object obj) {
-            // The modal page gets the current ScoreboardCalcs reference at tap time; later changes
+            // The page gets the current ScoreboardCalcs reference at tap time; later changes
             // to this property do not reach a page already shown.
-            Application.Current.MainPage.Navigation.PushModalAsync(new ScoreBoard {
+            Application.Current.MainPage.Navigation.PushAsync(new ScoreBoard {
                 ScoreboardCalcs = ScoreboardCalcs
             });
         }

@@ -153,8 +153,18 @@ namespace PelvoFen.Views
             });
         }
 
-        void OnPoppedFromStack()
+        /// <summary>
+        /// Once the page is gone nothing can show or stop its studies, so their timers stop (the
+        /// time so far is saved) and the break and lunch watch ends.
+        /// </summary>
+        async void OnPoppedFromStack()
         {
+            TimeStudiesRunning.BreakLunchTimer.Stop();
+            foreach (var control in TimeStudiesRunning.TimeStudies.ToList())
+            {
+                await control.TimeStudy.StopAllEmployees();
+                control.TimeStudy.Dispose();
+            }
         }
 
         public async Task AddTimeStudy(int timeStudyId, bool loadPreviousTimes, int categoryId = 0)
@@ -242,6 +252,8 @@ namespace PelvoFen.Views
 
         private void ContinueTimeStudyTapped(object obj)
         {
+            TimeStudiesRunning.BreakLunchTimer.Continue();
+            HideAllPopupControls();
         }
 
         private async void ReloadSchedulesTapped(object obj)

@@ -140,6 +140,11 @@ namespace PelvoFen.Views
         #region Filtering
         private void FilterEmployees(WorkCenter selectedWorkCenter)
         {
+            // The picker clears its choice while BindPage hands it a new list.
+            if (selectedWorkCenter == null)
+            {
+                return;
+            }
             if (selectedWorkCenter.Workcenter == "All")
             {
                 AllEmployees = unfilteredEmployees;

@@ -24,6 +24,7 @@ namespace Xamarin.Forms.Platform.Android
             "quote a name with spaces; name@N takes the match in list/grid row N, else the N-th match):\n" +
             "  type <name> <text>        type into an Entry/Editor/SearchBar and press Enter\n" +
             "  tap <name or text>        tap a button, tappable view, toolbar/menu/swipe item, list row, or the open dialog's button\n" +
+            "  doubletap <name or text>  double-tap a view (its gestures that need two taps)\n" +
             "  pick <name> <value>       Picker item (text or index), (Sf)DatePicker date, (Sf)TimePicker time, Slider/Stepper value;\n" +
             "                            an open SfDatePicker/SfTimePicker also takes `ok` or `cancel`\n" +
             "  select <list> <row>       select row N of a ListView/CollectionView/SfDataGrid\n" +
@@ -303,6 +304,7 @@ namespace Xamarin.Forms.Platform.Android
                     }
                     return;
                 case "tap":
+                case "doubletap":
                     if (dialogOpen)
                     {
                         if (!HeadlessPlatform.Answer(Unquote(rest)))
@@ -311,7 +313,7 @@ namespace Xamarin.Forms.Platform.Android
                         }
                         return;
                     }
-                    Tap(rest);
+                    Tap(rest, verb == "doubletap" ? 2 : 1);
                     return;
                 case "type":
                 case "pick":
@@ -371,7 +373,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static void Tap(string query)
+        static void Tap(string query, int taps)
         {
             var screen = ScreenBuilder.Build();
             ScreenNode node = Find(screen.Nodes, Unquote(query), null);
@@ -400,7 +402,7 @@ namespace Xamarin.Forms.Platform.Android
                         Say("! " + ScreenBuilder.TypeName(view) + " is disabled");
                         return;
                     }
-                    foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => Math.Max(1, t.NumberOfTapsRequired) == taps).ToList())
                     {
                         tap.SendTapped(view);
                     }
