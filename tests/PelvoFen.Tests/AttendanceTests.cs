@@ -15,7 +15,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class AttendanceTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         static readonly string Sam = Tablet.Login("Sam Carter");
         readonly BackEnd backEnd;
 
@@ -163,7 +162,7 @@ namespace PelvoFen.Tests
             var today = Today();
             Post("api/timestudy/upsert-user", new { Id = 0, username = "Nia Park", firstName = "Nia", lastName = "Park", IsActive = true });
             int nia = Field("api/timestudy/employeeinfo", "employeeName", "Nia Park", "employeeId");
-            Http.PutAsync("api/account/set-workcenter", Json(new { employeeId = nia, workcenterId = 12 })).Result.EnsureSuccessStatusCode();
+            BackEnd.Http.PutAsync("api/account/set-workcenter", Json(new { employeeId = nia, workcenterId = 12 })).Result.EnsureSuccessStatusCode();
 
             Assert.Equal(new[] { "Kevin Ortiz", "Nia Park", "Nia Park" }, NotClockedIn(today.AddDays(-1), today, 0));
             Assert.Equal(new[] { "Kevin Ortiz" }, NotClockedIn(today, today, 1));
@@ -210,7 +209,7 @@ namespace PelvoFen.Tests
             return field == "IsActive" ? (row.GetProperty(field).GetBoolean() ? 1 : 0) : row.GetProperty(field).GetInt32();
         }
 
-        static DateTime Today() => DateTime.Parse(JsonDocument.Parse(Http.GetStringAsync("api/timestudy/server-time").Result).RootElement.GetProperty("ServerDate").GetString()).Date;
+        static DateTime Today() => DateTime.Parse(JsonDocument.Parse(BackEnd.Http.GetStringAsync("api/timestudy/server-time").Result).RootElement.GetProperty("ServerDate").GetString()).Date;
 
         static string[] NotClockedIn(DateTime from, DateTime to, int supervisorId)
         {
@@ -225,11 +224,6 @@ namespace PelvoFen.Tests
 
         static StringContent Json(object body) => new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
-        static string Post(string path, object body)
-        {
-            var reply = Http.PostAsync(path, Json(body)).Result;
-            reply.EnsureSuccessStatusCode();
-            return reply.Content.ReadAsStringAsync().Result;
-        }
+        static string Post(string path, object body) => BackEnd.Send("POST", path, body);
     }
 }

@@ -17,7 +17,6 @@ namespace PelvoFen.Tests
     {
         const string Add = "\uF055";
         const string Delete = "\uF056";
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new System.Uri("https://api.timestudy.example/") };
 
         readonly BackEnd backEnd;
 
@@ -30,12 +29,7 @@ namespace PelvoFen.Tests
         /// <summary>Dana opens the woodshop study 203 as Wood Cutting in the new editor.</summary>
         static string OpenStudy() => Tablet.Login("Dana Reyes") + "pick Picker@0 Woodshop\ntap NewTimeStudies\ntap \"Wood Cutting\"\nanswer Yes\n";
 
-        static JsonNode Send(HttpMethod method, string path, object body)
-        {
-            var request = new HttpRequestMessage(method, path) { Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json") };
-            var response = Http.Send(request);
-            return JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
-        }
+        static JsonNode Send(HttpMethod method, string path, object body) => JsonNode.Parse(BackEnd.Send(method.Method, path, body));
 
         static JsonNode Container(string containers, int id)
         {

@@ -18,7 +18,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class InventoryTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly BackEnd backEnd;
 
         public InventoryTests(BackEnd backEnd)
@@ -33,11 +32,7 @@ namespace PelvoFen.Tests
         static string Line(string type, string material, int qty) =>
             $"tap \"Add New Transaction\"\ntap {type}\npick Picker@0 \"{material}\"\ntype Entry@0 {qty}\ntap Save\n";
 
-        static JsonElement Post(string path, string json)
-        {
-            var reply = Http.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result;
-            return JsonDocument.Parse(reply.Content.ReadAsStringAsync().Result).RootElement;
-        }
+        static JsonElement Post(string path, string json) => JsonDocument.Parse(BackEnd.Send("POST", path, json)).RootElement;
 
         decimal OnHand(int id) => JsonDocument.Parse(backEnd.Get("api/Inventory/wood-on-hand")).RootElement
             .EnumerateArray().Single(x => x.GetProperty("id").GetInt32() == id).GetProperty("endOH").GetDecimal();

@@ -15,7 +15,6 @@ namespace PelvoFen.Tests
     public class MediaTests
     {
         const string MediaBase = "http://127.0.0.1:9000/pelvofen-acards/";
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         static readonly HttpClient S3 = new HttpClient { BaseAddress = new Uri(MediaBase) };
 
         /// <summary>
@@ -31,10 +30,7 @@ namespace PelvoFen.Tests
             backEnd.Reset();
         }
 
-        static string Last(string screen) => screen.Substring(screen.LastIndexOf("\n=== ", StringComparison.Ordinal));
-
-        static string Post(string path, string json) =>
-            Http.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+        static string Post(string path, string json) => BackEnd.Send("POST", path, json);
 
         /// <summary>
         /// The keys in the A-card bucket.
@@ -69,12 +65,12 @@ namespace PelvoFen.Tests
 
         static string OpenACards() => Tablet.Login("Sam Carter") + "pick Picker@0 \"Line 1\"\ntap NewTimeStudies\ntap Add\n";
 
-        static string Study201() => Http.GetStringAsync("api/TimeStudy/timestudybyid?Id=201").Result;
+        static string Study201() => BackEnd.Http.GetStringAsync("api/TimeStudy/timestudybyid?Id=201").Result;
 
         [Fact]
         public void PhotoAndVideoAddedInTheNewEditorAreUploadedRecordedAndListed()
         {
-            var screen = Last(Tablet.Run(OpenStudy("NewTimeStudies") + AddMedia(Card, "AddPhotoLabel") + AddMedia(Video(), "AddVideoLabel")));
+            var screen = Tablet.Last(Tablet.Run(OpenStudy("NewTimeStudies") + AddMedia(Card, "AddPhotoLabel") + AddMedia(Video(), "AddVideoLabel")));
 
             Assert.Contains("CollectionView 2 rows", screen);
             var study = Study201();
@@ -99,7 +95,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void ScanFillsTheACardFieldsFromThePhotographedCard()
         {
-            var screen = Last(Tablet.Run(OpenACards() + $"camera {Card}\ntap Scan\nwait 1000"));
+            var screen = Tablet.Last(Tablet.Run(OpenACards() + $"camera {Card}\ntap Scan\nwait 1000"));
 
             Assert.Contains("Entry #ReceiverNo \"R240101\"", screen);
             Assert.Contains("Entry #PO \"PO-77120\"", screen);
@@ -109,7 +105,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void ReviewPageScanFillsOnlyTheACard()
         {
-            var screen = Last(Tablet.Run(Tablet.Login("Sam Carter") + $"tap ReviewAcardTimestudy\ncamera {Card}\ntap Scan\nwait 1000"));
+            var screen = Tablet.Last(Tablet.Run(Tablet.Login("Sam Carter") + $"tap ReviewAcardTimestudy\ncamera {Card}\ntap Scan\nwait 1000"));
 
             Assert.Contains("Entry #ReceiverNo \"R240101\"", screen);
             Assert.Contains("Entry #PO \"\"", screen);
@@ -119,7 +115,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void UnknownCardStartsAStudyAndUploadsItsPhoto()
         {
-            var screen = Last(Tablet.Run(OpenACards() +
+            var screen = Tablet.Last(Tablet.Run(OpenACards() +
                 $"type ReceiverNo R999001\ntype PO PO-99999\ntype Part NEW-1\ncamera {Card}\ntap Search\nwait 1000"));
 
             Assert.Contains("(EditTimeStudyNew)", screen);
@@ -132,7 +128,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void UnknownCardWithoutAPhotoStartsAOnePackageStudy()
         {
-            var screen = Last(Tablet.Run(OpenACards() + "type ReceiverNo R999001\ntype PO PO-99999\ntype Part NEW-1\ntap Search\nwait 1000"));
+            var screen = Tablet.Last(Tablet.Run(OpenACards() + "type ReceiverNo R999001\ntype PO PO-99999\ntype Part NEW-1\ntap Search\nwait 1000"));
 
             Assert.Contains("Entry #Quantity \"1", screen);
             Assert.Contains("Entry #Packages \"1", screen);
@@ -146,14 +142,14 @@ namespace PelvoFen.Tests
                 "back\ntap 201\nanswer Edit\ntap TimeStudyDetailPhotosVideos\ntap .jpeg\nanswer \"View Photo\"\ntap Close\ntap .jpeg\nanswer \"Delete Photo\"\nwait 500");
 
             Assert.Matches("\\(MediaView\\) \\[modal 1\\] ===\nImage \"" + MediaBase + "TORRONIXAcard\\.Line1\\.[^\"]*\\.jpeg\"", screen);
-            Assert.Contains("CollectionView #PhotoList 0 rows", Last(screen));
+            Assert.Contains("CollectionView #PhotoList 0 rows", Tablet.Last(screen));
             Assert.Contains("\"Media\":[]", Study201());
         }
 
         [Fact]
         public void MediaViewPlaysAnythingButAJpegAsVideo()
         {
-            var screen = Last(Tablet.Run(OpenStudy("NewTimeStudies") + AddMedia(Video(), "AddVideoLabel") + "tap \uf03d"));
+            var screen = Tablet.Last(Tablet.Run(OpenStudy("NewTimeStudies") + AddMedia(Video(), "AddVideoLabel") + "tap \uf03d"));
 
             Assert.Contains("(MediaView)", screen);
             Assert.Matches("video \"" + MediaBase + "TORRONIXAcard\\.Line1\\.[^\"]*\\.mp4\"", screen);
@@ -167,7 +163,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("Alert \"Alert\": Acard not found", screen);
             Assert.Contains("(BarcodeScanner)", screen);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("(ACards)", last);
             Assert.Contains("Entry #ReceiverNo \"R240101\"", last);
             Assert.Contains("Entry #PO \"PO-77120\"", last);
@@ -177,7 +173,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void ScannedCodesStayAsReadWhenTheCardHasSeveralLines()
         {
-            var screen = Last(Tablet.Run(OpenACards() + $"camera {Blank()}\ntap Scan\nwait 1000\nanswer Ok\n" +
+            var screen = Tablet.Last(Tablet.Run(OpenACards() + $"camera {Blank()}\ntap Scan\nwait 1000\nanswer Ok\n" +
                 "scan int-5520\nscan po-77130\nscan r240103\nwait 1000"));
 
             Assert.Contains("Entry #ReceiverNo \"r240103\"", screen);

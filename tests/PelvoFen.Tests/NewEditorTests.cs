@@ -15,7 +15,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class NewEditorTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly BackEnd backEnd;
 
         public NewEditorTests(BackEnd backEnd)
@@ -29,8 +28,6 @@ namespace PelvoFen.Tests
         /// </summary>
         static string Open(string workCenter = "Line 1", int id = 201) =>
             Tablet.Login("Sam Carter") + $"pick Picker@0 \"{workCenter}\"\ntap NewTimeStudies\ntap {id}\nanswer Edit\n";
-
-        static string Last(string screen) => screen.Substring(screen.LastIndexOf("\n=== ", StringComparison.Ordinal));
 
         /// <summary>
         /// What the screen printed after a command, up to the next one.
@@ -54,8 +51,7 @@ namespace PelvoFen.Tests
                 d.GetProperty("CategoryId").ValueKind == JsonValueKind.Null ? (int?)null : d.GetProperty("CategoryId").GetInt32()))
             .ToArray();
 
-        static string Post(string path, string json) =>
-            Http.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+        static string Post(string path, string json) => BackEnd.Send("POST", path, json);
 
         [Fact]
         public void StartingTheCrewTicksAndAutosavesTheOpenRecord()
@@ -63,8 +59,8 @@ namespace PelvoFen.Tests
             var screen = Tablet.Run(Open() + "tap StartStopButton\nwait 32000");
 
             Assert.Contains("\"Luis Garcia\"  [tap]  \"02:55:00\"", screen);
-            Assert.Contains("[Stop Timer]", Last(screen));
-            Assert.Contains("\"02:55:3", Last(screen));
+            Assert.Contains("[Stop Timer]", Tablet.Last(screen));
+            Assert.Contains("\"02:55:3", Tablet.Last(screen));
             var saved = Assert.Single(NewDetails(201));
             Assert.Equal(4, saved.Employee);
             Assert.InRange(saved.Seconds, 28, 32);
@@ -81,7 +77,7 @@ namespace PelvoFen.Tests
             Assert.Contains("#AllEmployeesList 2 rows", After(screen, "pick Picker \"Line 2\""));
             Assert.Contains("[Stop Timer]", After(screen, "tap SSButton@0"));
             Assert.Equal(new[] { 5 }, NewDetails(855577).Select(d => d.Employee));
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("\"R240101\"", last);
             Assert.Contains("\"Ana Torres\"", last);
             Assert.Contains("\"Omar Haddad\"", last);
@@ -97,7 +93,7 @@ namespace PelvoFen.Tests
             Assert.Contains("\"INDIRECT\"", moved);
             Assert.Contains("\"Cleaning\"", moved);
             Assert.Contains("[Stop Timer]", moved);
-            Assert.Contains("#EmployeeList 0 rows", Last(screen));
+            Assert.Contains("#EmployeeList 0 rows", Tablet.Last(screen));
             Assert.Equal(4, Assert.Single(NewDetails(201)).Employee);
             int indirect = JsonDocument.Parse(Post("api/TimeStudy/timestudy-by-part-and-date", "{\"IntlPart\":\"INDIRECT\"}")).RootElement[0].GetProperty("Id").GetInt32();
             var there = Assert.Single(NewDetails(indirect));
@@ -110,7 +106,7 @@ namespace PelvoFen.Tests
             var screen = Tablet.Run(Open() + "tap StartStopButton\nwait 1500\ntap StartStopButton\ntype Packages 30\ntap SaveButton\nanswer OK\nwait 500");
 
             Assert.Contains("Alert \"Success\": Time study saved.", screen);
-            Assert.Contains("(ScoreBoard)", Last(screen));
+            Assert.Contains("(ScoreBoard)", Tablet.Last(screen));
             var study = Study(201);
             Assert.Equal(30, study.GetProperty("Packages").GetDecimal());
             Assert.Equal(1, study.GetProperty("StatusId").GetInt32());
@@ -126,7 +122,7 @@ namespace PelvoFen.Tests
             var board = After(screen, "print");
             Assert.Contains("MediaElement #FireworksPlayer", board);
             Assert.Contains("[0] Rank: \"1\"  Employee: \"Luis Garcia\"", board);
-            Assert.Contains("(TimeStudyList)", Last(screen));
+            Assert.Contains("(TimeStudyList)", Tablet.Last(screen));
             var study = Study(201);
             Assert.Equal(2, study.GetProperty("StatusId").GetInt32());
             Assert.Equal(study.GetProperty("SecondsOfWork").GetInt32() / 100f, study.GetProperty("SecondsPerPkg").GetSingle(), 2);
@@ -141,8 +137,8 @@ namespace PelvoFen.Tests
             Assert.Contains("(TimeStudyList)", After(screen, "print"));
             Assert.Equal(1, Study(201).GetProperty("StatusId").GetInt32());
             Assert.Equal(2, NewDetails(201).Length);
-            Assert.Contains("Luis Garcia-201 (paused)", Last(screen));
-            Assert.Contains("SaveTimePoint-201 (paused)", Last(screen));
+            Assert.Contains("Luis Garcia-201 (paused)", Tablet.Last(screen));
+            Assert.Contains("SaveTimePoint-201 (paused)", Tablet.Last(screen));
         }
 
         [Fact]
@@ -153,7 +149,7 @@ namespace PelvoFen.Tests
             var board = After(screen, "print");
             Assert.Contains("(ScoreBoard)", board);
             Assert.Contains("[0] Rank: \"1\"  Employee: \"Luis Garcia, Ana Torres\"", board);
-            Assert.Contains("(EditTimeStudyNew)", Last(screen));
+            Assert.Contains("(EditTimeStudyNew)", Tablet.Last(screen));
         }
 
         [Fact]
@@ -164,7 +160,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("(TimeStudyPicker)", screen);
             Assert.Contains("Label \"201\"", After(screen, "print"));
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("CollectionView 2 rows", last);
             Assert.Contains("Label \"855577\"", last);
             Assert.DoesNotContain("Label \"201\"", last);
@@ -175,7 +171,7 @@ namespace PelvoFen.Tests
         {
             var saved = Tablet.Run(Tablet.Login("Sam Carter") + "pick Picker@0 \"Line 1\"\ntap LocalButtonBusy\n" +
                 "tap TimeStudyDetailSuspedTimeStudy\ntap 201\nwait 1000\ndoubletap TimeStudyDetailNewTimeStudy");
-            var restored = Last(Tablet.Run(Tablet.Login("Sam Carter") + "tap NewTimeStudies\ntap Restore\nwait 2000"));
+            var restored = Tablet.Last(Tablet.Run(Tablet.Login("Sam Carter") + "tap NewTimeStudies\ntap Restore\nwait 2000"));
 
             Assert.Contains("Alert \"Success!\": Time studies saved for future use", saved);
             Assert.Contains("\\\"LastTimeStudies\\\":[855577,201]", backEnd.Get("api/account/device-info?DeviceId=test-tablet"));
@@ -192,7 +188,7 @@ namespace PelvoFen.Tests
             var warning = After(screen, "print");
             Assert.Contains("BreakLunchPopUp", warning);
             Assert.Contains("\"Morning break\"", warning);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("[Start Timer]", last);
             Assert.Contains("Background Timer: Luis Garcia-101: ", screen);
             var stopped = Study(201).GetProperty("Details").EnumerateArray().Single(d => d.GetProperty("Id").GetInt32() > 17);
@@ -206,7 +202,7 @@ namespace PelvoFen.Tests
                 "tap TimeStudyDetailAddEmployees\ntap \"Luis Garcia\"\ntap Select\nwait 500");
 
             Assert.Contains("#EmployeeList 0 rows", After(screen, "print"));
-            Assert.Contains("\"Luis Garcia\"  [tap]  \"02:55:00\"", Last(screen));
+            Assert.Contains("\"Luis Garcia\"  [tap]  \"02:55:00\"", Tablet.Last(screen));
         }
 
         /// <summary>
@@ -250,8 +246,8 @@ namespace PelvoFen.Tests
             if (running)
             {
                 Assert.Contains("BreakLunchPopUp", screen);
-                Assert.Contains("[Stop Timer]", Last(screen));
-                Assert.Contains("TimeStudyPopup closed", Last(screen));
+                Assert.Contains("[Stop Timer]", Tablet.Last(screen));
+                Assert.Contains("TimeStudyPopup closed", Tablet.Last(screen));
                 Assert.DoesNotContain("Luis Garcia-101", screen);
             }
             else

@@ -16,7 +16,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class OldEditorTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly BackEnd backEnd;
 
         public OldEditorTests(BackEnd backEnd)
@@ -25,20 +24,12 @@ namespace PelvoFen.Tests
             backEnd.Reset();
         }
 
-        static string Post(string path, string json = null)
-        {
-            var body = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json");
-            var reply = Http.PostAsync(path, body).Result;
-            reply.EnsureSuccessStatusCode();
-            return reply.Content.ReadAsStringAsync().Result;
-        }
+        static string Post(string path, string json = null) => BackEnd.Send("POST", path, json);
 
         /// <summary>
         /// Detail rows are saved as often as the tests need (the seed saves every 30 s).
         /// </summary>
         static void AutosaveEverySecond() => Post("_standin/setting?name=TimeStudyTimePointSaveInterval&value=1");
-
-        static string Last(string screen) => screen.Substring(screen.LastIndexOf("\n=== ", StringComparison.Ordinal));
 
         /// <summary>
         /// Logs in, sets the work center and opens a study of the old list in the old editor.
@@ -63,8 +54,8 @@ namespace PelvoFen.Tests
 
             Assert.Contains("[Stop Timer]", screen);
             Assert.Contains("\"02:55:02\"", screen);
-            Assert.Contains("[Start Timer]", Last(screen));
-            Assert.Contains("#SaveButton [Save] key=TimeStudyDetailSave\n", Last(screen));
+            Assert.Contains("[Start Timer]", Tablet.Last(screen));
+            Assert.Contains("#SaveButton [Save] key=TimeStudyDetailSave\n", Tablet.Last(screen));
             var row = Assert.Single(NewDetails(201));
             Assert.Equal(4, row.GetProperty("EmployeeId").GetInt32());
             Assert.True(Seconds(row) >= 1);
@@ -78,7 +69,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("(SelectTimeStudyEmployees)", screen);
             Assert.Contains("Time study saved.", screen);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("\"R240101\"", last);
             Assert.Contains("\"Ana Torres\"", last);
             Assert.Contains("\"Luis Garcia\"", last);
@@ -94,7 +85,7 @@ namespace PelvoFen.Tests
             var moved = screen.Substring(screen.LastIndexOf("> print", StringComparison.Ordinal));
             Assert.Contains("\"INDIRECT\"", moved);
             Assert.Contains("[Stop Timer]", moved);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("\"INDIRECT\"", last);
             Assert.DoesNotContain("Luis Garcia", last);
         }
@@ -106,7 +97,7 @@ namespace PelvoFen.Tests
                 "tap StartStopButton\ntap StartStopButton\ntap SaveButton\nanswer OK\nanswer Yes\nanswer \"Leave this time study?\"");
 
             Assert.Contains("You reported the following transactions\\n3 - 2x4x96 SPF\\n2 - 4x4x96 Post\\n1 - 2x4x96 SPF\\nIs this correct?", screen);
-            Assert.Contains("ScoreboardControl #TSScoreboardControl", Last(screen));
+            Assert.Contains("ScoreboardControl #TSScoreboardControl", Tablet.Last(screen));
             var rows = NewDetails(203);
             Assert.Equal(new[] { 6, 7 }, rows.Select(d => d.GetProperty("EmployeeId").GetInt32()).OrderBy(x => x));
             Assert.All(rows, d => Assert.Equal(1, d.GetProperty("WSWoodCutStatusId").GetInt32()));
@@ -117,7 +108,7 @@ namespace PelvoFen.Tests
         {
             var screen = Tablet.Run(Open("201") + "tap StartStopButton\ntap StartStopButton\ntype Package 100\ntap CompleteButton\nanswer Yes\nanswer OK");
 
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("MediaElement #FireworksPlayer", last);
             Assert.Contains("[0] Rank: \"1\"  Employee: \"Luis Garcia\"", last);
             var study = Study(201);
@@ -132,7 +123,7 @@ namespace PelvoFen.Tests
             var screen = Tablet.Run(Open("201") + "tap StartStopButton\ntap StartStopButton\ntap CancelButton\nanswer Yes");
 
             Assert.Contains("Are you sure?", screen);
-            Assert.Contains("(TimeStudyList)", Last(screen));
+            Assert.Contains("(TimeStudyList)", Tablet.Last(screen));
             Assert.Empty(NewDetails(201));
         }
 
@@ -145,8 +136,8 @@ namespace PelvoFen.Tests
             Assert.Contains("Label \"420.00\"", board);
             Assert.Contains("SfDataGrid #ScoreGrid 3 rows", board);
             Assert.DoesNotContain("FireworksPlayer", board);
-            Assert.Contains("SfPopupLayout #TimeStudyPopup closed", Last(screen));
-            Assert.Contains("(EditTimeStudy)", Last(screen));
+            Assert.Contains("SfPopupLayout #TimeStudyPopup closed", Tablet.Last(screen));
+            Assert.Contains("(EditTimeStudy)", Tablet.Last(screen));
         }
 
         [Fact]
@@ -162,7 +153,7 @@ namespace PelvoFen.Tests
             var picked = screen.Substring(screen.LastIndexOf("> print", StringComparison.Ordinal));
             Assert.Contains("CollectionView 2 rows", picked);
             Assert.Contains("Entry #Quantity \"400", picked);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("Entry #Quantity \"250\"", last);
             Assert.Contains("[Stop Timer]", last);
         }
@@ -177,7 +168,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("** Warning - About to stop timestudy **", screen);
             Assert.Contains("Label \"Morning break\"", screen);
-            Assert.Contains("[Start Timer]", Last(screen));
+            Assert.Contains("[Start Timer]", Tablet.Last(screen));
             var onBreak = Assert.Single(NewDetails(101));
             Assert.Equal(4, onBreak.GetProperty("EmployeeId").GetInt32());
             Assert.True(onBreak.GetProperty("StartTime").GetDateTime().TimeOfDay >= TimeSpan.FromHours(10));
@@ -196,7 +187,7 @@ namespace PelvoFen.Tests
             var offered = screen.Substring(screen.LastIndexOf("> print", StringComparison.Ordinal));
             Assert.Contains("Employees already on this study", offered);
             Assert.Contains("Label \"Ana Torres\"", offered);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("SfPopupLayout #TimeStudyPopup closed", last);
             Assert.Contains("Label \"Ana Torres\"", last);
         }
@@ -224,7 +215,7 @@ namespace PelvoFen.Tests
             var closed = screen.Substring(screen.LastIndexOf("> print", StringComparison.Ordinal));
             Assert.Contains("(EditTimeStudy)", closed);
             Assert.Contains("SfPopupLayout #TimeStudyPopup closed", closed);
-            Assert.Contains("(TimeStudyPicker)", Last(screen));
+            Assert.Contains("(TimeStudyPicker)", Tablet.Last(screen));
         }
 
         [Fact]
@@ -235,7 +226,7 @@ namespace PelvoFen.Tests
             var screen = Tablet.Run(Open("201") + "tap StartStopButton\nwait 17000\ntap Continue\nwait 16000");
 
             Assert.Contains("** Warning - About to stop timestudy **", screen);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("SfPopupLayout #TimeStudyPopup closed", last);
             Assert.Contains("[Stop Timer]", last);
             Assert.Empty(NewDetails(101));

@@ -16,7 +16,10 @@ namespace PelvoFen.Tests
     public sealed class BackEnd : IDisposable
     {
         public static readonly string Root = FindRoot();
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
+        /// <summary>
+        /// The back end's client, for the tests' own requests.
+        /// </summary>
+        public static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly Process server;
 
         public BackEnd()
@@ -51,6 +54,18 @@ namespace PelvoFen.Tests
         /// A GET on the back end, for checking what a job stored.
         /// </summary>
         public string Get(string path) => Http.GetStringAsync(path).Result;
+
+        /// <summary>
+        /// A request to the back end, for setting up or checking what a job rests on: a string
+        /// body is sent as it is, any other as JSON. Returns the reply's text.
+        /// </summary>
+        public static string Send(string method, string path, object body = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), path);
+            if (body != null)
+                request.Content = new StringContent(body as string ?? System.Text.Json.JsonSerializer.Serialize(body), System.Text.Encoding.UTF8, "application/json");
+            return Http.Send(request).Content.ReadAsStringAsync().Result;
+        }
 
         static bool Reachable()
         {
@@ -110,6 +125,11 @@ namespace PelvoFen.Tests
                 launcher.Kill(true);
             return output.Result + error.Result;
         }
+
+        /// <summary>
+        /// The last screen printed.
+        /// </summary>
+        public static string Last(string screen) => screen.Substring(screen.LastIndexOf("\n=== ", StringComparison.Ordinal));
 
         /// <summary>
         /// Logs in as a user and waits for Home.

@@ -15,7 +15,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class SupervisorWorkChartTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly BackEnd backEnd;
 
         public SupervisorWorkChartTests(BackEnd backEnd)
@@ -151,7 +150,7 @@ namespace PelvoFen.Tests
             Assert.Equal(4, woodshop.GetProperty("NumberOfSupervisors").GetInt32());
             Assert.Equal(yesterday.AddHours(8), woodshop.GetProperty("StartTime").GetDateTime());
             Assert.Single(entries, e => e.GetProperty("WorkcenterName").GetString() == "Line 2");
-            Assert.Equal(System.Net.HttpStatusCode.BadRequest, Http.GetAsync("api/supervisor/99?Id=99").Result.StatusCode);
+            Assert.Equal(System.Net.HttpStatusCode.BadRequest, BackEnd.Http.GetAsync("api/supervisor/99?Id=99").Result.StatusCode);
         }
 
         /// <summary>
@@ -165,20 +164,11 @@ namespace PelvoFen.Tests
             return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
         }
 
-        static string Send(string method, string path, object body)
-        {
-            var request = new HttpRequestMessage(new HttpMethod(method), path)
-            {
-                Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")
-            };
-            var response = Http.SendAsync(request).Result;
-            response.EnsureSuccessStatusCode();
-            return response.Content.ReadAsStringAsync().Result;
-        }
+        static string Send(string method, string path, object body) => BackEnd.Send(method, path, body);
 
         static JsonElement Json(string text) => JsonDocument.Parse(text).RootElement;
 
-        static DateTime ServerToday() => Json(Http.GetStringAsync("api/timestudy/server-time").Result).GetProperty("ServerDate").GetDateTime().Date;
+        static DateTime ServerToday() => Json(BackEnd.Http.GetStringAsync("api/timestudy/server-time").Result).GetProperty("ServerDate").GetDateTime().Date;
 
         List<JsonElement> Entries() => Json(backEnd.Get("api/supervisor")).GetProperty("Response").EnumerateArray().ToList();
 

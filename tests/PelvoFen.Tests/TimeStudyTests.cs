@@ -13,7 +13,6 @@ namespace PelvoFen.Tests
     [Collection("app")]
     public class TimeStudyTests
     {
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("https://api.timestudy.example/") };
         readonly BackEnd backEnd;
 
         public TimeStudyTests(BackEnd backEnd)
@@ -25,16 +24,7 @@ namespace PelvoFen.Tests
         /// <summary>
         /// A POST on the back end, for reading lists that only have POST routes.
         /// </summary>
-        static string Post(string path, string json = null)
-        {
-            var body = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json");
-            return Http.PostAsync(path, body).Result.Content.ReadAsStringAsync().Result;
-        }
-
-        /// <summary>
-        /// The last screen printed.
-        /// </summary>
-        static string Last(string screen) => screen.Substring(screen.LastIndexOf("\n=== ", StringComparison.Ordinal));
+        static string Post(string path, string json = null) => BackEnd.Send("POST", path, json);
 
         /// <summary>
         /// Logs in, sets the device's work center on Home and opens a time-study list.
@@ -48,7 +38,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void BrowseListsTodaysStudiesOfTheDevicesWorkCenter()
         {
-            var screen = Last(Tablet.Run(OpenList("Sam Carter", "Line 2")));
+            var screen = Tablet.Last(Tablet.Run(OpenList("Sam Carter", "Line 2")));
 
             Assert.Contains("(TimeStudyList)", screen);
             Assert.Contains("\"204\"", screen);
@@ -61,7 +51,7 @@ namespace PelvoFen.Tests
         [InlineData("NewTimeStudies", "(EditTimeStudyNew)")]
         public void EachListOpensItsOwnEditor(string button, string editor)
         {
-            var screen = Last(Tablet.Run(OpenList("Sam Carter", "Line 1", button) + "tap 201\nanswer Edit"));
+            var screen = Tablet.Last(Tablet.Run(OpenList("Sam Carter", "Line 1", button) + "tap 201\nanswer Edit"));
 
             Assert.Contains(editor, screen);
             Assert.Contains("Luis Garcia", screen);
@@ -70,7 +60,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void AddStartsAStudyOnTheACardFound()
         {
-            var screen = Last(Tablet.Run(OpenList("Sam Carter", "Line 1") +
+            var screen = Tablet.Last(Tablet.Run(OpenList("Sam Carter", "Line 1") +
                 "tap Add\ntype ReceiverNo R240101\ntype PO PO-77120\ntype Part INT-4410\ntap Search"));
 
             Assert.Contains("(EditTimeStudyNew)", screen);
@@ -89,7 +79,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("Please enter a receiver number. Please enter a part. Please enter a PO Number.", screen);
             Assert.Contains("CollectionView 2 rows", screen);
-            Assert.Contains("(EditTimeStudy)", Last(screen));
+            Assert.Contains("(EditTimeStudy)", Tablet.Last(screen));
             Assert.Contains("\"LineID\":5004", OpenStudies(10, 1));
         }
 
@@ -103,7 +93,7 @@ namespace PelvoFen.Tests
             Assert.Contains("Timestudies cannot be started during breaks and lunch.", screen);
             var afterOk = screen.Substring(screen.IndexOf("> answer OK", StringComparison.Ordinal));
             Assert.Contains("(TimeStudyList)", afterOk.Substring(0, afterOk.IndexOf("> tap Add", StringComparison.Ordinal)));
-            Assert.Contains("(ACards)", Last(screen));
+            Assert.Contains("(ACards)", Tablet.Last(screen));
         }
 
         [Fact]
@@ -127,14 +117,14 @@ namespace PelvoFen.Tests
 
             Assert.Contains("\"Woodshop Id: 1\"", screen);
             Assert.Contains("Edit As Wood Cutting?", screen);
-            Assert.Contains("(EditTimeStudyNew)", Last(screen));
-            Assert.Contains("Ben Walker", Last(screen));
+            Assert.Contains("(EditTimeStudyNew)", Tablet.Last(screen));
+            Assert.Contains("Ben Walker", Tablet.Last(screen));
         }
 
         [Fact]
         public void IndirectOptionOpensTodaysOneIndirectStudy()
         {
-            var screen = Last(Tablet.Run(OpenList("Sam Carter", "Line 1") + "tap Indirect\ntap Cleaning"));
+            var screen = Tablet.Last(Tablet.Run(OpenList("Sam Carter", "Line 1") + "tap Indirect\ntap Cleaning"));
 
             Assert.Contains("(EditTimeStudy)", screen);
             Assert.Contains("Sam Carter", screen);
@@ -148,7 +138,7 @@ namespace PelvoFen.Tests
             var screen = Tablet.Run(Tablet.Login("Sam Carter") + "tap HomeRepack\nanswer Repack\nselect lstAcards 2\nanswer Yes");
 
             Assert.Contains("Begin working on Acard R240106?", screen);
-            Assert.Contains("(EditTimeStudy)", Last(screen));
+            Assert.Contains("(EditTimeStudy)", Tablet.Last(screen));
             var open = OpenStudies(27, 1);
             Assert.Contains("\"AcardNumber\":\"R240106\"", open);
             Assert.Contains("\"Packages\":20", open);
@@ -163,7 +153,7 @@ namespace PelvoFen.Tests
 
             Assert.Contains("Please enter at least one search field", screen);
             Assert.Contains("No timestudy found for the provided search criteria", screen);
-            var last = Last(screen);
+            var last = Tablet.Last(screen);
             Assert.Contains("CollectionView 2 rows, selected 0", last);
             Assert.Contains("\"Omar Haddad\"", last);
             Assert.Contains("\"Kevin Ortiz\"", last);
@@ -172,7 +162,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void TestButtonOpensTheFixedStudy()
         {
-            var screen = Last(Tablet.Run(Tablet.Login("Sam Carter") + "tap LocalButtonBusy"));
+            var screen = Tablet.Last(Tablet.Run(Tablet.Login("Sam Carter") + "tap LocalButtonBusy"));
 
             Assert.Contains("(EditTimeStudyNew)", screen);
             Assert.Contains("\"855577\"", screen);
@@ -192,8 +182,8 @@ namespace PelvoFen.Tests
                 "tap Delete@1\nanswer Yes\ntap Continue@0\nanswer Yes", device);
 
             Assert.Contains("Continue this offline time study?", screen);
-            Assert.Contains("(EditTimeStudy)", Last(screen));
-            Assert.Contains("Omar Haddad", Last(screen));
+            Assert.Contains("(EditTimeStudy)", Tablet.Last(screen));
+            Assert.Contains("Omar Haddad", Tablet.Last(screen));
             Assert.Equal(new[] { "TimeStudy.204.11.txt" }, Array.ConvertAll(Directory.GetFiles(files, "TimeStudy.*"), Path.GetFileName));
         }
     }
