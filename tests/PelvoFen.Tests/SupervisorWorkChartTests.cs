@@ -121,6 +121,29 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
+        public void SupervisorWhoseCrewHasNoRowsTodayReachesHomeWithNoOffTimeTile()
+        {
+            // Dana's crew (Ben, Chloe) worked yesterday only, as at the start of a shift.
+            var yesterday = ServerToday().AddDays(-1);
+            Send("POST", "api/timestudy/update-detail", new
+            {
+                TimestudyDetail = new[]
+                {
+                    new { Id = 14, TimeStudyId = 203, EmployeeId = 6, StartTime = yesterday.AddHours(7.5), EndTime = yesterday.AddHours(9.5), WorkcenterId = 36 },
+                    new { Id = 15, TimeStudyId = 101, EmployeeId = 6, StartTime = yesterday.AddHours(9.5), EndTime = yesterday.AddHours(9.75), WorkcenterId = 47 },
+                    new { Id = 16, TimeStudyId = 203, EmployeeId = 7, StartTime = yesterday.AddHours(9.75), EndTime = yesterday.AddHours(11), WorkcenterId = 37 }
+                }
+            });
+
+            var screen = Tablet.Run(Tablet.Login("Dana Reyes") + "wait 2000\nprint");
+
+            Assert.DoesNotContain("FATAL", screen);
+            var home = Step(screen, "print");
+            Assert.Contains("(HomePage)", home);
+            Assert.DoesNotContain("\" [tap]", home);
+        }
+
+        [Fact]
         public void WorkChartSplitsTheDayIntoMergedJobsAndGaps()
         {
             var today = ServerToday();

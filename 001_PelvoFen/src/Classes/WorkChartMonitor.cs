@@ -74,18 +74,18 @@ namespace PelvoFen.Classes
         }
 
         /// <summary>
-        /// Rebuilds the whole screen model from scratch. IsRefreshing stays true until the rebuild
-        /// finishes.
+        /// Loads the day's records, then rebuilds the whole screen model from scratch. IsRefreshing
+        /// stays true until the rebuild finishes.
         /// </summary>
         private async Task GetWorkChartRecords(DateTime date)
         {
             IsRefreshing = true;
 
+            //get work chart records for the date, before the screen model is replaced
+            WorkChartRecords = await EmployeeHelper.GetWorkChart(date);
+
             WorkChartScreen = new WorkChartScreen();
             WorkChartScreen.EmployeeRecords = new List<WorkChartScreen.EmployeeRecord>();
-
-            //get work chart records for the date
-            WorkChartRecords = await EmployeeHelper.GetWorkChart(date);
 
             //Create distinct list of supervisors to whom employees belong
             WorkChartScreen.Supervisors = WorkChartRecords.Select(x => x.SupervisorGroup).Distinct().OrderBy(x => x).ToList();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -163,7 +164,7 @@ namespace PelvoFen.Controls
             if (App.WorkChartMonitor.WorkChartScreen == null) { return; }
 
             // A plant supervisor sees every employee. Any other supervisor sees only the list
-            // stored under their username, and the indexer needs that key to be present.
+            // stored under their username; a crew with no rows yet lists nobody.
             if (App.IsPlantSupervisor)
             {
                 // The comparison is strict: with a limit of 30, an employee at exactly 30 minutes
@@ -174,7 +175,7 @@ namespace PelvoFen.Controls
             else
             {
                 Employees = new ObservableCollection<EmployeeRecord>(
-                App.WorkChartMonitor.WorkChartScreen.EmployeeRecordsFiltered[App.DeviceInfoData.User.username].Where(x => x.TotalOffTimeMinutes > OffJobLimit));
+                App.WorkChartMonitor.WorkChartScreen.EmployeeRecordsFiltered.GetValueOrDefault(App.DeviceInfoData.User.username, new List<EmployeeRecord>()).Where(x => x.TotalOffTimeMinutes > OffJobLimit));
             }
             // Visibility is delegated to the host through ShowControl, which gets this control and
             // the flag. With no handler set, nothing changes.
