@@ -84,6 +84,17 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
+        public void D2_RefreshShowsTheContainerAsStored()
+        {
+            var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntap Edit@0\ntype DescriptionEntry \"Pallet crate 48x40x32\"\n" +
+                "tap Save\nanswer Ok\ntap Cancel\ntap TimeStudyDetailRefreshContainer");
+
+            int cancel = screen.LastIndexOf("> tap Cancel"), refresh = screen.LastIndexOf("> tap TimeStudyDetailRefreshContainer");
+            Assert.Contains("Label \"Pallet crate 48x40x36\"", screen[cancel..refresh]);
+            Assert.Contains("Label \"Pallet crate 48x40x32\"", screen[refresh..]);
+        }
+
+        [Fact]
         public void D3_EditingAContainerSavesItsBillOfMaterials()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntap Edit@0\n" +
@@ -137,6 +148,18 @@ namespace PelvoFen.Tests
             var onHand = backEnd.Get("api/Inventory/wood-on-hand");
             Assert.Equal(102, OnHand(onHand, 1));
             Assert.Equal(39, OnHand(onHand, 3));
+        }
+
+        [Fact]
+        public void D5_TheSuggestedBoardsRoundUp()
+        {
+            // 9 blocks of 6 in. a crate, 10 crates: 90 blocks at 16 a 96 in. post is 5.625, so 6 posts.
+            Send(HttpMethod.Put, "api/billing/container/update", new { Id = 3001, Description = "Pallet crate 48x40x36", Length = 48, Width = 40, Height = 36,
+                Boms = new[] { new { BomTypeId = 5, MaterialId = 3, Length = 6, Quantity = 9 } } });
+
+            var screen = Tablet.Run(OpenStudy() + "tap UsageButton\ntap @0\nanswer Whole");
+
+            Assert.Contains("\"Block\"  \"9.0\"  \"6\"  \"0\"  \"Whole\" [tap]  \"6\"", screen.Substring(screen.LastIndexOf("> answer Whole")));
         }
 
         [Fact]

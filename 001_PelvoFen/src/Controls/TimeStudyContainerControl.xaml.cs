@@ -1,4 +1,5 @@
 using PelvoFen.Classes;
+using PelvoFen.Helpers;
 using PelvoFen.Views;
 using System;
 using System.Windows.Input;
@@ -29,8 +30,9 @@ namespace PelvoFen.Controls
             InitializeComponent();
         }
 
-		private void RefreshContainerTapped(object obj)
+		private async void RefreshContainerTapped(object obj)
 		{
+			TimeStudy.Container = await new ContainersHelper().GetContainer(TimeStudy.TimeStudy.ContainerId.GetValueOrDefault());
 		}
 
 		private void NoContainerTapped(object obj)

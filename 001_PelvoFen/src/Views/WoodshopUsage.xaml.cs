@@ -257,7 +257,7 @@ namespace PelvoFen.Views
                                 }
                                 else
                                 {
-                                    bom.inventoryItem.inventory.PreUsageInventoryQuantity = Convert.ToInt32(inventoryPerPackageCount) + 1;
+                                    bom.inventoryItem.inventory.PreUsageInventoryQuantity = (int)inventoryPerPackageCount + 1;
                                 }
                             }
                             else
