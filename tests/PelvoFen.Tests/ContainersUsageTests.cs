@@ -175,12 +175,32 @@ namespace PelvoFen.Tests
         [Fact]
         public void D6_DropsAndUDOsFilterByTheirFields()
         {
-            var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeDrops\ntype PartSearchBar 1002\nback\ntap HomeUDO\ntype AcardSearchBar r240107");
+            var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeDrops\ntype PartSearchBar 1002\nback\ntap HomeUDO\ntype AcardSearchBar R240107");
 
             Assert.Contains("ListView #lstDrops 2 rows", screen);
             Assert.Contains("ListView #lstDrops 1 row\n   [0] \"DS-1002\"", screen);
             Assert.Contains("ListView #lstUDOs 2 rows", screen);
             Assert.Contains("ListView #lstUDOs 1 row\n   [0] \"R240107\" \"Remaining: 60\"", screen);
+        }
+
+        [Fact]
+        public void D6_PartOfAUDOsRemainderIsShipped()
+        {
+            var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeUDO\nselect lstUDOs 0\ntype QuantityEntry 15\ntype UPSNumberEntry 1Z999\ntap Save\nanswer Ok\nback");
+
+            Assert.Contains("Label \"Acard #: R240107\"", screen);
+            Assert.Contains("Alert \"VelveRia\": UDO added successfully. 45 remaining.", screen);
+            Assert.Contains("[0] \"R240107\" \"Remaining: 45\"", screen.Substring(screen.LastIndexOf("> back")));
+            Assert.Equal(45, (int)JsonNode.Parse(backEnd.Get("api/billing/udos"))["UDOs"][0]["RemainingQuantity"]);
+        }
+
+        [Fact]
+        public void D6_AUDOShipmentNeedsAUPSNumber()
+        {
+            var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeUDO\nselect lstUDOs 0\ntype QuantityEntry 15\ntap Save\nanswer Ok");
+
+            Assert.Contains("Alert \"VelveRia\": UPS Number can't be blank", screen);
+            Assert.Equal(60, (int)JsonNode.Parse(backEnd.Get("api/billing/udos"))["UDOs"][0]["RemainingQuantity"]);
         }
 
         [Fact]

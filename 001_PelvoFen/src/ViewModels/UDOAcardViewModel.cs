@@ -101,6 +101,7 @@ namespace PelvoFen.ViewModels
                 // empty entry.
                 UDODetail.Quantity = 0;
                 UDODetail.UPSNumber = "";
+                OnPropertyChanged(nameof(UDODetail));
             }
             catch (System.Exception)
             {
