@@ -53,6 +53,19 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
+        public void EditingAPartialLineKeepsItsMaterialAndStoresTheGivenSize()
+        {
+            const string Partial = "tap Partial\ntype LengthFeetEntry 3\ntype WidthFeetEntry 2\ntype WidthInchesEntry 6\ntap Save\n";
+            var screen = Tablet.Run(Login + "tap HomeInventoryAdjustment\ntap Label@1\npick RawMaterialTypePicker Cardboard\n" +
+                "pick RawMaterialPicker \"Double-wall sheet 96x60\"\npick TransactionTypePicker Remove\ntype QuantityEntry 2\n" + Partial +
+                "tap Edit@0\ntype QuantityEntry 3\n" + Partial + "tap \"Process Batch\"\nanswer Yes");
+
+            Assert.Contains("Picker #RawMaterialPicker title \"Raw Material\" \"Double-wall sheet 96x60\"", screen.Split("> tap Edit@0")[1]);
+            Assert.Contains("[0] \"Double-wall sheet 96x60\"  \"Remove\"  \"3\"", screen.Split("> tap \"Process Batch\"")[1]);
+            Assert.Equal(25 + 3 * 36 * 30, OnHand(11));
+        }
+
+        [Fact]
         public void BatchIsDeletedStartedAndResumed()
         {
             var screen = Tablet.Run(Login + "tap HomePhysicalInventory\ntap Delete@0\nanswer Yes\n" +

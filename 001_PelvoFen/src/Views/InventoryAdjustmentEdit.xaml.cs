@@ -190,6 +190,7 @@ namespace PelvoFen.Views
 
         public InventoryAdjustmentEdit(InventoryAdjustmentTransaction transacion)
         {
+            UnitTypeCommand = new Command(UnitTypeTapped);
             InitializeComponent();
             // BindPage runs before _transactionTypeId is set in this constructor, so the id stays
             // 0 and no transaction type is preselected here; InitializeTransaction then sets it
@@ -232,7 +233,11 @@ namespace PelvoFen.Views
         private async void InitializeTransaction()
         {
             TransactionType = Transaction.TransactionType;
+            // The type picker's SelectedIndexChanged is detached while the stored type is shown,
+            // so the materials are loaded once, here, and the stored material stays picked.
+            RawMaterialTypePicker.SelectedIndexChanged -= RawMaterialTypeSelected;
             RawMaterialType = Transaction.RawMaterialType;
+            RawMaterialTypePicker.SelectedIndexChanged += RawMaterialTypeSelected;
             await GetRawMaterials();
             // The material is looked up by id in the freshly loaded list, so it becomes null if
             // that id is not in the list for the stored type.

@@ -14,6 +14,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         const int MaxItems = 30;
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> s_rowViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        static readonly ConditionalWeakTable<ItemsView, object> s_watchedSources = new ConditionalWeakTable<ItemsView, object>();
 
         internal static string Quote(string s) => s == null ? "\"\"" : "\"" + s.Replace("\n", "\\n") + "\"";
 
@@ -364,6 +365,7 @@ namespace Xamarin.Forms.Platform.Android
                 return rows;
             }
             var cache = s_rowViews.GetOrCreateValue(iv);
+            WatchRemovals(iv, cache);
             var alive = new HashSet<object>();
             bool grouped = iv is GroupableItemsView g && g.IsGrouped;
             int index = 0;
@@ -388,6 +390,26 @@ namespace Xamarin.Forms.Platform.Android
                 cache.Remove(stale);
             }
             return rows;
+        }
+
+        // As on a device, an item removed from the list loses its row view, so an item put back gets a new one, bound afresh.
+        static void WatchRemovals(ItemsView iv, Dictionary<object, View> cache)
+        {
+            if (!(iv.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged source) || (s_watchedSources.TryGetValue(iv, out object watched) && watched == source))
+            {
+                return;
+            }
+            s_watchedSources.AddOrUpdate(iv, source);
+            source.CollectionChanged += (sender, e) =>
+            {
+                foreach (object item in e.OldItems ?? Array.Empty<object>())
+                {
+                    if (item != null && cache.Remove(item, out View view))
+                    {
+                        iv.RemoveLogicalChild(view);
+                    }
+                }
+            };
         }
 
         static View RowView(ItemsView iv, Dictionary<object, View> cache, HashSet<object> alive, DataTemplate template, object item)
