@@ -96,9 +96,10 @@ namespace PelvoFen.Api.Requests
                                 resp.Message = "";
                             }
                             break;
-                        // Unlisted statuses keep IsError false, so callers must also check
-                        // StatusCode.
+                        // Unlisted statuses set IsError only when the status is not a success
+                        // code.
                         default:
+                            resp.IsError = !response.IsSuccessStatusCode;
                             // Try to extract API error message
                             if (!string.IsNullOrWhiteSpace(responseString))
                             {

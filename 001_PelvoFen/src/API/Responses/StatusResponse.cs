@@ -3,8 +3,8 @@ namespace PelvoFen.Api.Responses
     using System.Net;
 
     /// <summary>
-    /// Outcome of a dispatch; IsError is set for 400, 401 and 500 only, so other failures keep it
-    /// false.
+    /// Outcome of a dispatch; IsError is set for every answered status that is not a success
+    /// code, while a send that fails keeps it false with status 500.
     /// </summary>
     public class StatusResponse
     {
