@@ -132,7 +132,15 @@ namespace PelvoFen.Classes
         /// </summary>
         private async void GetWorkChartRecords(TimeSpan elapsed)
         {
-            await GetWorkChartRecords(App.TORRONIXServerTime.CurrentDateTime.Date);
+            try
+            {
+                await GetWorkChartRecords(App.TORRONIXServerTime.CurrentDateTime.Date);
+            }
+            catch (Exception ex)
+            {
+                IsRefreshing = false;
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
 
     }
