@@ -44,7 +44,7 @@ namespace PelvoFen.Controls {
 			OnPropertyChanged ("UnitCommand");
 			AddItemCommand = new Command (AddItemTapped);
 			OnPropertyChanged ("AddItemCommand");
-			BindingContext = this;
+			Content.BindingContext = this;
 		}
 
 		private void SelectText (object sender, FocusEventArgs e) {
