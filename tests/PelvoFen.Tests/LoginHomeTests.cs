@@ -82,5 +82,15 @@ namespace PelvoFen.Tests
             var login = screen.Substring(screen.LastIndexOf("(LoginPage)"));
             Assert.Contains("\"Sam Carter\" of", login);
         }
+
+        [Fact]
+        public void FlyoutMenuHomeGoesHomeAndItsLogoutLogsOut()
+        {
+            var screen = Tablet.Run(Tablet.Login("Sam Carter") + "flyout\ntap \"Supervisor Entry\"\nflyout\ntap Home\nflyout\ntap Logout");
+
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Matches("> tap Home\n=== [^\n]*\\(HomePage\\)", screen);
+            Assert.Matches("> tap Logout\n=== [^\n]*\\(LoginPage\\)", screen);
+        }
     }
 }

@@ -40,10 +40,14 @@ namespace PelvoFen.Controls
             var item = (MenuObject)obj;
             // Pages are matched by the full type name of formName. Anything that matches no case
             // is pushed onto the current main page's navigation stack.
-            switch (item.formName.GetType().ToString())
+            switch (item.formName?.GetType().ToString())
             {
-                case "VelveRia-Time-Study.Views.Home":
-                    Application.Current.MainPage = App.HomePage;
+                // The Home entry took App.HomePage when the flyout was built, before this login's
+                // Home page existed, so it holds null or an earlier login's page: Home goes to the
+                // shell's Home route instead.
+                case null:
+                case "PelvoFen.Views.HomePage":
+                    Shell.Current.GoToAsync("//HomePage");
                     break;
                 case "VelveRia-Time-Study.Views.Logout":
                     Application.Current.MainPage = new LogOut();
