@@ -196,6 +196,9 @@ namespace PelvoFen.Controls
             Transaction = transacion;
             InitializeTransaction();
 
+            UnitTypeCommand = new Command(UnitTypeTapped);
+            OnPropertyChanged("UnitTypeCommand");
+
             formState = FormState.Updated;
         }
 
