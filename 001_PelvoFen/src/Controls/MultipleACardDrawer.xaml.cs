@@ -91,22 +91,24 @@ namespace PelvoFen.Controls
                 // Disable backdrop tap action
                 isBackdropTapEnabled = false;
                 // Pan bottom drawer following user pan event.
-                this.lastPanY = lastPanY + e.TotalY;
+                double deltaY = e.TotalY - this.lastPanY;
+                this.lastPanY = e.TotalY;
                 // Moves the drawer only while the result stays at or below openY, so it can never
                 // be dragged above its open position.
-                if (BottomToolbar.TranslationY + e.TotalY >= this.openY)
+                if (BottomToolbar.TranslationY + deltaY >= this.openY)
                 {
-                    BottomToolbar.TranslationY += e.TotalY;
+                    BottomToolbar.TranslationY += deltaY;
                 }
             }
             // On pan action completed
             if (e.StatusType == GestureStatus.Completed)
             {
-                // A pan summing under 300 snaps the drawer back open; anything further closes it
-                // and resets the running total.
+                // A pan under 300 snaps the drawer back open; anything further closes it.
+                // The running total is reset either way.
                 if (this.lastPanY < 300)
                 {
                     await OpenDrawerUI(ACards);
+                    this.lastPanY = 0;
                 }
                 else
                 {
