@@ -83,14 +83,15 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void VersionsAreComparedAsDecimalsSoEqualOrNewerShowsNoTile()
+        public void VersionsAreComparedPartByPartSoEqualOrNewerShowsNoTile()
         {
-            foreach (var version in new[] { "1.00", "1.1" })
+            foreach (var version in new[] { "1.00", "1.1", "1.0.1" })
             {
                 var screen = RunAsVersion(version, Tablet.Login("Sam Carter") + "wait 500\nprint");
 
                 Assert.Contains("=== " + version + " -  (HomePage)", screen);
                 Assert.DoesNotContain("A new version is available", screen);
+                Assert.DoesNotContain("FATAL", screen);
             }
         }
 

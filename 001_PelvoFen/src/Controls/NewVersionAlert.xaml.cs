@@ -122,10 +122,14 @@ namespace PelvoFen.Controls
                 ShowPanel(false);
                 return;
             }
-            // Both version strings must parse as one decimal under the current culture; otherwise
-            // Convert.ToDecimal throws and the panel keeps its previous state.
-            decimal currentVersion = Convert.ToDecimal(AppInfo.VersionString);
-            decimal testVersion = Convert.ToDecimal(app.app.versionNumber);
+            // Both version strings are compared part by part; if either cannot be read, the panel
+            // keeps its previous state.
+            Version currentVersion = ParseVersion(AppInfo.VersionString);
+            Version testVersion = ParseVersion(app.app.versionNumber);
+            if (currentVersion == null || testVersion == null)
+            {
+                return;
+            }
 
            
             if (currentVersion < testVersion)
@@ -141,6 +145,12 @@ namespace PelvoFen.Controls
                 ShowPanel(false);
             }
            
+        }
+
+        private static Version ParseVersion(string text)
+        {
+            text = text ?? "0";
+            return Version.TryParse(text.Contains(".") ? text : text + ".0", out var version) ? version : null;
         }
 
         private void UpdateTapped(object parameters)
