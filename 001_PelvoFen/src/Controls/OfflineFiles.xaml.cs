@@ -92,9 +92,13 @@ namespace PelvoFen.Controls
             }
 
             // Re-reads storage after the purge loop, so files deleted there are absent;
-            // FromOffline set in that loop is not carried into these new objects. Null entries are
-            // dropped, then newest Date first.
+            // FromOffline set in that loop is not carried into these new objects, so it is set
+            // again on them below. Null entries are dropped, then newest Date first.
             OfflineFileList = new ObservableCollection<EditTimestudyRequest>(OfflineStorageHelper.ReadOfflineFiles(App.DeviceInfoData.WorkCenter.Id).Where(x => x != null).ToList().OrderByDescending(x => x.Date).ToList());
+            foreach (var file in OfflineFileList)
+            {
+                file.FromOffline = true;
+            }
             // The panel hides itself whenever no records remain after the purge.
             IsOfflineVisible = OfflineFileList.Count > 0;
         }
