@@ -104,11 +104,12 @@ namespace PelvoFen.Controls
 
         void UnitSelected(WholePartialUnit unit)
         {
-            // The whole unit (id 0) only turns quantity on; the length and width flags keep
-            // whatever a previous selection set.
+            // The whole unit (id 0) turns quantity on and hides the length and width entries.
             if (unit.id == 0)//full only
             {
                 QuantityVisible = true;
+                LengthVisible = false;
+                WidthVisible = false;
             }
             else
             {
