@@ -16,7 +16,13 @@ namespace PelvoFen.Controls
             BindableProperty.Create(nameof(CloseCommand), typeof(Command), typeof(ScoreboardControl), null, BindingMode.TwoWay, propertyChanged: CommandChanged);
 
         public static readonly BindableProperty ScoreboardProperty =
-            BindableProperty.Create(nameof(Scoreboard), typeof(ScoreboardCalcs), typeof(ScoreboardControl), null, BindingMode.TwoWay, propertyChanged: null);
+            BindableProperty.Create(nameof(Scoreboard), typeof(ScoreboardCalcs), typeof(ScoreboardControl), null, BindingMode.TwoWay, propertyChanged: ScoreboardChanged);
+
+        static void ScoreboardChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != null)
+                ((ScoreboardControl)bindable).Test();
+        }
 
         /// <summary>
         /// Forwards the bound command to the close button, which has no binding of its own.
@@ -57,8 +63,8 @@ namespace PelvoFen.Controls
             {
                 SetValue(ScoreboardProperty, value);
                 OnPropertyChanged(nameof(Scoreboard));
-                // Test runs only when this setter is called from code. A XAML binding sets the
-                // value through SetValue and skips this setter.
+                // A XAML binding sets the value through SetValue and skips this setter; the
+                // property-changed callback runs Test in that case.
                 Test();
             }
         }
