@@ -82,13 +82,13 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void OldEditorRecordsAPhotoButOnlyUploadsAVideo()
+        public void OldEditorRecordsAPhotoAndAVideo()
         {
             Tablet.Run(OpenStudy("HomeTimeStudies") + AddMedia(Card, "AddPhotoLabel") + AddMedia(Video(), "AddVideoLabel"));
 
             var study = Study201();
             Assert.Contains(".jpeg\"", study);
-            Assert.DoesNotContain(".mp4\"", study);
+            Assert.Contains(".mp4\"", study);
             Assert.Contains(".mp4</Key>", Bucket());
         }
 
@@ -143,6 +143,13 @@ namespace PelvoFen.Tests
 
             Assert.Matches("\\(MediaView\\) \\[modal 1\\] ===\nImage \"" + MediaBase + "TORRONIXAcard\\.Line1\\.[^\"]*\\.jpeg\"", screen);
             Assert.Contains("CollectionView #PhotoList 0 rows", Tablet.Last(screen));
+            Assert.Contains("\"Media\":[]", Study201());
+
+            backEnd.Reset();
+            var spanish = Tablet.Run(Tablet.Login("Sam Carter") + "pick Picker@1 Espanol\npick Picker@0 \"Line 1\"\ntap HomeTimeStudies\ntap 201\nanswer Editar\n" +
+                "tap TimeStudyDetailPhotosVideos\n" + AddMedia(Card, "AddPhotoLabel") +
+                "back\ntap 201\nanswer Editar\ntap TimeStudyDetailPhotosVideos\ntap .jpeg\nanswer \"Eliminar foto\"\nwait 500");
+            Assert.Contains("CollectionView #PhotoList 0 rows", Tablet.Last(spanish));
             Assert.Contains("\"Media\":[]", Study201());
         }
 

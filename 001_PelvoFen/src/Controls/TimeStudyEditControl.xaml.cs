@@ -670,6 +670,7 @@ namespace PelvoFen.Controls
                 if (photo != null)
                 {
                     var photoURL = await UploadPhotoVideoFile(photo, UploadFileType.photo);
+                    if (string.IsNullOrEmpty(photoURL)) return;
                     // TimeStudy.Id is nullable and cast here, so the study must already have an
                     // id.
                     await TimeStudyHelper.MaintainACardStaticFile((int)TimeStudy.Id, photoURL, false);
@@ -704,6 +705,8 @@ namespace PelvoFen.Controls
                 if (video != null)
                 {
                     var videoURL = await UploadPhotoVideoFile(video, UploadFileType.video);
+                    if (string.IsNullOrEmpty(videoURL)) return;
+                    await TimeStudyHelper.MaintainACardStaticFile((int)TimeStudy.Id, videoURL, false);
 
                     System.IO.File.Delete(video.FullPath);
                 }
@@ -776,7 +779,7 @@ namespace PelvoFen.Controls
                 await mv.DisplayMedia(photo.Url);
                 await Application.Current.MainPage.Navigation.PushModalAsync(mv);
             }
-            else if (action == "Delete Photo")
+            else if (action == deletePhotoPrompt)
             {
                 var success = await TimeStudyHelper.DeletePhoto(photo.Url);
 
@@ -899,7 +902,7 @@ namespace PelvoFen.Controls
             {
                 // Completion stops all timers and saves with flag 2. The form is then closed as
                 // Completed.
-                await SaveTimeStudy(TimeStudy, 2, true, true);
+                if (!await SaveTimeStudy(TimeStudy, 2, true, true)) return;
 
                 CloseForm(FormState.Completed, TimeStudy, false);
             }
@@ -983,6 +986,7 @@ namespace PelvoFen.Controls
 
                 var transactions = await InventoryHelper.GetInventoryTransactionsByACardHeaderId(ACardHeaderId, App.DeviceInfoData.WorkCenter.Id);
 
+                if (transactions != null)
                 foreach (var transaction in transactions.Transactions)
                 {
 
@@ -1161,7 +1165,7 @@ namespace PelvoFen.Controls
 
             await GetContainer(TimeStudy.ContainerId);
             OnPropertyChanged("TimeStudy");
-            ContainerRecorded = true;
+            ContainerRecorded = containerId != 0;
         }
 
         private void SelectText(object sender, FocusEventArgs e)
@@ -1332,7 +1336,7 @@ namespace PelvoFen.Controls
             else
             {
                 // Zero id, zero quantity and an empty part number represent "no container".
-                // ContainerRecorded is still set to true by SaveContainer.
+                // SaveContainer sets ContainerRecorded to false for a zero id.
                 await SaveContainer(0, 0, "", 0);
                 await SaveTimeStudy(TimeStudy, 1, false, false);
                 UsageButtonColor = "Red";
