@@ -45,6 +45,12 @@ namespace PelvoFen.Controls
         private static void TimeStudyEmployeePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var b = (TimeStudyEmployeeButtonII)bindable;
+            if (oldValue is TimeStudyEmployee oldEmployee)
+            {
+                oldEmployee.TimerStarted -= b.TimerStarted;
+                oldEmployee.TimerStopped -= b.TimerStopped;
+                oldEmployee.Tick -= b.OnTick;
+            }
             b.InitButton();
         }
 
@@ -96,6 +102,10 @@ namespace PelvoFen.Controls
                 // "hh" is the hour component only, so whole days are not shown; 1 day 2 h 5 min
                 // prints "02:05:00".
                 ButtonTime = TimeStudyEmployee.TotalTime().ToString(@"hh\:mm\:ss");
+                ButtonBackgroundColor = TimeStudyEmployee.IsRunning ? "Red" : "Green";
+                TimeStudyEmployee.TimerStarted -= TimerStarted;
+                TimeStudyEmployee.TimerStopped -= TimerStopped;
+                TimeStudyEmployee.Tick -= OnTick;
                 TimeStudyEmployee.TimerStarted += TimerStarted;
                 TimeStudyEmployee.TimerStopped += TimerStopped;
                 TimeStudyEmployee.Tick += OnTick;
