@@ -16,11 +16,11 @@ namespace PelvoFen.Controls
 		public delegate void TimeStudySelected(object sender, TimeStudySelectedEventArgs e);
 		public event TimeStudySelected OnTimeStudySelected;
 		/// <summary>
-		/// Registered under the name "TimeStudy" while the property is TimeStudies, so bindings by
-		/// name must use "TimeStudy".
+		/// Registered under the name "TimeStudies", matching the property, so bindings by
+		/// name use "TimeStudies".
 		/// </summary>
 		public static readonly BindableProperty TimeStudiesProperty =
-			BindableProperty.Create("TimeStudy",
+			BindableProperty.Create(nameof(TimeStudies),
 						typeof(ObservableCollection<TimeStudy>),
 						typeof(TimeStudyList),
 						defaultValue: null,
