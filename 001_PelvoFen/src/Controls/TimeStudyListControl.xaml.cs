@@ -303,7 +303,7 @@ namespace PelvoFen.Controls
                     // OrderByDescending replaces the earlier ordering rather than refining it.
                     // Because LINQ ordering is stable, studies with the same Date keep their
                     // WoodshopId order, newest dates first.
-                    if (App.IsWoodShop)
+                    if (App.IsWoodShop && getTimestudyListResponse.TimeStudies != null)
                     {
                         getTimestudyListResponse.TimeStudies = getTimestudyListResponse.TimeStudies.OrderBy(x => x.WoodshopId)
                                                                                                    .OrderByDescending(x => x.Date)
@@ -486,6 +486,11 @@ namespace PelvoFen.Controls
             // Details are cleared before saving, so the update sends the study without them.
             // Anything not containing "Success" is shown to the user as the error text.
             var timestudy = await TimeStudyHelper.GetTimeStudyById(timeStudyId);
+
+            if (timestudy == null)
+            {
+                return false;
+            }
 
             timestudy.Details.Clear();
             var saveTimestudy = await TimeStudyHelper.UpdateTimestudy(timestudy, 2);
