@@ -147,10 +147,18 @@ namespace PelvoFen.Helpers
         /// </summary>
         public async Task<StatusResponse> ProcessBatch(BatchHeader batchHeader)
         {
-            //Calculate
-            await CalculateFractionals(batchHeader.id);
-            //Consolidate
-            await ConsolidateBatch(batchHeader.id);
+            try
+            {
+                //Calculate
+                await CalculateFractionals(batchHeader.id);
+                //Consolidate
+                await ConsolidateBatch(batchHeader.id);
+            }
+            catch (Exception err)
+            {
+                await Application.Current.MainPage.DisplayAlert("Error - ProcessBatch", err.ToString(), "Ok");
+                return null;
+            }
 
             var processInventoryBatch = new ProcessInventoryBatch
             {
@@ -240,7 +248,8 @@ namespace PelvoFen.Helpers
             foreach (var d in batch.batch.details)
             {
                 d.qty = CalculateDetailQuantity(d, wood, cardboard);
-                await UpdateDetailRecord(d);
+                if (await UpdateDetailRecord(d) == null)
+                    throw new InvalidOperationException("Detail " + d.id + " could not be updated.");
             }
         }
 
@@ -270,15 +279,16 @@ namespace PelvoFen.Helpers
                         // The first detail of the group is used as the template for the merged
                         // record. Its memo and dimensions are the ones kept.
                         BatchDetail saveTransaction = consolidateDetails[0];
+                        saveTransaction.qty = totalQuantity;
+                        if (await AddDetailRecord(saveTransaction) == null)
+                            throw new InvalidOperationException("Merged detail for inventory " + groupInventoryId + " could not be added.");
                         foreach (var deleteTransaction in consolidateDetails)
                         {
-                            // Every record in the group is deleted, including the template, and
-                            // one new record is then added with the total. If an add fails after
-                            // the deletes, that group's quantity is lost on the server.
+                            // One new record is first added with the total, and every record in
+                            // the group is then deleted, including the template. If the add
+                            // fails, the group's records are left in place.
                             await DeleteDetailRecord(deleteTransaction.id);
                         }
-                        saveTransaction.qty = totalQuantity;
-                        await AddDetailRecord(saveTransaction);
                     }
                 }
             }
