@@ -227,11 +227,13 @@ namespace PelvoFen.ViewModels
 
                 foreach (var photo in cameraPhotos)
                 {
-                    Request.Media.Add(photo);
+                    if (!Request.Media.Contains(photo))
+                        Request.Media.Add(photo);
                 }
                 foreach (var video in cameraVideos)
                 {
-                    Request.Media.Add(video);
+                    if (!Request.Media.Contains(video))
+                        Request.Media.Add(video);
                 }
                 // At least one item of evidence is required; Media still holds the request's
                 // existing items when this count is taken.
@@ -247,8 +249,8 @@ namespace PelvoFen.ViewModels
                 {
                     Request.EndDateTime = localTime;
                 }
-                // On failure Request.Media keeps the captures already added, so a retry from the
-                // same view model adds them again.
+                // On failure Request.Media keeps the captures already added; a retry from the
+                // same view model skips those already present.
                 StatusResponse<GetTimeStudyResponse> message = await ApiClient.Dispatch(Request);
                 if (message.StatusCode != HttpStatusCode.OK)
                 {
@@ -261,6 +263,7 @@ namespace PelvoFen.ViewModels
             }
             catch (Exception e)
             {
+                IsRunning = false;
                 await _messageService.ShowAsync(e.Message);
                 return false;
             }
