@@ -135,7 +135,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void RepackBeginsAStudyOnTheChosenCard()
         {
-            var screen = Tablet.Run(Tablet.Login("Sam Carter") + "tap HomeRepack\nanswer Repack\nselect lstAcards 2\nanswer Yes");
+            var screen = Tablet.Run(Tablet.Login("Sam Carter") + "tap HomeRepack\nanswer Repack\ntype acardSearchBar R240106\nselect lstAcards 0\nanswer Yes");
 
             Assert.Contains("Begin working on Acard R240106?", screen);
             Assert.Contains("(EditTimeStudy)", Tablet.Last(screen));

@@ -140,15 +140,15 @@ namespace PelvoFen.ViewModels
 
         /// <summary>
         /// Filters run over all of DataList, not just FilteredList, so cards this user already
-        /// holds can also match. The field values are lowercased but the search terms are not, so
-        /// upper-case input will not match.
+        /// holds can also match. Both the field values and the search terms are lowercased, so
+        /// matching ignores case.
         /// </summary>
         public void FilterList(string acard, string po, string intlpart)
         {
             var list = DataList.AsQueryable().Where(x =>
-            (string.IsNullOrEmpty(acard) || x.Acard_Num_Ref.ToLower().Contains(acard))
-            && (string.IsNullOrEmpty(po) || x.PO_Num.ToLower().Contains(po))
-            && (string.IsNullOrEmpty(intlpart) || x.Intl_Part.ToLower().Contains(intlpart))
+            (string.IsNullOrEmpty(acard) || x.Acard_Num_Ref.ToLower().Contains(acard.ToLower()))
+            && (string.IsNullOrEmpty(po) || x.PO_Num.ToLower().Contains(po.ToLower()))
+            && (string.IsNullOrEmpty(intlpart) || x.Intl_Part.ToLower().Contains(intlpart.ToLower()))
             ).Take(25).ToList();
 
             FilteredList = list;
