@@ -29,6 +29,8 @@ namespace PelvoFen.Tests
         {
             var screen = Tablet.Run(Sam + "tap HomeActiveEmployees\npick Picker \"Line 1\"\ntap Absent@0\ntap \"No Status@1\"");
 
+            Assert.Contains("Picker \"All\" of", Step(screen, "tap HomeActiveEmployees"));
+            Assert.Contains("CollectionView 11 rows", Step(screen, "tap HomeActiveEmployees"));
             Assert.Contains("[1] \"Pat Morgan\"", screen);
             Assert.Equal(2, Field("api/timestudy/employeeinfo", "employeeName", "Luis Garcia", "atWork"));
             Assert.Equal(0, Field("api/timestudy/employeeinfo", "employeeName", "Pat Morgan", "atWork"));

@@ -91,9 +91,9 @@ namespace PelvoFen.Views
         }
         private void WorkCenterChanged(WorkCenter workCenter)
         {
-            // Keeps only exact homeWorkcenterId matches, so picking the added "All" entry (Id 0)
-            // shows only employees whose home id is 0, not every employee.
-            Employees = _allEmployees.Where(x => x.homeWorkcenterId == workCenter.Id).OrderBy(x => x.employeeName).ToList();
+            // Keeps only exact homeWorkcenterId matches, except that picking the added "All" entry
+            // (Id 0) shows every employee.
+            Employees = _allEmployees.Where(x => workCenter.Id == 0 || x.homeWorkcenterId == workCenter.Id).OrderBy(x => x.employeeName).ToList();
         }
         private async void ChangeHomeWorkCenterTapped(object parameters)
         {
