@@ -369,6 +369,7 @@ namespace PelvoFen.Views
 			response = await employeeHelper.UpdateEmployee(employee);
 			if (!response.IsError)
 			{
+				selectedEmployee.IsActive = true;
 				AttendanceInfo.Remove(selectedEmployee);
 			}
 			else
