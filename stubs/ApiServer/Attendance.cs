@@ -124,8 +124,7 @@ namespace ApiServer
                 {
                     lastEnd = day.AddDays(1).AddSeconds(-1);
                 }
-                // Stamped at the end of that day, when the nightly close runs (the app dates its
-                // correction by modifiedDateTime).
+                // Stamped at the end of that day, when the nightly close runs.
                 AddTa(t.employeeId, 2, lastEnd, 3, "Automatic clock-out", 1).modifiedDateTime = day.AddDays(1).AddSeconds(-1);
             }
         }

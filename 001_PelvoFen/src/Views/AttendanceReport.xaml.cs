@@ -519,11 +519,11 @@ namespace PelvoFen.Views
                             }
                             break;
                         case TransactionType.clockout:
-                            // The date comes from modifiedDateTime, while the picker was seeded
-                            // from localTransactionDateTime, and one hour is added to the picked
-                            // time. A pick of 17:00 is stored as 18:00 on the modified date. The
-                            // row's transaction object is changed in place before the update call.
-                            SelectedClockOutTransaction.roundedDateTime = SelectedClockOutTransaction.modifiedDateTime.Date + e.SaveTime.Add(new TimeSpan(1, 0, 0));
+                            // The date comes from localTransactionDateTime, which also seeded the
+                            // picker, and one hour is added to the picked time. A pick of 17:00 is
+                            // stored as 18:00 on the row's local date. The row's transaction
+                            // object is changed in place before the update call.
+                            SelectedClockOutTransaction.roundedDateTime = SelectedClockOutTransaction.localTransactionDateTime.Date + e.SaveTime.Add(new TimeSpan(1, 0, 0));
                             var clockOutResult = await AttendanceHelper.UpdateTATransaction(SelectedClockOutTransaction);
 
                             if (!clockOutResult)
