@@ -54,12 +54,12 @@ namespace PelvoFen.Views
             {
                 // A repeat read of the same code is ignored by the set, so the count only grows
                 // with distinct codes.
-                scannedBarcodes.Add(result.Text);
+                bool added = scannedBarcodes.Add(result.Text);
 
                 BarcodesScannedDescription(scannedBarcodes);
 
                 // Quantity of zero or less never matches, leaving Cancel as the only exit.
-                if (BarcodeQuantity == scannedBarcodes.Count)
+                if (added && BarcodeQuantity == scannedBarcodes.Count)
                 {
                     ReturnBarcodes(scannedBarcodes);
                 }
