@@ -218,6 +218,10 @@ namespace PelvoFen.Views
         private void OnSearchTextChanged()
 
         {
+            if (allContainers == null)
+            {
+                return;
+            }
             IsBusy = true;
             Containers = GetSearchResults(allContainers, SearchText);
             IsBusy = false;
