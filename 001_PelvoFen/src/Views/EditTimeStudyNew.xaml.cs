@@ -174,7 +174,7 @@ namespace PelvoFen.Views
         }
         private void CancelBreakLunchTapped(object obj)
         {
-            TimeStudyPopup.IsOpen = false;
+            HideAllPopupControls();
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace PelvoFen.Views
 
         private void CancelTapped(object sender, TimeStudyActions.CancelOptionEventArgs e)
         {
-            TimeStudyPopup.IsOpen = false;
+            HideAllPopupControls();
         }
 
         private void TimeStudySelectedTapped(object parm)
