@@ -116,8 +116,9 @@ namespace PelvoFen.Views
             Hours.Text = "0";
             Minutes.Text = "0";
             Seconds.Text = "0";
-            // The reference is dropped without stopping it, so a running timer keeps firing and
-            // keeps counting from zero after the reset.
+            // Any running timer is stopped and released before the reference is dropped.
+            viewModel.Timer?.Stop();
+            viewModel.Timer?.Dispose();
             viewModel.Timer = null;
             mins = 0;
             secs = 0;
@@ -134,9 +135,8 @@ namespace PelvoFen.Views
             try
             {
                 Stop.IsEnabled = false;
-                // Throws if Stop is pressed with no timer, for example after Clear. The catch
-                // returns before IsBusy is reset, so the page stays busy.
-                viewModel.Timer.Stop();
+                // No timer may exist, for example after Clear; the count is still copied.
+                viewModel.Timer?.Stop();
                 viewModel.Timer = null;
                 Minutes.Text = mins.ToString();
                 Seconds.Text = secs.ToString();
@@ -145,6 +145,7 @@ namespace PelvoFen.Views
             catch (Exception ex)
             {
                 await DisplayAlert("An Error Occurred - EnterTimestudy - Stop_Clicked", ex.Message, "Ok");
+                IsBusy = false;
                 return;
             }
 
@@ -166,22 +167,21 @@ namespace PelvoFen.Views
                 return;
             }
 
-            // Convert.ToInt32 and Convert.ToDecimal throw on non-numeric text. This handler has no
-            // try, so such input is not reported as an alert.
-            if (String.IsNullOrEmpty(NumberOfWorkers.Text) || Convert.ToInt32(NumberOfWorkers.Text) == 0)
+            // Text that does not parse as a number is reported with the same alert as an empty box.
+            if (String.IsNullOrEmpty(NumberOfWorkers.Text) || !int.TryParse(NumberOfWorkers.Text, out var workers) || workers == 0)
             {
                 await DisplayAlert("Error", "Please enter number of workers", "OK");
                 IsBusy = false;
                 return;
             }
-            if (String.IsNullOrEmpty(Quantity.Text) || Convert.ToDecimal(Quantity.Text) <= 0)
+            if (String.IsNullOrEmpty(Quantity.Text) || !decimal.TryParse(Quantity.Text, out var quantity) || quantity <= 0)
             {
                 await DisplayAlert("Error", "Quantity must be greater than 0", "OK");
                 IsBusy = false;
                 return;
             }
 
-            if (String.IsNullOrEmpty(Packages.Text) || Convert.ToDecimal(Packages.Text) <= 0)
+            if (String.IsNullOrEmpty(Packages.Text) || !decimal.TryParse(Packages.Text, out var packages) || packages <= 0)
             {
                 await DisplayAlert("Error", "Packages must be greater than 0", "OK");
                 IsBusy = false;
@@ -196,8 +196,7 @@ namespace PelvoFen.Views
                 return;
             }
 
-            // Picking Cancel or dismissing the sheet matches no case. DeductLunch keeps its
-            // earlier value and the record is still submitted.
+            // Picking Cancel or dismissing the sheet ends the submit without creating a record.
             var action = await DisplayActionSheet("Lunch", "Cancel", null, "Subtract For Lunch", "No Lunch");
             switch (action)
             {
@@ -207,6 +206,9 @@ namespace PelvoFen.Views
                 case "No Lunch":
                     viewModel.Request.DeductLunch = false;
                     break;
+                default:
+                    IsBusy = false;
+                    return;
             }
             var workcenterList = App.WorkCenters;
             // FirstOrDefault gives null when no name matches, and selectedWorkcenter.Id then
@@ -336,20 +338,20 @@ namespace PelvoFen.Views
                 return;
             }
 
-            if (String.IsNullOrEmpty(NumberOfWorkers.Text) || Convert.ToInt32(NumberOfWorkers.Text) == 0)
+            if (String.IsNullOrEmpty(NumberOfWorkers.Text) || !int.TryParse(NumberOfWorkers.Text, out var workers) || workers == 0)
             {
                 await DisplayAlert("Error", "Please enter number of workers", "OK");
                 IsBusy = false;
                 return;
             }
-            if (String.IsNullOrEmpty(Quantity.Text) || Convert.ToDecimal(Quantity.Text) <= 0)
+            if (String.IsNullOrEmpty(Quantity.Text) || !decimal.TryParse(Quantity.Text, out var quantity) || quantity <= 0)
             {
                 await DisplayAlert("Error", "Quantity must be greater than 0", "OK");
                 IsBusy = false;
                 return;
             }
 
-            if (String.IsNullOrEmpty(Packages.Text) || Convert.ToDecimal(Packages.Text) <= 0)
+            if (String.IsNullOrEmpty(Packages.Text) || !decimal.TryParse(Packages.Text, out var packages) || packages <= 0)
             {
                 await DisplayAlert("Error", "Packages must be greater than 0", "OK");
                 IsBusy = false;
