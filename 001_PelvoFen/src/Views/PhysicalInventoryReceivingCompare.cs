@@ -184,10 +184,9 @@ namespace PelvoFen.Views
                 // compared back and mirrored into the batch they came from.
                 if (transaction1.description != "Missing")
                 {
-                    // Lines are matched on inventoryId and TransactionType only. When several rows
-                    // share both, for example partials of different sizes, only the first is
-                    // compared.
-                    var transaction2 = batch2.details.Where(x => x.inventoryId == transaction1.inventoryId && x.TransactionType == transaction1.TransactionType).FirstOrDefault();
+                    // Lines are matched on inventoryId, TransactionType and all four dimensions,
+                    // so partials of different sizes are each compared with their own size.
+                    var transaction2 = batch2.details.Where(x => x.inventoryId == transaction1.inventoryId && x.TransactionType == transaction1.TransactionType && x.lengthft == transaction1.lengthft && x.lengthin == transaction1.lengthin && x.widthft == transaction1.widthft && x.widthin == transaction1.widthin).FirstOrDefault();
 
                     if (transaction2 == null)
                     {
