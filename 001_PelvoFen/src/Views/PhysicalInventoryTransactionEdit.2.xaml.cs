@@ -152,7 +152,8 @@ namespace PelvoFen.Views
                 // The raw material lists must be loaded before CalculateForRawMaterialType reads
                 // the "l" and "w" values of the selected material.
                 await LoadRawMaterialLists();
-                CalculateForRawMaterialType();
+                if (!isReceiving)
+                    CalculateForRawMaterialType();
             }
             catch (Exception ex)
             {
@@ -260,9 +261,9 @@ namespace PelvoFen.Views
                         validWidth = int.TryParse(widthArray[1], out widthIn2);
                     else if (!shorty && widthArray[0].Equals("8"))
                     {
-                        // Only a lone "8" reaches this branch; appending 3 parses it as 83 and
+                        // Only a lone "8" reaches this branch; it is parsed as 8 and
                         // switches the minimum width from 12 to 5 for the range checks below.
-                        validWidth = int.TryParse(widthArray[0] + 3, out widthIn);
+                        validWidth = int.TryParse(widthArray[0], out widthIn);
                         shorty = true;
                     }
                     else if (shorty && widthArray[0].EndsWith("3"))
