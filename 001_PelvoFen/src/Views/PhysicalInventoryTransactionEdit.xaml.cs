@@ -182,8 +182,7 @@ namespace PelvoFen.Views
 
         /// <summary>
         /// These are async void, so the constructor doesn't wait for them. BatchDetail stays null
-        /// until both material lists have loaded, and a Save tap before then would meet a null
-        /// BatchDetail.
+        /// until both material lists have loaded, and a Save tap before then does nothing.
         /// </summary>
         async private void BindPage(int batchId)
         {
@@ -346,6 +345,11 @@ namespace PelvoFen.Views
 
         async private void SaveTapped(object sender, EventArgs e)
         {
+            if (BatchDetail == null)
+            {
+                return;
+            }
+
             this.IsBusy = true;
 
             string ValidationMessage = ValidateData();
