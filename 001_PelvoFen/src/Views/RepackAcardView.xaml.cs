@@ -88,6 +88,10 @@ namespace PelvoFen.Views
                     cb.IsChecked = false;
                     return;
                 }
+                foreach(var sc in selectedCards)
+                {
+                    sc.IsSelected = false;
+                }
             }
             if (cb.IsChecked == true)
             {
