@@ -165,6 +165,10 @@ namespace PelvoFen.Views
         private void EmpoyeeSearched(object sender, TextChangedEventArgs e)
         {
             //Filter the List
+            if (unfilteredEmployees == null)
+            {
+                return;
+            }
             string normalizedQuery = e.NewTextValue?.ToLower() ?? "";
             // Search runs over all workers, not just the chosen work center; an empty query keeps
             // everyone because every string contains the empty string.
