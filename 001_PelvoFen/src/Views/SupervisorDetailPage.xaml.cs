@@ -77,10 +77,9 @@ namespace PelvoFen.Views
                     Id = supervisorTimeId
                 };
 
-                // A null response or a 400 leaves TimeEntry unset; any other status, including
-                // other failures, is treated as success and its Content is used.
+                // A null response or a status other than a success code leaves TimeEntry unset.
                 var response = await ApiClient.Dispatch(request);
-                if (response != null && response.StatusCode != HttpStatusCode.BadRequest)
+                if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
                 {
                     var timeEntry = response.Content;
                     // The pickers bind to TSStart/TSEnd as TimeSpan, so only the time of day is
@@ -120,7 +119,7 @@ namespace PelvoFen.Views
                 if(this.TimeEntry.Id == 0)
                 {
                     var response = await CreateEntry();
-                    if (response != null && response.StatusCode != HttpStatusCode.BadRequest)
+                    if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
                     {
                         await this.DisplayAlert("Success!", "Entry has been created successfully", "Ok");
                         // After a create the whole shell is replaced instead of popping, so the
@@ -135,7 +134,7 @@ namespace PelvoFen.Views
                 else
                 {
                     var response = await this.UpdateEntry(this.TimeEntry);
-                    if (response != null && response.StatusCode != HttpStatusCode.BadRequest)
+                    if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
                     {
                         await this.DisplayAlert("Success!", "Entry has been updated successfully", "Ok");
                         await this.Navigation.PopAsync();
