@@ -47,9 +47,8 @@ namespace PelvoFen.Views
             TimeRecordHelper.Date = DateTime.Today.ToShortDateString();
             var employees = await TimeRecordHelper.GetTimeRecords();
             // Strips every "E" from the key to match EmployeeNumber, e.g. "E123" to "123". With no
-            // match, LastOrDefault returns null and reading WorkcenterName throws; the ?. does not
-            // guard it.
-            employee.WorkCenter = employees.Where(x => x.EmployeeNumber == employee.EmployeeKeyId.Replace("E", ""))?.LastOrDefault().WorkcenterName;
+            // match, LastOrDefault returns null and WorkCenter is set to null.
+            employee.WorkCenter = employees.Where(x => x.EmployeeNumber == employee.EmployeeKeyId.Replace("E", ""))?.LastOrDefault()?.WorkcenterName;
             VMInfo.SelectedEmloyee = employee;
             ActivityIndicator1.IsRunning = false;
             ActivityIndicator1.IsVisible = false;
