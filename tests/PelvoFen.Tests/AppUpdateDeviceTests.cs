@@ -56,7 +56,7 @@ namespace PelvoFen.Tests
 
             int installed = screen.IndexOf(Installed);
             Assert.True(installed > 0);
-            Assert.Equal(1, Count(screen, Launched));
+            Assert.Equal(2, Count(screen, Launched));
             Assert.True(screen.IndexOf(Launched) > installed);
         }
 

@@ -64,12 +64,12 @@ namespace PelvoFen.Droid.Classes
             // Setup receiver if package name is known
             if (!string.IsNullOrEmpty(packageName))
             {
-                // Runs on the install broadcast: it launches the fixed package given here, not the
-                // one just installed, and then calls the caller's callback.
+                // Runs on the install broadcast: it launches the package just installed, and then
+                // calls the caller's callback.
                 Action launchAction = () =>
                 {
                     // LAUNCH THE APP HERE
-                    LaunchApp("com.example.appinstaller");
+                    LaunchApp(packageName);
                     onInstallComplete?.Invoke();
                 };
                 // Each call replaces the field, so an earlier receiver stays registered with
