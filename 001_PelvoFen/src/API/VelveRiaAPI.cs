@@ -102,7 +102,7 @@ namespace PelvoFen.Api
             var model_json = JsonConvert.SerializeObject(model, Formatting.Indented, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Include
-            }).ToString();
+            });
             StringContent content = new StringContent(model_json, System.Text.Encoding.UTF8, "application/json");
             return content;
 

@@ -211,8 +211,8 @@ namespace PelvoFen.Controls
                     AcardNumber = ACardField,
                     PONum = PONumberField,
                     IntlPart = PartNumberField,
-                    Quantity = Convert.ToDecimal(response.Content.TimeStudy.Quantity),
-                    Packages = Convert.ToDecimal(response.Content.TimeStudy.Packages)
+                    Quantity = response.Content.TimeStudy.Quantity,
+                    Packages = response.Content.TimeStudy.Packages
                 };
 
                 var eventArgs = new FormClosedEventArgs()

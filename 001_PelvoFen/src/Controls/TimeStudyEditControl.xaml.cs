@@ -671,9 +671,7 @@ namespace PelvoFen.Controls
                 {
                     var photoURL = await UploadPhotoVideoFile(photo, UploadFileType.photo);
                     if (string.IsNullOrEmpty(photoURL)) return;
-                    // TimeStudy.Id is nullable and cast here, so the study must already have an
-                    // id.
-                    await TimeStudyHelper.MaintainACardStaticFile((int)TimeStudy.Id, photoURL, false);
+                    await TimeStudyHelper.MaintainACardStaticFile(TimeStudy.Id, photoURL, false);
 
                     System.IO.File.Delete(photo.FullPath);
                 }
@@ -706,7 +704,7 @@ namespace PelvoFen.Controls
                 {
                     var videoURL = await UploadPhotoVideoFile(video, UploadFileType.video);
                     if (string.IsNullOrEmpty(videoURL)) return;
-                    await TimeStudyHelper.MaintainACardStaticFile((int)TimeStudy.Id, videoURL, false);
+                    await TimeStudyHelper.MaintainACardStaticFile(TimeStudy.Id, videoURL, false);
 
                     System.IO.File.Delete(video.FullPath);
                 }

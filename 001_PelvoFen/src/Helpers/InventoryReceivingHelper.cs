@@ -226,7 +226,7 @@ namespace PelvoFen.Helpers
                 // unchanged.
                 if (detailSize == 0)
                     return batchDetail.qty;
-                float rawMaterialSize = (float)cardboardMaterial.length * (float)cardboardMaterial.width;
+                float rawMaterialSize = cardboardMaterial.length * cardboardMaterial.width;
                 float multiplier = detailSize / rawMaterialSize;
                 return batchDetail.qty * multiplier;
             }

@@ -600,7 +600,7 @@ namespace PelvoFen.Views
 
                 // Paused jobs restart only if the schedule allows it. Otherwise they stay stopped
                 // until the user restarts them.
-                if (Convert.ToBoolean(FoundSchedule.ContinueAfterBreak)) {
+                if (FoundSchedule.ContinueAfterBreak) {
                     foreach (var timestudy in PausedTimeStudies) {
                         timestudy.StartTimeStudies();
                     }

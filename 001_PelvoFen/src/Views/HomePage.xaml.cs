@@ -280,10 +280,10 @@ namespace PelvoFen.Views
 
             foreach (var c in alertControlList)
             {
-                // The alert panel type is resolved from its runtime type name and its public
-                // parameterless Start method is invoked by reflection; every panel added above
-                // must expose such a method, or GetMethod returns null and the Invoke call throws.
-                Type type = Type.GetType(c.GetType().ToString());
+                // The alert panel's public parameterless Start method is found on its runtime type
+                // and invoked by reflection; every panel added above must expose such a method, or
+                // GetMethod returns null and the Invoke call throws.
+                Type type = c.GetType();
                 System.Reflection.MethodInfo start = type.GetMethod("Start");
                 start.Invoke(c, null);
             }

@@ -219,8 +219,8 @@ namespace PelvoFen.Views
                     AcardNumber = selectedCard.Acard_Num_Ref,
                     PONum = selectedCard.PO_Num,
                     IntlPart = selectedCard.Intl_Part,
-                    Quantity = Convert.ToDecimal(createResponse.Content.TimeStudy.Quantity),
-                    Packages = Convert.ToDecimal(createResponse.Content.TimeStudy.Packages)
+                    Quantity = createResponse.Content.TimeStudy.Quantity,
+                    Packages = createResponse.Content.TimeStudy.Packages
                 };
 
                 var wcr = new GetWorkcenterListRequest();
