@@ -103,8 +103,7 @@ namespace PelvoFen.Api
             {
                 NullValueHandling = NullValueHandling.Include
             });
-            StringContent content = new StringContent(model_json, System.Text.Encoding.UTF8, "application/json");
-            return content;
+            return new StringContent(model_json, System.Text.Encoding.UTF8, "application/json");
 
             #endregion
         }
@@ -120,17 +119,14 @@ namespace PelvoFen.Api
             // here.
             IDictionary<string, string> dic = JsonConvert.DeserializeObject<IDictionary<string, string>>(json);
             IEnumerable<string> items = dic.Where(x => x.Value != null).Select(x => HttpUtility.UrlEncode(x.Key) + "=" + HttpUtility.UrlEncode(x.Value));
-            string queryString = "?" + String.Join("&", items);
-
-            return queryString;
+            return "?" + String.Join("&", items);
         }
 
         public string CleanJsonFromHttpResponse(HttpResponseMessage result)
         {
             var json = result.Content.ReadAsStringAsync().Result;
             // Strips every escaped quote. For example, {\"a\":1} becomes {a:1}.
-            var c = json.Replace("\\\"", "");
-            return c;
+            return json.Replace("\\\"", "");
 
 
         }

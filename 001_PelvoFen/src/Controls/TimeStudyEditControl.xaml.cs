@@ -1045,9 +1045,7 @@ namespace PelvoFen.Controls
         {
             // refresh timestudy header record
             var timeStudyHelper = new TimeStudyHelper();
-            var timeStudy = await timeStudyHelper.GetTimeStudyById(timeStudyId);
-
-            return timeStudy;
+            return await timeStudyHelper.GetTimeStudyById(timeStudyId);
         }
 
         private void PostUsageFormLoad()
@@ -1420,8 +1418,7 @@ namespace PelvoFen.Controls
         /// </summary>
         private string CurrentTimeStudy()
         {
-            var currentTimeStudy = TimeStudy.AcardNumber + " - " + TimeStudy.IntlPart + " - " + TimeStudy.PONum;
-            return currentTimeStudy;
+            return TimeStudy.AcardNumber + " - " + TimeStudy.IntlPart + " - " + TimeStudy.PONum;
         }
 
         private void FavoritedTapped(object obj)

@@ -22,9 +22,7 @@ namespace PelvoFen.Helpers
 		public AmazonS3Client GetAWSS3Client(RegionEndpoint region, string accessKey, string secretKey)
 		{
 			AWSCredentials credentials = new BasicAWSCredentials(accessKey, secretKey);
-			var client = new AmazonS3Client(accessKey, secretKey, region);
-
-			return client;
+			return new AmazonS3Client(accessKey, secretKey, region);
 		}
 
 		public async Task<List<S3Object>> GetS3Objects(RegionEndpoint region, string accessKey, string secretKey, string awsBucket)
@@ -53,9 +51,7 @@ namespace PelvoFen.Helpers
 			};
 
 			// The response holds an open stream that the caller must dispose.
-			GetObjectResponse response = await client.GetObjectAsync(request);
-
-			return response;
+			return await client.GetObjectAsync(request);
 		}
 
 		public async Task<bool> UploadS3Object(RegionEndpoint region, string accessKey, string secretKey, string bucket, string filePath, string fileName)
@@ -153,9 +149,7 @@ namespace PelvoFen.Helpers
 				Verb = HttpVerb.GET
 			};
 
-			var resultURL = s3Client.GetPreSignedURL(request);
-
-			return resultURL;
+			return s3Client.GetPreSignedURL(request);
 		}
 
 	}

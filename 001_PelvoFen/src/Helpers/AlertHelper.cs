@@ -12,8 +12,7 @@ namespace PelvoFen.Helpers
         /// </summary>
         public async Task<string> DisplayActionSheet(string title, string cancelText, params string[] options)
         {
-            var result = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(title, cancelText, null, options);
-            return result;
+            return await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(title, cancelText, null, options);
         }
     }
 }

@@ -103,9 +103,7 @@ namespace PelvoFen.Helpers
 
 			try
 			{
-				var response = await ApiClient.Dispatch(request);
-
-				return response;
+				return await ApiClient.Dispatch(request);
 			}
 			catch (Exception ex)
 			{

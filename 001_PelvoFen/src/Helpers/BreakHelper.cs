@@ -47,9 +47,7 @@ namespace PelvoFen.Helpers
 			try
 			{
 				// 900000 ms is 15 minutes.
-				int delayPeriod = 900000;
-
-				return delayPeriod;
+				return 900000;
 			}
 			catch (Exception ex)
 			{

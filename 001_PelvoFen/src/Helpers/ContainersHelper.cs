@@ -30,9 +30,7 @@ namespace PelvoFen.Helpers
                 var resp = await ApiClient.Dispatch<Containers>(req);
 
                 //filter by only parent containers
-                var parents = resp.Content.containers.Where(x => x.parentId == 0).ToList();
-
-                return parents;
+                return resp.Content.containers.Where(x => x.parentId == 0).ToList();
             }
             catch (Exception e)
             {

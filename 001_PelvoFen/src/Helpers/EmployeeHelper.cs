@@ -51,8 +51,7 @@ namespace PelvoFen.Helpers
                 EmployeeNumber = employee.employeeNumber,
             };
 
-            var resp = await ApiClient.Dispatch<StatusResponse>(req);
-            return resp;
+            return await ApiClient.Dispatch<StatusResponse>(req);
 
         }
 
@@ -66,8 +65,7 @@ namespace PelvoFen.Helpers
 
             try
             {
-                var resp = await ApiClient.Dispatch<StatusResponse>(req);
-                return resp;
+                return await ApiClient.Dispatch<StatusResponse>(req);
             }
             catch (Exception e)
             {
@@ -82,8 +80,7 @@ namespace PelvoFen.Helpers
 
             try
             {
-                var resp = await ApiClient.Dispatch<StatusResponse>(req);
-                return resp;
+                return await ApiClient.Dispatch<StatusResponse>(req);
             }
             catch (Exception e)
             {
@@ -120,9 +117,7 @@ namespace PelvoFen.Helpers
 
                 // The result is sorted by username for display. A null supervisorGroup only
                 // matches first work centers whose group is also null.
-                var sortedlist = stats.OrderBy(x => x.Username).ToList();
-
-                return sortedlist;
+                return stats.OrderBy(x => x.Username).ToList();
             }
             catch (Exception e)
             {

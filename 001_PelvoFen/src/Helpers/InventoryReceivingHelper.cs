@@ -340,8 +340,7 @@ namespace PelvoFen.Helpers
 
             try
             {
-                StatusResponse<StatusResponse> result = await ApiClient.Dispatch(request);
-                return result;
+                return await ApiClient.Dispatch(request);
             }
             catch (Exception ex)
             {
@@ -374,8 +373,7 @@ namespace PelvoFen.Helpers
             string jsonData = JsonConvert.SerializeObject(requset);
             try
             {
-                StatusResponse<StatusResponse> result = await ApiClient.Dispatch(requset);
-                return result;
+                return await ApiClient.Dispatch(requset);
             }
             catch (Exception err)
             {

@@ -122,8 +122,7 @@ namespace PelvoFen.Helpers
 
         public List<string> ReadFiles()
         {
-            List<string> files = Directory.GetFiles(FileSystem.AppDataDirectory).ToList();
-            return files;
+            return Directory.GetFiles(FileSystem.AppDataDirectory).ToList();
         }
 
         //Delete

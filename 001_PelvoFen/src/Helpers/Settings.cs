@@ -13,8 +13,7 @@ namespace PelvoFen.Helpers
 
         public static object GetAuthToken()
         {
-            object token = Application.Current.Properties.ContainsKey("JWT") ? Application.Current.Properties["JWT"] : string.Empty;
-            return token;
+            return Application.Current.Properties.ContainsKey("JWT") ? Application.Current.Properties["JWT"] : string.Empty;
         }
     }
 }

@@ -69,14 +69,12 @@ namespace PelvoFen.Helpers
         /// </summary>
         public async Task<DateTime> GetServerTimeInTimeZone()
         {
-            var theDate = await GetServerTime();
-            return theDate;
+            return await GetServerTime();
         }
 
         public async Task<DateTime> GetServerTimeStringInTimeZone()
         {
-            var theDate = await GetServerTimeString();
-            return theDate;
+            return await GetServerTimeString();
         }
     }
 }

@@ -153,9 +153,7 @@ namespace PelvoFen.ViewModels
                     // shown from there.
                     FileResult photo = await Device.InvokeOnMainThreadAsync(async () =>
                     {
-                        FileResult photo = await MediaPicker.CaptureVideoAsync(new MediaPickerOptions { Title = "Take Video" });
-
-                        return photo;
+                        return await MediaPicker.CaptureVideoAsync(new MediaPickerOptions { Title = "Take Video" });
                     });
 
                     if (photo != null)

@@ -58,8 +58,7 @@ namespace PelvoFen.ViewModels
         public async Task<StatusResponse<List<GetAcardTypeResponse>>> GetAcardTypes()
         {
             GetAcardTypeRequest request = new GetAcardTypeRequest();
-            StatusResponse<List<GetAcardTypeResponse>> response = await ApiClient.Dispatch(request);
-            return response;
+            return await ApiClient.Dispatch(request);
         }
 
         public async Task<bool> FillPage()

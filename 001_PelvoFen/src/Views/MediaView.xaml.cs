@@ -112,9 +112,7 @@ namespace PelvoFen.Views
             // query are dropped: ".../photos/a.jpg?x=1" gives "a.jpg".
             var filename = System.IO.Path.GetFileName(new Uri(url).AbsolutePath);
 
-            var presignedURL = await AWSHelper.GetPhotoPresignedURL(app.awsRegionEndpoint, app.awsAccessKey, app.awsSecretKey, app.appBucket, filename);
-
-            return presignedURL;
+            return await AWSHelper.GetPhotoPresignedURL(app.awsRegionEndpoint, app.awsAccessKey, app.awsSecretKey, app.appBucket, filename);
         }
 
         MediaType GetMediaType(string url)

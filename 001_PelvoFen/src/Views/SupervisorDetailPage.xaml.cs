@@ -176,9 +176,7 @@ namespace PelvoFen.Views
             {
                 // Any exception from the call is turned into null, which SaveTapped reports as a
                 // generic error.
-                var response = await ApiClient.Dispatch(request);
-
-                return response;
+                return await ApiClient.Dispatch(request);
             }
             catch (Exception)
             {
@@ -203,9 +201,7 @@ namespace PelvoFen.Views
 
             try
             {
-                var response = await ApiClient.Dispatch(request);
-
-                return response;
+                return await ApiClient.Dispatch(request);
             }
             catch (Exception)
             {

@@ -88,9 +88,7 @@ namespace PelvoFen.Views
         {
             var req = new GetSupervisorListRequest();
 
-            var response = await ApiClient.Dispatch<GetSupervisorListResponse>(req);
-
-            return response;
+            return await ApiClient.Dispatch<GetSupervisorListResponse>(req);
         }
 
 

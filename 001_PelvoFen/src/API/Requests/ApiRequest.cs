@@ -191,8 +191,7 @@ namespace PelvoFen.Api.Requests
         protected virtual Dictionary<string, string> GetQueryParameters()
         {
             // Every property becomes a query parameter via ToDictionary.
-            Dictionary<string, string> dictionary = this.ToDictionary();
-            return dictionary;
+            return this.ToDictionary();
         }
 
         /// <summary>
