@@ -45,7 +45,6 @@ namespace PelvoFen
             // All secure storage is cleared before leaving. The "//" route replaces the navigation
             // stack with the login page.
             SecureStorage.RemoveAll();
-            var deviceInfo = App.DeviceInfoData;
             await Shell.Current.GoToAsync("//LoginPage");
         }
 

@@ -174,8 +174,6 @@ namespace PelvoFen.Controls
                 }
 
 
-                var jsonStr = JsonConvert.SerializeObject(request);
-
                 var response = await ApiClient.Dispatch<GetTimeStudyResponse>(request);
                 if (response.IsError || response.StatusCode != System.Net.HttpStatusCode.OK)
                 {

@@ -56,8 +56,6 @@ namespace PelvoFen.Controls
         }
         static void OnNameChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            OffTimeAlert thisContentView = bindable as OffTimeAlert;
-
             if (newValue is string name)
             {
                 bool isNull = string.IsNullOrEmpty(name);

@@ -152,7 +152,6 @@ namespace PelvoFen.Controls
         private static void TimeStudyPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var changed = bindable as TimeStudyContainerControl;
-            TimeStudyActive timeStudyContainer = newValue as TimeStudyActive;
             // Runs on every new TimeStudy value and dereferences it, so the bound value must not
             // be null.
             changed.EnableDisableContainer();

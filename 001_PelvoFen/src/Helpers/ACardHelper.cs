@@ -76,7 +76,6 @@ namespace PelvoFen.Helpers
             {
                 param = acards
             };
-            var test = JsonConvert.SerializeObject(apiRequest);
             try
             {
                 var response = await ApiClient.Dispatch(apiRequest);
@@ -99,7 +98,6 @@ namespace PelvoFen.Helpers
             {
                 param = acards
             };
-            var test = JsonConvert.SerializeObject(apiRequest);
             try
             {
                 var response = await ApiClient.Dispatch(apiRequest);

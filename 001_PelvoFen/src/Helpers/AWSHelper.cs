@@ -21,7 +21,6 @@ namespace PelvoFen.Helpers
 	{
 		public AmazonS3Client GetAWSS3Client(RegionEndpoint region, string accessKey, string secretKey)
 		{
-			AWSCredentials credentials = new BasicAWSCredentials(accessKey, secretKey);
 			return new AmazonS3Client(accessKey, secretKey, region);
 		}
 

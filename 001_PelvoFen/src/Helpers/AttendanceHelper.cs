@@ -134,7 +134,6 @@ namespace PelvoFen.Helpers
 				transactionReviewStatusId = timeClockTransaction.transactionReviewStatusId
 			};
 
-			var json = JsonConvert.SerializeObject(request);
 			try
 			{
 				// The returned bool comes from the response content; false also stands for any

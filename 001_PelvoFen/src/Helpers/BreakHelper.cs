@@ -39,11 +39,6 @@ namespace PelvoFen.Helpers
 
 		public async Task<double> GetDelaySetting()
 		{
-			var breakRequest = new GetAppSettingRequest
-			{
-				Name = "LunchBreakInterval"
-			};
-
 			try
 			{
 				// 900000 ms is 15 minutes.

@@ -112,8 +112,6 @@ namespace PelvoFen.Helpers
                 });
             }
 
-            var serjs = JsonConvert.SerializeObject(req);
-
             try
             {
                 var resp = await ApiClient.Dispatch<CreateContainerResponse>(req);

@@ -100,8 +100,6 @@ namespace PelvoFen.Helpers
                 Data = json,
             };
 
-            var js = JsonConvert.SerializeObject(req);
-
             try
             {
                 var resp = await ApiClient.Dispatch<DeviceInfo>(req);

@@ -165,7 +165,6 @@ namespace PelvoFen.Helpers
                 batchId = batchHeader.id,
                 batchDate = batchHeader.batchDate
             };
-            string jsonData = JsonConvert.SerializeObject(processInventoryBatch);
 
             try
             {
@@ -370,7 +369,6 @@ namespace PelvoFen.Helpers
                 WorkCenterId = workCenterId,
                 Materials = materials
             };
-            string jsonData = JsonConvert.SerializeObject(requset);
             try
             {
                 return await ApiClient.Dispatch(requset);

@@ -60,8 +60,6 @@ namespace PelvoFen.Helpers
                 ACardHeaderId = aCardHeaderId
             };
 
-            string json = JsonConvert.SerializeObject(request);
-
             try
             {
                 StatusResponse<NoContentResponse> response = await ApiClient.Dispatch<NoContentResponse>(request).ConfigureAwait(true);

@@ -18,8 +18,6 @@ namespace PelvoFen.Helpers
                 Name = name
             };
 
-            string json = JsonConvert.SerializeObject(request);
-
             try
             {
                 StatusResponse<AppSetting> response = await ApiClient.Dispatch<AppSetting>(request).ConfigureAwait(true);

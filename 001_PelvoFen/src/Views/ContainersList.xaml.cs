@@ -314,12 +314,11 @@ namespace PelvoFen.Views
         async System.Threading.Tasks.Task<Container> DuplicateContainer(Container container)
         {
             ContainersHelper containersHelper = new ContainersHelper();
-            var oldparent = await containersHelper.GetContainer(container.id);
-            Container parent = oldparent, current = new Container();
+            Container parent = await containersHelper.GetContainer(container.id);
             var config = new AutoMapper.MapperConfiguration(
                 cfg => cfg.CreateMap<Container, Container>());
             var mapper = config.CreateMapper();
-            current = mapper.Map<Container>(parent);
+            Container current = mapper.Map<Container>(parent);
             current.id = 0;
             current.parentId = parent.id;
             return current;

@@ -68,7 +68,6 @@ namespace PelvoFen.Views
             set
             {
                 selectedWoodItem = value;
-                var x = CurrentDate;
                 FilterChanged(CurrentDate, SelectedWoodItem);
                 OnPropertyChanged();
             }

@@ -189,8 +189,6 @@ namespace PelvoFen.Views
         {
             GuidString = Guid.NewGuid().ToString();
 
-            var breaky = App.BreakTS;
-
             ReloadSchedulesCommand = new Command(ReloadSchedulesTapped);
             ContinueTimeStudiesCommand = new Command(ContinueTimeStudyTapped);
             ExistingEmployeesCancelCommand = new Command(ExistingEmployeesCancelled);

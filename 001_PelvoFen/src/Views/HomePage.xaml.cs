@@ -320,7 +320,6 @@ namespace PelvoFen.Views
             WorkCenters = App.WorkCenters;
             if (App.DeviceInfoData.WorkCenter != null)
             {
-                var info = App.DeviceInfoData;
                 SelectedWorkcenter = WorkCenters.FirstOrDefault(x => x.Id == App.DeviceInfoData.WorkCenter.Id);
             }
 
@@ -512,7 +511,6 @@ namespace PelvoFen.Views
         /// </summary>
         private async void WorkChartTapped(object parameters)
         {
-            var monitor = App.WorkChartMonitor;
             if (App.WorkChartMonitor.LastUpdated == DateTime.MinValue || App.WorkChartMonitor.WorkChartScreen.Supervisors == null)
             {
                 await DisplayAlert("Alert", "Work chart initializing. Try again in a few minutes", "Ok");

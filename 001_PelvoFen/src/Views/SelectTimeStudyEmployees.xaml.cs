@@ -116,13 +116,12 @@ namespace PelvoFen.Views
         {
             if (e.FormState == AddEmployee.FormState.Saved)
             {
-                var args = e;
                 await BindPage();
 
                 // BindPage has rebuilt the employee objects, so the new worker is matched by
                 // username in the reloaded list, and is found only if the current filter includes
                 // them.
-                var novice = AllEmployees.FirstOrDefault(emp => emp.username == args.Username);
+                var novice = AllEmployees.FirstOrDefault(emp => emp.username == e.Username);
                 
                 //Add new Employee to current timeStudy if they are new
                 if (novice != null)

@@ -15,7 +15,6 @@ namespace PelvoFen.Api.Requests
         {
             // Shared builder, so the path stays set until another request changes it.
             var ub = Settings.builder;
-            var method = GetHttpMethod();
 
             ub.Path = "api/billing/drops/add";
 

@@ -15,7 +15,6 @@ namespace PelvoFen.Api.Requests
         protected override UriBuilder GetUriBuilder()
         {
             var ub = Settings.builder;
-            var method = GetHttpMethod();
 
             ub.Path = "api/billing/udos/add";
 

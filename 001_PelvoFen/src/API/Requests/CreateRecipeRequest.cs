@@ -15,7 +15,6 @@ namespace PelvoFen.Api.Requests
         protected override UriBuilder GetUriBuilder()
         {
             var ub = base.GetUriBuilder();
-            var method = GetHttpMethod();
 
             ub.Path = "api/billing/add-recipe";
 

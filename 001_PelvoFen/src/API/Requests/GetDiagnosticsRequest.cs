@@ -17,8 +17,6 @@ namespace PelvoFen.Api.Requests
             // here.
             var builder = Settings.builder;
 
-            var method = this.GetHttpMethod();
-
             builder.Path = "/api/Error/get-diagnostics";
 
             return builder;

@@ -26,8 +26,6 @@ namespace PelvoFen.Api.Requests
             // method never resets it.
             var builder = Settings.builder;
 
-            var method = this.GetHttpMethod();
-
             builder.Path = "api/billing/drops";
 
             return builder;

@@ -21,7 +21,6 @@ namespace PelvoFen.Api.Requests
             // Shared Settings.builder. Setting Path here changes the builder that other requests
             // use too.
             var builder = Settings.builder;      
-            var method = this.GetHttpMethod();            
 
             builder.Path = "api/billing/udos";
 

@@ -13,12 +13,7 @@ namespace PelvoFen.Api.Requests
     {
         protected override UriBuilder GetUriBuilder()
         {
-            var builder = Settings.builder;
-            var method = GetHttpMethod();
-
-            // This replaces the earlier Settings.builder value, so the base class builder is the
-            // one actually used.
-            builder = base.GetUriBuilder();
+            var builder = base.GetUriBuilder();
             builder.Path = "api/account/users";
             return builder;
         }
