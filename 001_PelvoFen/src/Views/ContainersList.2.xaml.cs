@@ -146,7 +146,7 @@ namespace PelvoFen.Views
             ContainerList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Containers", source: this));
             Grid.SetRow(ContainerList, 1);
             ContainerList.Header = CreateListHeader();
-            var containerTemplateLoader = new cz();
+            var containerTemplateLoader = new ContainerRowTemplate();
             var containerTemplate = new DataTemplate(containerTemplateLoader.LoadDataTemplate);
             containerTemplateLoader.parentValues = new object[] { containerTemplate, ContainerList, containersPanel, containersFrame, mainGrid, rootLayout, this };
             containerTemplateLoader.root = this;
@@ -209,7 +209,7 @@ namespace PelvoFen.Views
             RecipeList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Recipes", source: this));
             Grid.SetRow(RecipeList, 1);
             RecipeList.Header = CreateListHeader();
-            var recipeTemplateLoader = new da();
+            var recipeTemplateLoader = new RecipeRowTemplate();
             var recipeTemplate = new DataTemplate(recipeTemplateLoader.LoadDataTemplate);
             recipeTemplateLoader.parentValues = new object[] { recipeTemplate, RecipeList, recipesPanel, recipesFrame, mainGrid, rootLayout, this };
             recipeTemplateLoader.root = this;

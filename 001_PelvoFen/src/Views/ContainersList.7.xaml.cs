@@ -13,7 +13,7 @@ namespace PelvoFen.Views
         /// Loads a row of the containers list (the template of ContainersList.xaml): tapping the
         /// description or a size raises ContainerSelected; Select, Edit and Delete pass the row on.
         /// </summary>
-        private class cz
+        private class ContainerRowTemplate
         {
             public object[] parentValues;
             public ContainersList root;
@@ -77,7 +77,7 @@ namespace PelvoFen.Views
         /// Loads a row of the recipes list (the template of ContainersList.2.xaml): as a container
         /// row, but tapping it raises RecipeSelected.
         /// </summary>
-        private class da : cz
+        private class RecipeRowTemplate : ContainerRowTemplate
         {
             protected override string SelectedPath => "BindingContext.RecipeSelected";
         }

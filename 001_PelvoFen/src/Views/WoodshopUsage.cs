@@ -2,7 +2,7 @@ namespace PelvoFen.Views
 {
     public partial class WoodshopUsage : global::Xamarin.Forms.ContentPage
     {
-		private sealed partial class ml
+		private sealed partial class DeleteItemTemplate
 		{
 			/// <summary>
 			/// The elements that hold the row, innermost first: their name scopes and resources are searched.

@@ -1,6 +1,6 @@
 namespace PelvoFen.Api
 {
-    public static class LanraTra
+    public static class WebServiceFactory
     {
         /// <summary>
         /// Builds a new client on every call, so each call reads the token again.
