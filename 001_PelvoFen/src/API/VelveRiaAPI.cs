@@ -28,7 +28,7 @@ namespace PelvoFen.Api
         /// </summary>
         public VelveRiaAPI()
         {
-            _client = new HttpClient(GetInsecurHandler());
+            _client = new HttpClient(GetCertificateCheckingHandler());
             var token = SecureStorage.GetAsync("token").Result;
             // A missing token still produces the header, with an empty value after "Bearer ".
             _client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
@@ -37,7 +37,7 @@ namespace PelvoFen.Api
         /// <summary>
         /// Accepts a server certificate only when the platform reports no policy errors.
         /// </summary>
-        public HttpClientHandler GetInsecurHandler()
+        public HttpClientHandler GetCertificateCheckingHandler()
         {
             HttpClientHandler handler = new HttpClientHandler();
             handler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) =>
@@ -135,7 +135,7 @@ namespace PelvoFen.Api
     /// <summary>
     /// Applies only to int. A JSON null reads as 0 instead of throwing.
     /// </summary>
-    public class MyConverter : JsonConverter
+    public class NullAsZeroIntConverter : JsonConverter
     {
         public override bool CanConvert(Type objectType)
         {

@@ -125,18 +125,18 @@ namespace PelvoFen.Controls
             // Both version strings are compared part by part; if either cannot be read, the panel
             // keeps its previous state.
             Version currentVersion = ParseVersion(AppInfo.VersionString);
-            Version testVersion = ParseVersion(app.app.versionNumber);
-            if (currentVersion == null || testVersion == null)
+            Version availableVersion = ParseVersion(app.app.versionNumber);
+            if (currentVersion == null || availableVersion == null)
             {
                 return;
             }
 
            
-            if (currentVersion < testVersion)
+            if (currentVersion < availableVersion)
             {
                 var label = LocalizationHelper.LocalizationText("NewVersionLabel");
-                // With testVersion 2.5 the text is the label, a space, then "2.5".
-                VersionText = label + " " + testVersion.ToString();
+                // With availableVersion 2.5 the text is the label, a space, then "2.5".
+                VersionText = label + " " + availableVersion.ToString();
                 ShowPanel(true);
                 
             }

@@ -140,7 +140,7 @@ namespace PelvoFen.Controls
             var action = await Application.Current.MainPage.DisplayActionSheet("Select", "Cancel", null, names.ToArray());
         }
 
-        private void Test(object sender, EventArgs e)
+        private void SelectPartialUnit(object sender, EventArgs e)
         {
             SelectedUnitType = WholePartials.WholePartialUnits[1];
         }

@@ -21,7 +21,7 @@ namespace PelvoFen.Controls
         static void ScoreboardChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (newValue != null)
-                ((ScoreboardControl)bindable).Test();
+                ((ScoreboardControl)bindable).UpdateLowImage();
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace PelvoFen.Controls
                 SetValue(ScoreboardProperty, value);
                 OnPropertyChanged(nameof(Scoreboard));
                 // A XAML binding sets the value through SetValue and skips this setter; the
-                // property-changed callback runs Test in that case.
-                Test();
+                // property-changed callback runs UpdateLowImage in that case.
+                UpdateLowImage();
             }
         }
 
@@ -88,7 +88,7 @@ namespace PelvoFen.Controls
         /// (8 entries gives score8.png); 6 or fewer gives score5.png. Scoreboard and its
         /// ScoreboardList must be non-null here.
         /// </summary>
-        void Test()
+        void UpdateLowImage()
         {
             if (Scoreboard.ScoreboardList.Count > 6)
                 LowImage = $"score{Scoreboard.ScoreboardList.Count}.png";

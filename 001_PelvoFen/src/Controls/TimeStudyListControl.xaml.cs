@@ -372,9 +372,9 @@ namespace PelvoFen.Controls
             if (TimeStudyEditScreen == TimeStudyEditScreen.UseOld)
             {
                 var timeStudy = await TimeStudyHelper.GetTimeStudyById(e.TimeStudy.Id);
-                var test = new EditTimeStudy(timeStudy);
+                var editPage = new EditTimeStudy(timeStudy);
 
-                await Application.Current.MainPage.Navigation.PushAsync(test);
+                await Application.Current.MainPage.Navigation.PushAsync(editPage);
             }
             else
             {
@@ -732,13 +732,13 @@ namespace PelvoFen.Controls
                 // The current user is the only employee, and the quantity is fixed at one.
                 employees.Add(App.DeviceInfoData.User);
                 indirectTimeStudies[0].PONum = "INDIRECT";
-                var viewModel = new TimeStudyEditControl(indirectTimeStudies[0], e.IndirectOption.Id, true, false);
-                await viewModel.BindPage(indirectTimeStudies[0], true);
-                viewModel.TimeStudyEmployees.AddTimeStudyEmployees(employees);
-                viewModel.TimeStudy.Quantity = Decimal.One;
-                var test = new EditTimeStudy(viewModel);
+                var editControl = new TimeStudyEditControl(indirectTimeStudies[0], e.IndirectOption.Id, true, false);
+                await editControl.BindPage(indirectTimeStudies[0], true);
+                editControl.TimeStudyEmployees.AddTimeStudyEmployees(employees);
+                editControl.TimeStudy.Quantity = Decimal.One;
+                var editPage = new EditTimeStudy(editControl);
 
-                await Application.Current.MainPage.Navigation.PushAsync(test);
+                await Application.Current.MainPage.Navigation.PushAsync(editPage);
             }
 
             TimeStudyPopUp.IsOpen = false;

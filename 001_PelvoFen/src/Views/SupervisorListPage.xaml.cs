@@ -60,10 +60,10 @@ namespace PelvoFen.Views
         {
             IsBusy = true;
 
-            var SupervisorTimeDetails = (ItemTappedEventArgs)e;
+            var tappedArgs = (ItemTappedEventArgs)e;
             // Items are GetSupervisorResponse objects because ItemsSource is set from the list
             // response in BindPage.
-            var supervisor = (GetSupervisorResponse)SupervisorTimeDetails.Item;
+            var supervisor = (GetSupervisorResponse)tappedArgs.Item;
             
 
             var action = await DisplayActionSheet("Time Entry Selected", "Cancel", null, new[] { "Edit" });
