@@ -1,88 +1,139 @@
-using PelvoFen.Helpers;
 using PelvoFen.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
-using Syncfusion.SfDataGrid.XForms;
+
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PelvoFen.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WorkCenterPicker : ContentPage
     {
-        static AttendanceHelper AttendanceHelper = new AttendanceHelper();
-        static TimeRecordHelper TimeRecordHelper = new TimeRecordHelper();
-        public static List<WorkCenter> WorkCenters { get; set; } = new List<WorkCenter>();
-        public static AttendanceInfo GlobalEmployee { get; set; } = new AttendanceInfo();
-        public delegate void FormClosed(object sender, FormClosedEventArgs e);
-        public FormClosed OnFormClosed;
-        public WorkCenter TappedWorkCenter { get; set; } = null;
+        List<WorkCenter> _workCenterList;
+        WorkCenter _selectedWorkCenter;
 
-
-        public WorkCenterPicker(AttendanceInfo employee)
-        {
-            InitializeComponent();
-            AppHelper.CheckEnterprise();
-            // The static cache is reused across instances; it reloads only when empty or when its
-            // count differs from App.WorkCenters.
-            if (WorkCenters.Count == 0 || WorkCenters.Count != App.WorkCenters.Count)
-                BindPage(employee);
-            else
-            {
-                VMInfo.SelectedEmloyee = employee;
-                ActivityIndicator1.IsRunning = false;
-                ActivityIndicator1.IsVisible = false;
-            }
-        }
-
-        private async void BindPage(AttendanceInfo employee)
-        {
-            ActivityIndicator1.IsRunning = true;
-            ActivityIndicator1.IsVisible = true;
-            // This points to the same list as App.WorkCenters, so later counts always match until
-            // App.WorkCenters is replaced.
-            WorkCenters = App.WorkCenters;
-            TimeRecordHelper.Date = DateTime.Today.ToShortDateString();
-            var employees = await TimeRecordHelper.GetTimeRecords();
-            // Strips every "E" from the key to match EmployeeNumber, e.g. "E123" to "123". With no
-            // match, LastOrDefault returns null and WorkCenter is set to null.
-            employee.WorkCenter = employees.Where(x => x.EmployeeNumber == employee.EmployeeKeyId.Replace("E", ""))?.LastOrDefault()?.WorkcenterName;
-            VMInfo.SelectedEmloyee = employee;
-            ActivityIndicator1.IsRunning = false;
-            ActivityIndicator1.IsVisible = false;
-        }
+        string screenEmployee;
+        string screenWorkCenter;
 
         public class FormClosedEventArgs : EventArgs
         {
+            public FormState FormState { get; set; }
             public WorkCenter WorkCenter { get; set; }
         }
-
-        private void WorkCenterTapped(object _, ItemTappedEventArgs parms)
+        public enum FormState
         {
-            // Only records the choice; nothing is raised until Save is pressed.
-            TappedWorkCenter = (WorkCenter)parms.ItemData;
+            Saved,
+            Cancel
         }
+        public delegate void FormClosed(object sender, FormClosedEventArgs e);
+        public event FormClosed OnFormClosed;
+        public Command SaveCommand { get; set; }
+        public Command CancelCommand { get; set; }
+        public Command SelectCommand { get; set; }
 
-        // Save button
-        private async void SaveClicked(object sender, EventArgs e)
+        public List<WorkCenter> WorkCenterList
         {
-            // Save does nothing until a work centre has been tapped, so the page stays open.
-            if (TappedWorkCenter != null)
+            get => _workCenterList;
+            set
             {
-                GlobalEmployee.EmployeeKeyId = VMInfo.SelectedEmloyee.EmployeeKeyId;
-                // The caller is notified before the page is popped, so its save starts while this
-                // page is still on the stack.
-                OnFormClosed?.Invoke(this, new FormClosedEventArgs { WorkCenter = TappedWorkCenter });
-                await Navigation.PopAsync();
+                _workCenterList = value;
+                OnPropertyChanged(nameof(WorkCenterList));
             }
         }
-
-        // Cancel button
-        async void CancelClicked(object sender, EventArgs e)
+        WorkCenter SelectedWorkCenter
         {
-            await Navigation.PopAsync().ConfigureAwait(false);
+            get => _selectedWorkCenter;
+            set
+            {
+                _selectedWorkCenter = value;
+                OnPropertyChanged(nameof(SelectedWorkCenter));
+                // SaveButtonEnabled is computed from this property, so its change must be raised
+                // here too, or the Save button's IsEnabled binding never refreshes.
+                OnPropertyChanged(nameof(SaveButtonEnabled));
+            }
+        }
+        public string ScreenEmployee { get => screenEmployee; set { screenEmployee = value; OnPropertyChanged(nameof(ScreenEmployee)); } }
+        public string ScreenWorkCenter { get => screenWorkCenter; set { screenWorkCenter = value; OnPropertyChanged(nameof(ScreenWorkCenter)); } }
+        public bool SaveButtonEnabled => SelectedWorkCenter != null;
+        public WorkCenterPicker(ActiveEmployee employee)
+        {
+            InitializeComponent();
+            InitCommands();
+            ScreenTitles(employee.employeeName, employee.homeWorkcenterId);
+            BindForm();
+        }
+        public WorkCenterPicker(AttendanceInfo employee)
+        {
+            InitializeComponent();
+            InitCommands();
+            ScreenTitles(employee.EmployeeName, employee.HomeWorkCenterId);
+            BindForm();
+        }
+        public WorkCenterPicker()
+        {
+            InitializeComponent();
+            InitCommands();
+            BindForm();
+        }
+        void ScreenTitles(string employeeName, int workCenterId)
+        {
+            ScreenEmployee = "Employee: " + employeeName;
+            WorkCenter workCenter = App.WorkCenters.FirstOrDefault(x => x.Id == workCenterId);
+            // When no work center matches the id, the current work center label is left unset.
+            if (workCenter != null) ScreenWorkCenter = "Current Work Center: " + workCenter.Workcenter;
+        }
+        void InitCommands()
+        {
+            SaveCommand = new Command(SaveTapped);
+            // The commands are created after InitializeComponent has already evaluated the
+            // bindings, so each change is raised to make the buttons and the list pick them up.
+            OnPropertyChanged(nameof(SaveCommand));
+            CancelCommand = new Command(CancelTapped);
+            OnPropertyChanged(nameof(CancelCommand));
+            SelectCommand = new Command(SelectTapped);
+            OnPropertyChanged(nameof(SelectCommand));
+        }
+        void BindForm()
+        {
+            // The list is a new copy of App.WorkCenters, sorted by work center name.
+            WorkCenterList = App.WorkCenters.ToList().OrderBy(x => x.Workcenter).ToList();
+            
+            SelectedWorkCenter = null;
+
+            // This must run after WorkCenterList is assigned, because it iterates that list.
+            UnselectWorkCenters();
+        }
+        void SaveTapped()
+        {
+            // When no handler is attached, Save neither reports the choice nor closes the page.
+            if (OnFormClosed != null)
+            {
+                OnFormClosed(this, new FormClosedEventArgs { FormState = FormState.Saved, WorkCenter = _selectedWorkCenter });
+                Navigation.PopAsync();
+            }
+        }
+        void CancelTapped(object parameters)
+        {
+            Navigation.PopAsync();
+        }
+        void SelectTapped(object parameters)
+        {
+            // The parameter is the CollectionView's SelectedItem, so it is expected to be a
+            // WorkCenter from WorkCenterList.
+            WorkCenter selected = (WorkCenter)parameters;
+            UnselectWorkCenters();
+            // The item template binds the Frame's BackgroundColor to this string, so the highlight
+            // is stored on the shared WorkCenter item. Clearing all items first keeps only one
+            // item highlighted.
+            selected.BackgroundColor = "#2196f3";
+            SelectedWorkCenter = selected;
+        }
+        void UnselectWorkCenters()
+        {
+            WorkCenterList.ForEach(x => x.BackgroundColor = "Gray");
         }
     }
 }

@@ -74,7 +74,7 @@ namespace PelvoFen.Views
         }
 
         /// <summary>
-        /// Loads a row of the recipes list (the template of ContainersList.2.xaml): as a container
+        /// Loads a row of the recipes list (the template of ContainersList.RecipeList.xaml): as a container
         /// row, but tapping it raises RecipeSelected.
         /// </summary>
         private class RecipeRowTemplate : ContainerRowTemplate
