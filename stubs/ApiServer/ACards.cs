@@ -1,4 +1,4 @@
-// Stand-in for the back end's A-card, container/BOM and repack ("SpecialAcard") routes (spec/api.md §3.7).
+// Stand-in for the back end's A-card, container/BOM and repack ("SpecialAcard") routes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -176,7 +176,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.7.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class ACardsApi
     {
         public class BillingReq { public string Acard; public string PONum; public string IntlPart; }

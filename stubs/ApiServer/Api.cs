@@ -1,4 +1,4 @@
-// Stand-in for the plant back end's transport conventions (spec/api.md §1): case-insensitive JSON
+// Stand-in for the plant back end's transport conventions: case-insensitive JSON
 // binding from the body or the query string, naive "yyyy-MM-ddTHH:mm:ss" dates in one server zone,
 // 200 + JSON for every success, {"message":…} on 400, and one lock around the in-memory state.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the back end's attendance / time-clock routes (spec/api.md §3.4).
+// Stand-in for the back end's attendance / time-clock routes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,7 +175,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.4.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class AttendanceApi
     {
         public class EmployeeReq { public int EmployeeId; }

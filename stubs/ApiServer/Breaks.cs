@@ -1,5 +1,5 @@
-// Stand-in for the back end's break records (spec/api.md §3.5). Runtime breaks come from the
-// schedules (§3.3) and the seeded break/lunch studies; these two routes only keep break records.
+// Stand-in for the back end's break records. Runtime breaks come from the
+// schedules and the seeded break/lunch studies; these two routes only keep break records.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,7 @@ namespace ApiServer
         public List<BreakRecord> Breaks = new List<BreakRecord>();
     }
 
-    /// <summary>Routes of §3.5.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class BreaksApi
     {
         public class DateReq { public DateTime Date; }

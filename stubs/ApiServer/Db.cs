@@ -1,6 +1,6 @@
 // Stand-in for the plant back end's database: every table lives in memory, loaded from seed.json
 // (env PELVOFEN_SEED overrides the path). The tables themselves are declared beside their domain
-// (one partial file per spec/api.md §3.x).
+// (one partial file per group of routes).
 using System;
 using System.IO;
 using System.Linq;

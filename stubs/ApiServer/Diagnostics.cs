@@ -1,4 +1,4 @@
-// Stand-in for the back end's diagnostics routes (spec/api.md §3.12): append-only.
+// Stand-in for the back end's diagnostics routes: append-only.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,7 @@ namespace ApiServer
         public List<Diagnostic> Diagnostics = new List<Diagnostic>();
     }
 
-    /// <summary>Routes of §3.12.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class DiagnosticsApi
     {
         static Db Db => Db.Current;

@@ -1,4 +1,4 @@
-// Stand-in for the back end's drops, UDO (drop-ship order) and sub-line routes (spec/api.md §3.9).
+// Stand-in for the back end's drops, UDO (drop-ship order) and sub-line routes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +40,7 @@ namespace ApiServer
         public List<Udo> Udos = new List<Udo>();
     }
 
-    /// <summary>Routes of §3.9.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class DropsApi
     {
         public class UdoAddReq { public int UDOId; public int Quantity; public string UPSNumber; }

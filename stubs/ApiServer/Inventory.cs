@@ -1,5 +1,5 @@
 // Stand-in for the back end's inventory routes: raw materials, batches (receiving / physical),
-// adjustments, woodshop usage, daily transactions and on-hand (spec/api.md §3.8).
+// adjustments, woodshop usage, daily transactions and on-hand.
 // On-hand = Σ signed transaction quantities. Types: 2 receipt +, 3 physical (stored as count − current),
 // 4/5 adjustment as sent, 6 usage −, 7 return +.
 using System;
@@ -135,7 +135,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.8.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class InventoryApi
     {
         public class ItemReq { public int inventoryId; }

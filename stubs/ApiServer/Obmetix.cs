@@ -1,4 +1,4 @@
-// Stand-in for the back end's Obmetix order and part routes (spec/api.md §3.10; dormant in the app).
+// Stand-in for the back end's Obmetix order and part routes (dormant in the app).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,7 +39,7 @@ namespace ApiServer
         public List<ObmetixPart> ObmetixParts = new List<ObmetixPart>();
     }
 
-    /// <summary>Routes of §3.10.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class ObmetixApi
     {
         public class DeleteReq { public int OrderItemId; }

@@ -1,5 +1,5 @@
 // Stand-in for the back end's scoreboard, seconds-per-package, work-chart and employee-report
-// routes (spec/api.md §3.11), all computed from the stored studies, details and clock records.
+// routes, all computed from the stored studies, details and clock records.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.11.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class ReportsApi
     {
         public class ScoreReq { public string IntlPart; public DateTime Date; }

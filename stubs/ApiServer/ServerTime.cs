@@ -1,11 +1,11 @@
-// Stand-in for the back end's server-time routes (spec/api.md §3.13): naive time in the server zone.
+// Stand-in for the back end's server-time routes: naive time in the server zone.
 using System;
 using System.Globalization;
 using Microsoft.AspNetCore.Builder;
 
 namespace ApiServer
 {
-    /// <summary>Routes of §3.13.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class ServerTimeApi
     {
         public static void Map(WebApplication app)

@@ -1,4 +1,4 @@
-// Stand-in for the back end's settings, localization, device-info and apps routes (spec/api.md §3.2).
+// Stand-in for the back end's settings, localization, device-info and apps routes.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -75,7 +75,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.2.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class SettingsApi
     {
         public class NameReq { public string Name; }

@@ -1,5 +1,5 @@
 // Stand-in for the back end's time-study routes: create, edit, details, lists, review, media and
-// logs (spec/api.md §3.6). Uploaded photo/video bytes are kept in memory and served at /media/{file}.
+// logs. Uploaded photo/video bytes are kept in memory and served at /media/{file}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -277,7 +277,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.6.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class TimeStudiesApi
     {
         public class MediaReq { public string PublicId; public string Url; public byte[] PhotoData; public byte[] VideoData; public string FileExtension; public string FileName; public string Thumbnail; }

@@ -1,4 +1,4 @@
-// Stand-in for the back end's users and supervisor-time routes (spec/api.md §3.1).
+// Stand-in for the back end's users and supervisor-time routes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,7 +96,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.1.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class UsersApi
     {
         public class LoginReq { public string Username; public string Password; }

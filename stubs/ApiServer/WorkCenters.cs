@@ -1,4 +1,4 @@
-// Stand-in for the back end's work-center and schedule routes (spec/api.md §3.3).
+// Stand-in for the back end's work-center and schedule routes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,7 +67,7 @@ namespace ApiServer
         }
     }
 
-    /// <summary>Routes of §3.3.</summary>
+    /// <summary>The routes of this file.</summary>
     public static class WorkCentersApi
     {
         public class BreaksReq { public int workCenterId; }

@@ -7,8 +7,8 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// H1-H4 (store page, installer app, installer update, new-version tile), the timer service's
-    /// notifications, I2 (waiting for the internet) and the notification set-up, from the start.
+    /// The store page, the installer app, the installer update, the new-version tile, the timer
+    /// service's notifications, waiting for the internet and the notification set-up, from the start.
     /// </summary>
     [Collection("app")]
     public class AppUpdateDeviceTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// B1-B11 and A5 from the start: attendance marks, home work centers, active flags, the
+    /// From the start: attendance marks, home work centers, active flags, the
     /// attendance report and its fixes, time past clock-out, new workers and the Home alert tiles;
     /// then the back end's attendance rules they rest on.
     /// </summary>
@@ -25,7 +25,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B1_SwipeMarksTodaysStatusOnActiveEmployees()
+        public void SwipeMarksTodaysStatusOnActiveEmployees()
         {
             var screen = Tablet.Run(Sam + "tap HomeActiveEmployees\npick Picker \"Line 1\"\ntap Absent@0\ntap \"No Status@1\"");
 
@@ -37,7 +37,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B2_HomeWorkCenterChangesFromActiveEmployeesAndEmployeeMaintenance()
+        public void HomeWorkCenterChangesFromActiveEmployeesAndEmployeeMaintenance()
         {
             var screen = Tablet.Run(Sam + "tap HomeActiveEmployees\npick Picker \"Line 1\"\ntap \"Change WC@0\"\ntap Save\n" +
                 "select WorkcenterCollection 6\ntap Save\nback\ntap HomeEmployeeMaintenance\ntap \"Ana Torres\"\n" +
@@ -50,7 +50,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B3_EmployeeMaintenanceDeactivatesAndReactivates()
+        public void EmployeeMaintenanceDeactivatesAndReactivates()
         {
             var screen = Tablet.Run(Sam + "tap HomeEmployeeMaintenance\ntap \"Luis Garcia\"\nanswer \"Change Status\"\n" +
                 "pick Picker Inactive\ntap \"Tom Becker\"\nanswer \"Change Status\"");
@@ -61,7 +61,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B6_ReportListsNoClockInNoClockOutAndAbsentPerSupervisor()
+        public void ReportListsNoClockInNoClockOutAndAbsentPerSupervisor()
         {
             var screen = Tablet.Run(Sam + "tap HomeAttendance\ntap \"No Clock-Out\"\ntap \"Marked Absent\"\npick SupervisorPicker All\ntap Close");
 
@@ -73,7 +73,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B7_MissingClockInIsEnteredAtThePickedTime()
+        public void MissingClockInIsEnteredAtThePickedTime()
         {
             var screen = Tablet.Run(Sam + "tap HomeAttendance\ntap \"Clock In@0\"\npick TimePicker 07:15\ntap Save\nanswer OK");
 
@@ -86,7 +86,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B8_AutomaticClockOutIsCorrected()
+        public void AutomaticClockOutIsCorrected()
         {
             var screen = Tablet.Run(Sam + "tap HomeAttendance\ntap \"No Clock-Out\"\ntap \"Clock Out@0\"\npick TimePicker 16:30\ntap Save\nanswer OK");
 
@@ -98,7 +98,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B9_NoClockInEmployeeIsMarkedAbsent()
+        public void NoClockInEmployeeIsMarkedAbsent()
         {
             var screen = Tablet.Run(Sam + "tap HomeAttendance\ntap Absent@0\nanswer Yes\nanswer OK\ntap \"Marked Absent\"");
 
@@ -119,7 +119,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B10_TimePastClockOutIsReviewedFromTheHomeTile()
+        public void TimePastClockOutIsReviewedFromTheHomeTile()
         {
             var screen = Tablet.Run(Sam + "tap \"Time Past Clock-Out\"\ntap Update@0\ntap \"14:00:00\"\npick TPLastTransactionTime 14:40\ntap Save");
 
@@ -132,7 +132,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void B11_NewWorkerIsAddedFromTheCrewPickerAndADuplicateIsRefused()
+        public void NewWorkerIsAddedFromTheCrewPickerAndADuplicateIsRefused()
         {
             var screen = Tablet.Run(Sam + "pick Picker@0 \"Line 1\"\ntap NewTimeStudies\ntap \"Time Study@0\"\nanswer Edit\n" +
                 "tap TimeStudyDetailAddEmployees\ntap \"Add Employee\"\ntype Entry@0 Luis\ntype Entry@1 Garcia\ntap Save\nanswer Ok\n" +
@@ -145,7 +145,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void A5_AlertTilesFollowTheServerAndOpenTheirReports()
+        public void AlertTilesFollowTheServerAndOpenTheirReports()
         {
             var first = Tablet.Run(Sam + "tap \"No Clock-In\"");
             Post("api/clockin/manual-transaction", new { EmployeeId = 12, TransactionDate = Today().AddHours(8), TransactionTypeId = 1 });

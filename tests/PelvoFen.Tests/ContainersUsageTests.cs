@@ -7,7 +7,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// D1-D7 from the start: the study's container, containers and their bills of materials,
+    /// From the start: the study's container, containers and their bills of materials,
     /// recipes, woodshop take/return, drops and UDOs; then the server rules they rest on (BOM
     /// quantities per build quantity, take/return balances, containers, UDO shipments, special
     /// A-card time records).
@@ -52,7 +52,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D1_SearchAndSelectAContainerPutsItOnTheStudy()
+        public void SearchAndSelectAContainerPutsItOnTheStudy()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntype SearchBar Small\ntap Select@0");
 
@@ -63,7 +63,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D1_CancelKeepsTheContainerAndZeroQuantityIsRefused()
+        public void CancelKeepsTheContainerAndZeroQuantityIsRefused()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntype Entry 0\ntap Select@0\nanswer Ok\ntap Edit@0\nanswer Ok\ntap Cancel");
 
@@ -74,7 +74,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D2_ViewIsReadOnlyAndNoContainerClearsIt()
+        public void ViewIsReadOnlyAndNoContainerClearsIt()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailViewContainer\nback\ntap TimeStudyDetailNoContainer");
 
@@ -84,7 +84,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D2_RefreshShowsTheContainerAsStored()
+        public void RefreshShowsTheContainerAsStored()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntap Edit@0\ntype DescriptionEntry \"Pallet crate 48x40x32\"\n" +
                 "tap Save\nanswer Ok\ntap Cancel\ntap TimeStudyDetailRefreshContainer");
@@ -95,7 +95,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D3_EditingAContainerSavesItsBillOfMaterials()
+        public void EditingAContainerSavesItsBillOfMaterials()
         {
             var screen = Tablet.Run(OpenStudy() + "tap TimeStudyDetailEditContainer\ntap Edit@0\n" +
                 "type DescriptionEntry \"Pallet crate v2\"\ntap \"Add Wood\"\npick BomTypePicker@4 Vertical\npick MaterialPicker@4 \"2x4x96 SPF\"\n" +
@@ -110,7 +110,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D3_ANewContainerNeedsItsSizesAndGetsAPartNumber()
+        public void ANewContainerNeedsItsSizesAndGetsAPartNumber()
         {
             var screen = Tablet.Run(OpenStudy() + $"tap TimeStudyDetailEditContainer\ntap {Add}@0\ntap Save\nanswer Ok\n" +
                 "type DescriptionEntry \"Crate 30x20x10\"\ntype LengthEntry 30\ntype WidthEntry 20\ntype HeightEntry 10\ntap \"Add Cardboard\"\n" +
@@ -124,7 +124,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D4_ARecipeIsACopyUnderItsContainer()
+        public void ARecipeIsACopyUnderItsContainer()
         {
             var screen = Tablet.Run(OpenStudy() + $"tap TimeStudyDetailEditContainer\ntap \"Pallet crate 48x40x36\"\ntap {Add}@1\n" +
                 "type DescriptionEntry \"Pallet crate light\"\ntap Save\nanswer Ok");
@@ -137,7 +137,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D5_TakeReturnAndDeleteMaterialForTheACard()
+        public void TakeReturnAndDeleteMaterialForTheACard()
         {
             var screen = Tablet.Run(OpenStudy() + $"tap UsageButton\ntap @0\nanswer Whole\ntap {Add}@0\n" +
                 $"tap Return\ntap @3\nanswer Partial\ntype 96@3 30\ntap {Add}@3\ntap {Delete}@0\ntap Done");
@@ -151,7 +151,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D5_TheSuggestedBoardsRoundUp()
+        public void TheSuggestedBoardsRoundUp()
         {
             // 9 blocks of 6 in. a crate, 10 crates: 90 blocks at 16 a 96 in. post is 5.625, so 6 posts.
             Send(HttpMethod.Put, "api/billing/container/update", new { Id = 3001, Description = "Pallet crate 48x40x36", Length = 48, Width = 40, Height = 36,
@@ -163,7 +163,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D5_DailyInventoryOpensTheStudysUsage()
+        public void DailyInventoryOpensTheStudysUsage()
         {
             var screen = Tablet.Run(Tablet.Login("Dana Reyes") + "pick Picker@0 \"Wood Cutting\"\ntap HomeDailyInventory\npick WoodPicker \"2x4x96 SPF\"\ntap \"9:10 AM\"\ntap Take\ntap @0\nanswer Whole\ntap Return\ntap " + Add + "@0");
 
@@ -173,7 +173,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D6_DropsAndUDOsFilterByTheirFields()
+        public void DropsAndUDOsFilterByTheirFields()
         {
             var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeDrops\ntype PartSearchBar 1002\nback\ntap HomeUDO\ntype AcardSearchBar R240107");
 
@@ -184,7 +184,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D6_PartOfAUDOsRemainderIsShipped()
+        public void PartOfAUDOsRemainderIsShipped()
         {
             var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeUDO\nselect lstUDOs 0\ntype QuantityEntry 15\ntype UPSNumberEntry 1Z999\ntap Save\nanswer Ok\nback");
 
@@ -195,7 +195,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D6_AUDOShipmentNeedsAUPSNumber()
+        public void AUDOShipmentNeedsAUPSNumber()
         {
             var screen = Tablet.Run(Tablet.Login("Ana Torres") + "tap HomeUDO\nselect lstUDOs 0\ntype QuantityEntry 15\ntap Save\nanswer Ok");
 
@@ -266,7 +266,7 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void D7_StoppingATimeRecordEndsItAndClosingEndsTheRest()
+        public void StoppingATimeRecordEndsItAndClosingEndsTheRest()
         {
             var before = JsonNode.Parse(backEnd.Get("api/SpecialAcard/employee/get?Id=1"))["TimeRecords"].AsArray();
             Send(HttpMethod.Post, "api/SpecialAcard/repack/time/add", new { Id = 5008, EmployeeTimeId = 1 });

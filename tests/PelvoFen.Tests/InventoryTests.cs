@@ -12,8 +12,8 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// E1-E6 from the start (adjustments, batches and their lines, posting, comparing, the daily
-    /// wood inventory), I4 through ObmetixHelper, and the posting and daily-balance rules.
+    /// From the start: adjustments, batches and their lines, posting, comparing, the daily wood
+    /// inventory; the Obmetix orders through ObmetixHelper, and the posting and daily-balance rules.
     /// </summary>
     [Collection("app")]
     public class InventoryTests

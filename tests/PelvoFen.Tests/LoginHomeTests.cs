@@ -4,7 +4,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// A1-A4 from the start: log in, the device's work center, the language, log out.
+    /// From the start: log in, the device's work center, the language, log out.
     /// </summary>
     [Collection("app")]
     public class LoginHomeTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// G1-G5 from the start: study photos and videos in both editors (S3 stand-in), the A-card
+    /// From the start: study photos and videos in both editors (S3 stand-in), the A-card
     /// photo read by tesseract, a study for an unknown card, viewing and deleting media, and
     /// Code-128 barcodes; then the rules they rest on.
     /// </summary>

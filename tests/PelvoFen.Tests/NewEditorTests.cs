@@ -8,7 +8,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// C7-C17 in the new editor (EditTimeStudyNew) from the start: timing the crew, adding crew,
+    /// The new editor (EditTimeStudyNew) from the start: timing the crew, adding crew,
     /// remove / indirect, save, complete, cancel, scoreboard, several studies, the saved set, break
     /// and lunch and re-adding recorded workers; then the rules they rest on.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// C7-C14, C16 and C17 in the old editor (EditTimeStudy), from the start: timing workers, crew,
+    /// The old editor (EditTimeStudy), from the start: timing workers, crew,
     /// employee options, save, complete, cancel, scoreboard, several studies, break and re-adding
     /// recorded workers; then the rules they rest on.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// F1-F3 and A5's off-time tile from the start: supervisor time entries, the work chart, one
+    /// From the start: supervisor time entries, the work chart, one
     /// employee's day, the off-time tile and the notification tap; then the rules they rest on.
     /// </summary>
     [Collection("app")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace PelvoFen.Tests
 {
     /// <summary>
-    /// C1-C6, C18, C19, I1 and I3 from the start: browse, start from an A-card, open, complete,
+    /// From the start: browse, start from an A-card, open, complete,
     /// woodshop stages, indirect, repack, review, offline studies and the test-study button.
     /// </summary>
     [Collection("app")]
