@@ -900,7 +900,7 @@ namespace PelvoFen.Controls
             {
                 // Completion stops all timers and saves with flag 2. The form is then closed as
                 // Completed.
-                if (!await SaveTimeStudy(TimeStudy, 2, true, true)) return;
+                if (!await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Complete, true, true)) return;
 
                 CloseForm(FormState.Completed, TimeStudy, false);
             }
@@ -969,7 +969,7 @@ namespace PelvoFen.Controls
         {
             await TimeStudyHelper.AddTabletLog(App.DeviceInfoData.User.username, App.DeviceInfoData.WorkCenter.Workcenter, App.TORRONIXServerTime.CurrentDateTime, "Save Timestudy", CurrentTimeStudy());
 
-            var saveSuccess = await SaveTimeStudy(TimeStudy, 1, true, true);
+            var saveSuccess = await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Save, true, true);
 
             // A failed save has already shown its error, so no follow-up prompts are offered.
             if (!saveSuccess) return;
@@ -1144,7 +1144,7 @@ namespace PelvoFen.Controls
             if (e.FormState == ContainersList.CompletedFormState.Save)
             {
                 await SaveContainer(e.BuildContainer.id, e.BuildContainerQuantity, e.BuildContainer.partNo, e.BuildContainer.RecipeId);
-                await SaveTimeStudy(TimeStudy, 1, false, false);
+                await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Save, false, false);
             }
         }
 
@@ -1284,7 +1284,7 @@ namespace PelvoFen.Controls
             await TimeStudyHelper.AddTabletLog(App.DeviceInfoData.User.username, App.DeviceInfoData.WorkCenter.Workcenter, App.TORRONIXServerTime.CurrentDateTime, "Woodshop Usage", CurrentTimeStudy());
 
             // save time study first
-            await SaveTimeStudy(TimeStudy, 1, false, false);
+            await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Save, false, false);
 
             WoodshopUsage woodshopUsage = new WoodshopUsage(timeStudy, ACardHeaderId);
             woodshopUsage.OnFormClosed += WoodshopUsageFormUnload;
@@ -1326,7 +1326,7 @@ namespace PelvoFen.Controls
                 Container = await ContainerHelper.GetContainer(3249);
 
                 await SaveContainer(Container.id, 1, Container.partNo, 0);
-                await SaveTimeStudy(TimeStudy, 1, false, false);
+                await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Save, false, false);
                 UsageButtonColor = "Green";
             }
             else
@@ -1334,7 +1334,7 @@ namespace PelvoFen.Controls
                 // Zero id, zero quantity and an empty part number represent "no container".
                 // SaveContainer sets ContainerRecorded to false for a zero id.
                 await SaveContainer(0, 0, "", 0);
-                await SaveTimeStudy(TimeStudy, 1, false, false);
+                await SaveTimeStudy(TimeStudy, (int)Models.Enums.TimeStudySave.Save, false, false);
                 UsageButtonColor = "Red";
             }
 

@@ -493,7 +493,7 @@ namespace PelvoFen.Controls
             }
 
             timestudy.Details.Clear();
-            var saveTimestudy = await TimeStudyHelper.UpdateTimestudy(timestudy, 2);
+            var saveTimestudy = await TimeStudyHelper.UpdateTimestudy(timestudy, (int)TimeStudySave.Complete);
 
             if (!saveTimestudy.Contains("Success"))
             {

@@ -250,9 +250,9 @@ namespace PelvoFen.Helpers
             container.parentId = parentId;
 
             container.bom = new List<Container.Bom>();
-            container.bom.Add(new Container.Bom { bomTypeId = 10, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//length
-            container.bom.Add(new Container.Bom { bomTypeId = 10, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//width
-            container.bom.Add(new Container.Bom { bomTypeId = 10, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//height
+            container.bom.Add(new Container.Bom { bomTypeId = (int)ContainerBomType.InventoryBomType.Folds, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//length
+            container.bom.Add(new Container.Bom { bomTypeId = (int)ContainerBomType.InventoryBomType.Folds, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//width
+            container.bom.Add(new Container.Bom { bomTypeId = (int)ContainerBomType.InventoryBomType.Folds, rawMaterialId = 16, inventory_Id = 16, inchesUsedLength = 0, inchesUsedWidth = 0, });//height
             return container;
         }
 

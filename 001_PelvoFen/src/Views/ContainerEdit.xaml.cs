@@ -154,19 +154,19 @@ namespace PelvoFen.Views
             // bomTypeId sorts each BOM row into a section: 1 to 5 are wood, 6 to 9 cardboard and
             // 10 folds. Rows outside these ranges stay in Container.bom and are saved, but are
             // never shown.
-            var woods = Container.bom.Where(b => b.bomTypeId >= 1 && b.bomTypeId <= 5).ToList();
+            var woods = Container.bom.Where(b => b.bomTypeId >= (int)ContainerBomType.InventoryBomType.WRunner && b.bomTypeId <= (int)ContainerBomType.InventoryBomType.WBlock).ToList();
             foreach (var wood in woods)
             {
                 AddWoodItem(wood);
             }
 
-            var cardboards = Container.bom.Where(b => b.bomTypeId >= 6 && b.bomTypeId <= 9).ToList();
+            var cardboards = Container.bom.Where(b => b.bomTypeId >= (int)ContainerBomType.InventoryBomType.DWEnds && b.bomTypeId <= (int)ContainerBomType.InventoryBomType.DWBottom).ToList();
             foreach (var cardboard in cardboards)
             {
                 AddCardboardItem(cardboard);
             }
 
-            var folds = Container.bom.Where(b => b.bomTypeId == 10).ToList();
+            var folds = Container.bom.Where(b => b.bomTypeId == (int)ContainerBomType.InventoryBomType.Folds).ToList();
             // Pads the container to exactly three folds so Fold1 to Fold3 are always bound. For
             // example, with one stored fold, two empty folds with zero inches are added to
             // Container.bom and will be saved with it.
@@ -176,7 +176,7 @@ namespace PelvoFen.Views
                 {
                     var tempFold = new Container.Bom 
                     { 
-                        bomTypeId = 10,
+                        bomTypeId = (int)ContainerBomType.InventoryBomType.Folds,
                         inchesUsedLength = 0,
                         inchesUsedWidth = 0,
                         inventory_Id = Container.id,
@@ -187,7 +187,7 @@ namespace PelvoFen.Views
 
                 // Re-queried because the padding above changed Container.bom. With more than three
                 // stored folds, none of the cases below matches and Fold1 to Fold3 stay null.
-                folds = Container.bom.Where(b => b.bomTypeId == 10).ToList();
+                folds = Container.bom.Where(b => b.bomTypeId == (int)ContainerBomType.InventoryBomType.Folds).ToList();
             }
 
             switch (folds.Count)

@@ -215,7 +215,7 @@ namespace PelvoFen.Views
             // throws.
             var selectedWorkcenter = workcenterList.Where(x => x.Workcenter == WorkcenterPicker.SelectedItem.ToString()).FirstOrDefault();
 
-            var result = await viewModel.CreateTimestudy(2, selectedWorkcenter.Id);
+            var result = await viewModel.CreateTimestudy((int)Models.Enums.TimeStudySave.Complete, selectedWorkcenter.Id);
 
             if (!result)
             {
@@ -368,7 +368,7 @@ namespace PelvoFen.Views
             var workcenterList = App.WorkCenters;
             var selectedWorkcenter = workcenterList.Where(x => x.Workcenter == WorkcenterPicker.SelectedItem.ToString()).FirstOrDefault();
 
-            var result = await viewModel.CreateTimestudy(1, selectedWorkcenter.Id);
+            var result = await viewModel.CreateTimestudy((int)Models.Enums.TimeStudySave.Save, selectedWorkcenter.Id);
 
             if (!result)
             {
