@@ -46,7 +46,7 @@ namespace Launcher
                         return 2;
                 }
             }
-            string head = Path.Combine(RepoRoot() ?? ".", "002_PelvoFenDroid", "src");
+            string head = Path.Combine(RepoRoot() ?? ".", "PelvoFen.Droid");
             assemblyPath = Path.GetFullPath(assemblyPath ?? Path.Combine(head, "bin", "Debug", "net10.0", "PelvoFen.Droid.dll"));
             manifestPath ??= new[] { Path.Combine(Path.GetDirectoryName(assemblyPath), "AndroidManifest.xml"), Path.Combine(head, "Properties", "AndroidManifest.xml") }
                 .FirstOrDefault(File.Exists);
@@ -114,7 +114,7 @@ namespace Launcher
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
-                if (Directory.Exists(Path.Combine(dir.FullName, "002_PelvoFenDroid")))
+                if (Directory.Exists(Path.Combine(dir.FullName, "PelvoFen.Droid")))
                 {
                     return dir.FullName;
                 }

@@ -20,7 +20,7 @@ namespace PelvoFen.Tests
         [Fact]
         public void TicksComeFromTheServicePauseKeepsTimeAndResetZeroesIt()
         {
-            var manifest = AndroidManifest.Load(Path.Combine(BackEnd.Root, "002_PelvoFenDroid/src/Properties/AndroidManifest.xml"));
+            var manifest = AndroidManifest.Load(Path.Combine(BackEnd.Root, "PelvoFen.Droid/Properties/AndroidManifest.xml"));
             manifest.AddComponentsFrom(typeof(BackgroundTimerService).Assembly);
             AndroidDevice.Boot(manifest, Directory.CreateTempSubdirectory("pelvofen-device").FullName);
             var ready = new ManualResetEventSlim();
