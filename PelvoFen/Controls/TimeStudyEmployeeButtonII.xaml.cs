@@ -103,9 +103,6 @@ namespace PelvoFen.Controls
                 // prints "02:05:00".
                 ButtonTime = TimeStudyEmployee.TotalTime().ToString(@"hh\:mm\:ss");
                 ButtonBackgroundColor = TimeStudyEmployee.IsRunning ? "Red" : "Green";
-                TimeStudyEmployee.TimerStarted -= TimerStarted;
-                TimeStudyEmployee.TimerStopped -= TimerStopped;
-                TimeStudyEmployee.Tick -= OnTick;
                 TimeStudyEmployee.TimerStarted += TimerStarted;
                 TimeStudyEmployee.TimerStopped += TimerStopped;
                 TimeStudyEmployee.Tick += OnTick;
