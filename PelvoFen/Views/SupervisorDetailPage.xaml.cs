@@ -79,7 +79,7 @@ namespace PelvoFen.Views
 
                 // A null response or a status other than a success code leaves TimeEntry unset.
                 var response = await ApiClient.Dispatch(request);
-                if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
+                if (IsSuccess(response))
                 {
                     var timeEntry = response.Content;
                     // The pickers bind to TSStart/TSEnd as TimeSpan, so only the time of day is
@@ -119,7 +119,7 @@ namespace PelvoFen.Views
                 if(this.TimeEntry.Id == 0)
                 {
                     var response = await CreateEntry();
-                    if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
+                    if (IsSuccess(response))
                     {
                         await this.DisplayAlert("Success!", "Entry has been created successfully", "Ok");
                         // After a create the whole shell is replaced instead of popping, so the
@@ -134,7 +134,7 @@ namespace PelvoFen.Views
                 else
                 {
                     var response = await this.UpdateEntry(this.TimeEntry);
-                    if (response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300)
+                    if (IsSuccess(response))
                     {
                         await this.DisplayAlert("Success!", "Entry has been updated successfully", "Ok");
                         await this.Navigation.PopAsync();
@@ -151,6 +151,14 @@ namespace PelvoFen.Views
             }
 
             this.IsBusy = false;
+        }
+
+        /// <summary>
+        /// A response counts as a success only when it exists and carries a 2xx status.
+        /// </summary>
+        private static bool IsSuccess(StatusResponse response)
+        {
+            return response != null && (int)response.StatusCode >= 200 && (int)response.StatusCode < 300;
         }
 
         private void CancelTapped(object parameters)
