@@ -66,8 +66,7 @@ namespace PelvoFen.Helpers
 			{
 				var response = await ApiClient.Dispatch(addBreakRequest);
 
-				// Returns true whenever dispatch does not throw; the response is not inspected.
-				return true;
+				return !response.IsError;
 			}
 			catch (Exception ex)
 			{

@@ -235,7 +235,8 @@ namespace PelvoFen.Helpers
 
         /// <summary>
         /// Writes the scaled quantity back to each detail on the server, one update per detail.
-        /// Running this twice scales the quantities twice.
+        /// The sizes are cleared with it, as the quantity is then in whole stock pieces, so running
+        /// this again leaves it as it is.
         /// </summary>
         private async Task CalculateFractionals(int batchId)
         {
@@ -247,6 +248,7 @@ namespace PelvoFen.Helpers
             foreach (var d in batch.batch.details)
             {
                 d.qty = CalculateDetailQuantity(d, wood, cardboard);
+                d.lengthft = d.lengthin = d.widthft = d.widthin = 0;
                 if (await UpdateDetailRecord(d) == null)
                     throw new InvalidOperationException("Detail " + d.id + " could not be updated.");
             }

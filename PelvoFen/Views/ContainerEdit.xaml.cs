@@ -128,19 +128,16 @@ namespace PelvoFen.Views
 
             Container = container;          
 
-            GetData();
             BuildQuantity = buildQuantity;
             PackageQuantity = packages;
             IsReadOnly = isReadOnly;
             IsEditable = !isReadOnly;
-
-            IsBusy = false;
+            GetData();
         }
 
         /// <summary>
-        /// Runs as async void from the constructor, so the constructor resumes after the first
-        /// await: BuildQuantity, PackageQuantity and IsReadOnly may still be zero or false when the
-        /// controls below are built, and IsBusy is already false by then.
+        /// Runs as async void from the constructor, after the quantities and the read-only flag are
+        /// set, so the controls below are built with them; IsBusy clears once loading ends.
         /// </summary>
         private async void GetData()
         {
@@ -205,6 +202,8 @@ namespace PelvoFen.Views
                     Fold1 = folds[0];
                     break;
             }
+
+            IsBusy = false;
         }
 
         protected async override void OnDisappearing()

@@ -177,7 +177,7 @@ namespace PelvoFen.Views
 
         protected override bool OnBackButtonPressed()
         {
-            
+            CleanUpOnClose();
             return base.OnBackButtonPressed();
         }
 
@@ -503,14 +503,14 @@ namespace PelvoFen.Views
             {
                 Command = new Command(async () => {
                     CleanUpOnClose();
-
+                    await Navigation.PopAsync();
                 })
             });
         }
 
         /// <summary>
-        /// Called from the Shell back button. All studies are stopped and the timer released so
-        /// ticks stop after the page leaves.
+        /// Called from the Shell back button and the hardware back button. All studies are stopped
+        /// and the timer released so ticks stop after the page leaves.
         /// </summary>
         private void CleanUpOnClose()
         {
@@ -783,7 +783,7 @@ namespace PelvoFen.Views
                 ScoreboardTimestudy = timeStudy;
                 ShowTimeStudyPopup(PopupControl.Scoreboard);
             } else {
-                CloseScoreboardTapped(null);
+                HideTimeStudyPopup();
                 await Application.Current.MainPage.DisplayAlert("Alert", "Error calculating statics", "Ok");
                 await TimeStudyClosedCleanUp();
             }

@@ -174,6 +174,7 @@ namespace PelvoFen.Views
 
             var request = new UpdateSupervisorTimeRequest
             {
+                Id = entry.Id,
                 NumberOfSupervisors = this.TimeEntry.NumberOfSupervisors,
                 StartTime = date + TimeEntry.TSStart,
                 EndTime = date + TimeEntry.TSEnd,

@@ -233,10 +233,10 @@ namespace PelvoFen.Views
                     {
                         if(bom.inchesUsedLength> 0)
                         {
-                            // Number of used lengths one stock piece yields; Convert.ToInt32
-                            // rounds half to even, so a 96-inch board at 30 inches used gives 3.2
-                            // and becomes 3.
-                            int inventorUsedPerPackage = Convert.ToInt32(bom.inventoryItem.inventory.length / bom.inchesUsedLength);
+                            // Number of whole used lengths one stock piece yields; the cast drops
+                            // the fraction, so a 96-inch board at 36 inches used gives 2.67 and
+                            // becomes 2.
+                            int inventorUsedPerPackage = (int)(bom.inventoryItem.inventory.length / bom.inchesUsedLength);
                             if (inventorUsedPerPackage > 0)
                             {
                                 // Bom quantity scaled by the container quantity gives the pieces

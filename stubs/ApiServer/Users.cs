@@ -206,7 +206,7 @@ namespace ApiServer
                 return Db.SupervisorJson(s);
             });
 
-            // The app never sets Id: fall back to the entry of that work center on StartTime's date.
+            // An update without Id falls back to the entry of that work center on StartTime's date.
             app.On<SupervisorReq>("PUT", "api/supervisor", r =>
             {
                 var wc = Db.WorkCenterByName(r.WorkcenterName ?? r.WorkCenter) ?? throw new ApiError($"Work center {r.WorkcenterName} not found");

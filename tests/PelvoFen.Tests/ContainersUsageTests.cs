@@ -154,12 +154,15 @@ namespace PelvoFen.Tests
         public void TheSuggestedBoardsRoundUp()
         {
             // 9 blocks of 6 in. a crate, 10 crates: 90 blocks at 16 a 96 in. post is 5.625, so 6 posts.
+            // Blocks of 11 in.: a 96 in. board yields 8 whole ones (8.73), so 90 take 11.25, so 12 boards.
             Send(HttpMethod.Put, "api/billing/container/update", new { Id = 3001, Description = "Pallet crate 48x40x36", Length = 48, Width = 40, Height = 36,
-                Boms = new[] { new { BomTypeId = 5, MaterialId = 3, Length = 6, Quantity = 9 } } });
+                Boms = new[] { new { BomTypeId = 5, MaterialId = 3, Length = 6, Quantity = 9 }, new { BomTypeId = 5, MaterialId = 1, Length = 11, Quantity = 9 } } });
 
-            var screen = Tablet.Run(OpenStudy() + "tap UsageButton\ntap @0\nanswer Whole");
+            var screen = Tablet.Run(OpenStudy() + "tap UsageButton\ntap @0\nanswer Whole\ntap @1\nanswer Whole");
 
-            Assert.Contains("\"Block\"  \"9.0\"  \"6\"  \"0\"  \"Whole\" [tap]  \"6\"", screen.Substring(screen.LastIndexOf("> answer Whole")));
+            var usage = screen.Substring(screen.LastIndexOf("> answer Whole"));
+            Assert.Contains("\"Block\"  \"9.0\"  \"6\"  \"0\"  \"Whole\" [tap]  \"6\"", usage);
+            Assert.Contains("\"Block\"  \"9.0\"  \"11\"  \"0\"  \"Whole\" [tap]  \"12\"", usage);
         }
 
         [Fact]

@@ -128,6 +128,17 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
+        public void TheBackButtonStopsTheRunningStudyAndItsAutosave()
+        {
+            AutosaveEverySecond();
+            var screen = Tablet.Run(Open("201") + "tap StartStopButton\nwait 1500\nback\nwait 4000");
+
+            Assert.Contains("(TimeStudyList)", Tablet.Last(screen));
+            var row = Assert.Single(NewDetails(201));
+            Assert.True(Seconds(row) < 3);
+        }
+
+        [Fact]
         public void ScoreboardShowsTheOpenStudysRateBesideTheRankedOnes()
         {
             var screen = Tablet.Run(Open("201") + "tap Scoreboard\nprint\ntap CloseButton");

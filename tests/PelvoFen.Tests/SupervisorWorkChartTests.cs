@@ -39,10 +39,10 @@ namespace PelvoFen.Tests
         }
 
         [Fact]
-        public void SupervisorEditsAnEntryAndTheServerFindsItByWorkCenterAndDay()
+        public void SupervisorEditsAnEntryAndTheServerUpdatesThatEntry()
         {
             var screen = Tablet.Run(Tablet.Login("Sam Carter") + "tap HomeSupervisorDashboard\nselect ListSupervisors 0\nanswer Edit\n" +
-                "type Editor 3\npick TimePicker@0 06:30\ntap Save\nanswer Ok");
+                "type Editor 3\npick TimePicker@0 06:30\npick Picker Kitting\ntap Save\nanswer Ok");
 
             Assert.Contains("Picker title \"Select Workcenter\" \"Line 1\"", Step(screen, "answer Edit"));
             Assert.Contains("Entry has been updated successfully", screen);
@@ -52,6 +52,7 @@ namespace PelvoFen.Tests
             var line1 = entries.Single(e => e.GetProperty("Id").GetInt32() == 1);
             Assert.Equal(3, line1.GetProperty("NumberOfSupervisors").GetInt32());
             Assert.Equal(ServerToday().AddHours(6.5), line1.GetProperty("StartTime").GetDateTime());
+            Assert.Equal("Kitting", line1.GetProperty("WorkcenterName").GetString());
         }
 
         [Fact]

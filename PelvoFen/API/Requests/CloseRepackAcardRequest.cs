@@ -4,9 +4,10 @@ namespace PelvoFen.Api.Requests
     using PelvoFen.Api.ViewModels;
     using PelvoFen.Helpers;
     using VelveRiaApiHelper.Models.Dto;
+    using System;
 
     /// <summary>
-    /// No endpoint override, so it posts to the bare host path.
+    /// Closes a repack Acard for an employee time record. The verb comes from the base class.
     /// </summary>
     public class CloseRepackAcardRequest : ApiRequest<CloseRepackAcardResponse>
     {
@@ -18,6 +19,13 @@ namespace PelvoFen.Api.Requests
         public int NumberOfWorkers { get; set; } = 1;
 
         public AcardLine Acard { get; set; }
+
+        protected override UriBuilder GetUriBuilder()
+        {
+            var builder = base.GetUriBuilder();
+            builder.Path = "api/SpecialAcard/repack/close";
+            return builder;
+        }
     }
 
     
